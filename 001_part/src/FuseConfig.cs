@@ -1,0 +1,74 @@
+using UnityEngine;
+
+public class FuseConfig : MonoBehaviour
+{
+	public static bool fuseAvailable = false;
+	
+	/// <summary>
+	/// Falls back to the default when the SDK is unavailable or the key is empty; a value that is
+	/// not an integer throws.
+	/// </summary>
+	public static int GetInt(string key, int defaultValue)
+	{
+		if (!fuseAvailable) 
+		{
+			return defaultValue;
+		}
+		
+		string stringValue = GetConfig (key);			
+		if (IsNullOrEmpty(stringValue)) 
+		{
+			return defaultValue;
+		}
+		return int.Parse(stringValue);
+	}
+	
+	public static string GetString(string key, string defaultValue)
+	{
+		if (!fuseAvailable) 
+		{
+			return defaultValue;
+		}
+		
+		string stringValue = GetConfig (key);	
+		if (IsNullOrEmpty(stringValue)) 
+		{
+			return defaultValue;
+		}
+		return stringValue;
+	}
+	
+	public static float GetFloat(string key, float defaultValue)
+	{
+		if (!fuseAvailable) 
+		{
+			return defaultValue;
+		}
+		
+		string stringValue = GetConfig (key);
+		if (IsNullOrEmpty(stringValue)) 
+		{
+			return defaultValue;
+		}
+		// Parses with the device's current culture, so the decimal separator depends on locale.
+		return float.Parse(stringValue);
+	}
+	
+	private static string GetConfig(string key)
+	{
+		return FuseAPI.GetGameConfigurationValue(key);
+	}
+	
+	private static bool IsNullOrEmpty(string str)
+	{
+		if (str == null) 
+		{
+			return true;
+		}
+		if (str == string.Empty)
+		{
+			return true;
+		}
+		return false;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ParticlesFromLogo : MonoBehaviour {
+	public ParticlesFromLogo() {
+	}
+	
+	void Start () {
+	}
+	
+	void Update ()
+	{
+	}
+	
+} // Scripted Finished

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RightBoard : MonoBehaviour {
+
+    public GameObject nextButton;
+    public GameObject nextConversationButton;
+
+	public RightBoard () {}
+	
+	
+}

@@ -1,0 +1,31 @@
+using System.Collections;
+using UnityEngine;
+
+public class SpechialLableForIcons : MonoBehaviour {
+
+	public SpechialLableForIcons () {}
+	// Use this for initialization
+	void Start () {
+
+		gameObject.SetActiveRecursively(false);
+
+		if (SequenceCollection.HasPlayedMode(ModeType.FriendMode) == true) {
+			Destroy(gameObject);
+		}
+	}
+
+	void Update() {
+		if (SequenceCollection.FindByMode(ModeType.FriendMode).isUnlocked == true) {
+			StartCoroutine(ActivateSpechialLabel());
+		} else {
+			gameObject.SetActiveRecursively(false);
+		}
+	}
+
+	IEnumerator ActivateSpechialLabel() {
+		yield return new WaitForSeconds(10.0f);
+		
+		gameObject.SetActiveRecursively(true);
+	}
+
+}
