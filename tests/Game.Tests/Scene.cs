@@ -1,0 +1,64 @@
+// Shared scene-building for the tests: each test starts from an empty engine and builds the few
+// GameObjects its job needs, as a scene would join them.
+using System;
+using System.IO;
+using System.Reflection;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class SceneTest
+{
+	protected SceneTest()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
+		Engine.Reset();
+	}
+
+	protected static GameObject Make(string name, Vector3 position = default(Vector3), Transform parent = null)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent;
+		go.transform.position = position;
+		return go;
+	}
+
+	protected static T Make<T>(string name, Vector3 position = default(Vector3), Transform parent = null) where T : Component
+	{
+		return Make(name, position, parent).AddComponent<T>();
+	}
+
+	/// <summary>A scene object built inactive, so its fields can be set before Awake, then switched on.</summary>
+	protected static T Build<T>(string name, Action<T> setup) where T : Component
+	{
+		var go = new GameObject(name);
+		go.active = false;
+		T c = go.AddComponent<T>();
+		setup(c);
+		go.active = true;
+		return c;
+	}
+
+	/// <summary>An orthographic main camera at z = -10 looking at the origin.</summary>
+	protected static Camera MakeCamera(float size = 5f)
+	{
+		GameObject go = Make("Main Camera", new Vector3(0, 0, -10));
+		go.tag = "MainCamera";
+		Camera cam = go.AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.orthographicSize = size;
+		return cam;
+	}
+
+	protected static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	protected static void AssertNoErrors()
+	{
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+}
