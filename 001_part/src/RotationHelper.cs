@@ -13,7 +13,7 @@ public class RotationHelper : MonoBehaviour
     }
 
 
-    public static void SetRotationHelperVisible(bool vis, float angleChange, float opacity = -1)
+    public static void SetRotationHelperVisible(bool vis, float angleChange = 0, float opacity = -1)
 	{
 	}
 }

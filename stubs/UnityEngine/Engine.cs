@@ -177,6 +177,13 @@ namespace StandIn
 			return objects.Where(g => g.IsLive).ToList();
 		}
 
+		/// <summary>Every GameObject, prefabs and inactive ones included.</summary>
+		internal static List<GameObject> AllObjects()
+		{
+			objects.RemoveAll(g => g.isDestroyed);
+			return objects.ToList();
+		}
+
 		static List<MonoBehaviour> LiveBehaviours(bool enabledOnly)
 		{
 			var list = new List<MonoBehaviour>();

@@ -32,7 +32,8 @@ namespace UnityEngine
 			var t = new Transform();
 			t.gameObject = this;
 			components.Add(t);
-			if (register) { inScene = true; Engine.Register(this); }
+			inScene = register;
+			Engine.Register(this);
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
@@ -225,5 +226,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
+		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 	}
 }

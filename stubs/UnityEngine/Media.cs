@@ -100,8 +100,11 @@ namespace UnityEngine
 		public float length { get { return clipLength; } }
 	}
 
+	public enum AnimationBlendMode { Blend, Additive }
+
 	public class AnimationState
 	{
+		public AnimationBlendMode blendMode;
 		internal AnimationClip animationClip;
 		public string name;
 		public float speed = 1f;
@@ -140,6 +143,8 @@ namespace UnityEngine
 			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState { animationClip = clip, name = newName, wrapMode = clip.wrapMode });
 		}
+
+		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s != null ? s.clip : null; }
 
 		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
 

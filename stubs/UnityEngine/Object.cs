@@ -85,7 +85,7 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
 			}
-			return found.ToArray();
+			return Typed(type, found);
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
@@ -96,13 +96,16 @@ namespace UnityEngine
 		/// <summary>Scene objects of the type, inactive ones included.</summary>
 		public static Object[] FindSceneObjectsOfType(Type type)
 		{
-			var found = new List<Object>();
-			foreach (GameObject go in Engine.SceneObjects())
-			{
-				if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
-				found.AddRange(go.components.Where(type.IsInstanceOfType));
-			}
-			return found.ToArray();
+			return Typed(type, Engine.SceneObjects().SelectMany(go => type.IsAssignableFrom(typeof(GameObject)) ? new Object[] { go } : go.components.Where(type.IsInstanceOfType).Cast<Object>()));
+		}
+
+		/// <summary>An array of the asked type, as Unity hands back, so that callers may cast it.</summary>
+		internal static Object[] Typed(Type type, IEnumerable<Object> items)
+		{
+			Object[] list = items.ToArray();
+			var typed = (Object[])Array.CreateInstance(type.IsSubclassOf(typeof(Object)) || type == typeof(Object) ? type : typeof(Object), list.Length);
+			Array.Copy(list, typed, list.Length);
+			return typed;
 		}
 	}
 
@@ -111,7 +114,9 @@ namespace UnityEngine
 	public enum Space { World, Self }
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+	public class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string name) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
@@ -147,7 +152,6 @@ namespace UnityEngine
 			t.rotation = rotation ?? sourceGo.transform.rotation;
 			foreach (GameObject go in map.Values.OfType<GameObject>())
 				go.inScene = true;
-			Engine.Register(copy);
 			copy.ActivateTree();
 			return map[original];
 		}

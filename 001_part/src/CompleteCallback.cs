@@ -1,0 +1,4 @@
+/// <summary>
+/// Called when a load completes.
+/// </summary>
+public delegate void CompleteCallback();

@@ -1,0 +1,4 @@
+// GoalsSubmenu names this namespace in a using directive; nothing in it is used.
+namespace Loadouts
+{
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// How a sequence collection picks which of its sequences to run.
+/// </summary>
+public enum SequenceCollectionChooserMethod
+{
+	ProgressManually,
+	ProgressIfComplete,
+	FirstAvailable,
+	Repeat
+}
