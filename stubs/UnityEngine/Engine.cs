@@ -32,6 +32,7 @@ namespace StandIn
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> methodCache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
 		static readonly Dictionary<int, Action> levelBuilders = new Dictionary<int, Action>();
 		static readonly List<string> levelNames = new List<string>();
+		static readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
 		static int pendingLevel = -1;
 		static AsyncOperation pendingOperation;
 		static float fixedAccumulator;
@@ -70,6 +71,7 @@ namespace StandIn
 			routines.Clear();
 			invokes.Clear();
 			pendingDestroy.Clear();
+			later.Clear();
 			Errors.Clear();
 			OpenedUrls.Clear();
 			levelBuilders.Clear();
@@ -135,6 +137,23 @@ namespace StandIn
 			foreach (MonoBehaviour b in LiveBehaviours(false)) CallWith(b, "OnApplicationPause", paused);
 		}
 
+		/// <summary>For a stand-in: runs an answer in the Update phase of a later frame, as a service's
+		/// callback arrives after the call that asked for it.</summary>
+		public static void Later(Action answer, int frames = 1)
+		{
+			later.Add(new KeyValuePair<int, Action>(frame + Math.Max(1, frames), answer));
+		}
+
+		static void RunLater()
+		{
+			foreach (var item in later.Where(i => i.Key <= frame).ToArray())
+			{
+				later.Remove(item);
+				try { item.Value(); }
+				catch (Exception e) { Report(e); }
+			}
+		}
+
 		/// <summary>One frame of the player loop.</summary>
 		public static void Step()
 		{
@@ -155,6 +174,7 @@ namespace StandIn
 			}
 			RunStarts();
 			foreach (MonoBehaviour b in LiveBehaviours(true)) Call(b, "Update");
+			RunLater();
 			RunInvokes();
 			ResumeRoutines(IsDueAfterUpdate);
 			RunStarts();
