@@ -401,7 +401,7 @@ public class NewMenuController : MonoBehaviour {
 	IEnumerator InitGameCenterAfterDelay(){
 		yield return new WaitForSeconds(1.5f);
 		if(GameCenterBinding.isGameCenterAvailable () && !GameCenterBinding.isPlayerAuthenticated()) {
-			GameCenterBinding.authenticateLocalPlayer();
+			Social.localUser.Authenticate(Score.LoggedInToGameCenter);
 		}
 	}
 	

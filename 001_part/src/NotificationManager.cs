@@ -117,7 +117,7 @@ public class NotificationManager : MonoBehaviour {
 	
 	private string AddBeatFriendMessageToText(string text) {
 		
-		if (FacebookLeaderboard.main != null) {
+		if (FacebookLeaderboard.main != null && FacebookLeaderboard.main.GetMe() != null) {
 			FacebookFriend friend = FacebookLeaderboard.main.GetNextFriendInList();
 			
 			if (friend != null) {

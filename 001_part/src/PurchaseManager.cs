@@ -26,7 +26,7 @@ public class PurchaseManager : MonoBehaviour
     }
 
 	public static string GetPriceForKey(string key) {
-        if (appleStoreKeyPriceMap.ContainsKey(key)) {
+        if (key != null && appleStoreKeyPriceMap.ContainsKey(key)) {
             StoreKitProduct product = appleStoreKeyPriceMap[key];
             return product.formattedPrice;
         }

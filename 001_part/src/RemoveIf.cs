@@ -34,7 +34,7 @@ public class RemoveIf : MonoBehaviour
 		}
 		destroyed = true;
 		foreach (RemoveIf item in removeables) {
-			Destroy(item.gameObject);
+			if (item) Destroy(item.gameObject);
 		}
 	}
 }

@@ -61,4 +61,51 @@ public abstract class SceneTest
 	{
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
+
+	// ---- store, purchases, ads, achievements, notifications ----
+	/// <summary>A scene object whose unset public component and GameObject fields each get a plain new
+	/// object, as the scene would have wired them; setup runs before it wakes.</summary>
+	protected static T Wired<T>(string name, Action<T> setup = null) where T : Component
+	{
+		return Build<T>(name, c =>
+		{
+			foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+				if (f.GetValue(c) != null || f.FieldType.IsAbstract) continue;
+				else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Make(f.Name));
+				else if (f.FieldType == typeof(Transform)) f.SetValue(c, Make(f.Name).transform);
+				else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, Make(f.Name).AddComponent(f.FieldType));
+			if (setup != null) setup(c);
+		});
+	}
+
+	/// <summary>The main menu with its store, as the menu scene joins them.</summary>
+	protected static StoreManager MakeMenuWithStore()
+	{
+		if (!Camera.main) MakeCamera();
+		if (!SpinnyBoard3D.main) Make<SpinnyBoard3D>("Spinny Board");
+		if (!LoadingBlock.main) Make<LoadingBlock>("Loading Block").Hide();
+		StoreManager store = StoreManager.main ? StoreManager.main : Make<StoreManager>("Store");
+		Wired<NewMenuController>("Menu", m => m.buttonBuyBiscuits.enabled = false);
+		return store;
+	}
+
+	protected static UIButton MakeButton(Vector3 at, MonoBehaviour listener, string message, string parameter = null)
+	{
+		GameObject go = Make("Button " + message, at);
+		go.AddComponent<BoxCollider>();
+		UIButton b = go.AddComponent<UIButton>();
+		b.messageListener = listener;
+		b.messageToSend = message;
+		b.parameter = parameter;
+		return b;
+	}
+
+	/// <summary>The player taps the button and lets go.</summary>
+	protected static void Tap(UIButton button)
+	{
+		Controls.PressMouse(Camera.main.WorldToScreenPoint(button.transform.position));
+		Engine.RunFrames(1);
+		Controls.ReleaseMouse();
+		Engine.RunFrames(1);
+	}
 }
