@@ -12,7 +12,15 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool started;
 
-		public GameObject gameObject { get { return attachedTo; } internal set { attachedTo = value; } }
+		public GameObject gameObject
+		{
+			get
+			{
+				if (isDestroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+				return attachedTo;
+			}
+			internal set { attachedTo = value; }
+		}
 
 		/// <summary>The engine's own part of Awake and OnDestroy for its built-in components.</summary>
 		internal virtual void OnEngineAwake() { }
@@ -53,6 +61,11 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, parameter, options); }
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessageUpwards(methodName, value, options); }
+	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 
 	public class Behaviour : Component

@@ -237,7 +237,7 @@ namespace StandIn
 				c.OnEngineAwake();
 				Call(c, "Awake");
 			}
-			if (c is Behaviour b && b.enabled && c.gameObject.activeSelf && !c.isDestroyed) Call(c, "OnEnable");
+			if (c is Behaviour b && b.enabled && !c.isDestroyed && c.gameObject.activeSelf) Call(c, "OnEnable");
 		}
 
 		static void RunStarts()
@@ -369,7 +369,7 @@ namespace StandIn
 		{
 			var r = new Routine { owner = owner, name = name };
 			if (routine == null) { r.handle.done = true; return r.handle; }
-			if (!owner.gameObject.activeSelf || owner.isDestroyed)
+			if (owner.isDestroyed || !owner.gameObject.activeSelf)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				r.handle.done = true;
@@ -512,8 +512,8 @@ namespace StandIn
 			{
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component c in go.components.ToArray()) Dispose(c);
-				go.isDestroyed = true;
 				go.transform.SetParentRaw(null);
+				go.isDestroyed = true;
 				objects.Remove(go);
 			}
 			else if (obj is Transform)
@@ -523,7 +523,7 @@ namespace StandIn
 			else if (obj is Component c)
 			{
 				Dispose(c);
-				c.gameObject.components.Remove(c);
+				c.attachedTo.components.Remove(c);
 			}
 			else obj.isDestroyed = true;
 		}
@@ -569,7 +569,7 @@ namespace StandIn
 			int index = pendingLevel;
 			AsyncOperation op = pendingOperation;
 			pendingLevel = -1;
-			foreach (GameObject root in SceneObjects().Where(g => g.transform.parent == null && !g.keepOnLoad))
+			foreach (GameObject root in SceneObjects().Where(g => g.transform.parent == null && !g.keepOnLoad).ToList())
 				if (!root.isDestroyed) DestroyNow(root);
 			pendingDestroy.RemoveAll(p => !p.Key);
 			Application.SetLoaded(index, LevelName(index));

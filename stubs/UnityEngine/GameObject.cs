@@ -36,11 +36,18 @@ namespace UnityEngine
 			Engine.Register(this);
 		}
 
-		public Transform transform { get { return (Transform)components[0]; } }
+		public Transform transform
+		{
+			get
+			{
+				if (isDestroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+				return (Transform)components[0];
+			}
+		}
 		public GameObject gameObject { get { return this; } }
 
 		/// <summary>In the scene (not a prefab template) and not destroyed.</summary>
-		internal bool IsLive { get { return !isDestroyed && transform.root.gameObject.inScene; } }
+		internal bool IsLive { get { return !isDestroyed && ((Transform)components[0]).root.attachedTo.inScene; } }
 
 		public bool active
 		{
