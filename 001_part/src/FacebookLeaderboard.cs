@@ -156,10 +156,10 @@ public class FacebookLeaderboard
                     if (user.isMe)
                     {
                         var realScore = PlayerPrefs.GetInt ("MyHighScore" + FacebookCountdown.main.GetWeekIdentifier (), 0);
-                        if (realScore > score)
+                        if (realScore > GetScoreFromRawScore (score))
                         {
-                            score = realScore;
-                            SaveScore (score);
+                            score = EncodeLevelInHighScore (realScore);
+                            SaveScore (realScore);
                         }
                     }
 

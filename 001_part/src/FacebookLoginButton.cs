@@ -25,6 +25,14 @@ public class FacebookLoginButton : MonoBehaviour
         FacebookManager.reauthorizationFailedEvent += loginFailed;
     }
 
+    void OnDestroy ()
+    {
+        FacebookManager.sessionOpenedEvent -= facebookLogin;
+        FacebookManager.reauthorizationSucceededEvent -= reaSucceed;
+        FacebookManager.loginFailedEvent -= loginFailed;
+        FacebookManager.reauthorizationFailedEvent -= loginFailed;
+    }
+
     public void Trigger ()
     {
         Hashtable loginClickResultParameters = new Hashtable (){

@@ -46,6 +46,8 @@ public static class FacebookManager
 	public static event Action<P31Error> loginFailedEvent;
 	public static event Action<P31Error> reauthorizationFailedEvent;
 
+	static FacebookManager() { Engine.Resetting += () => { sessionOpenedEvent = reauthorizationSucceededEvent = null; loginFailedEvent = reauthorizationFailedEvent = null; }; }
+
 	internal static void SessionOpened() { sessionOpenedEvent?.Invoke(); }
 	internal static void Reauthorized() { reauthorizationSucceededEvent?.Invoke(); }
 	internal static void LoginFailed(string message) { loginFailedEvent?.Invoke(new P31Error { message = message }); }
