@@ -41,7 +41,7 @@ public class StoreTests : SceneTest
 		Assert.Equal(40, cakes.purchaseAmount);
 		Assert.Equal("Unavailable, No Internet", unset.titleText.text);
 		Assert.Equal("", unset.priceText.text);
-		Tap(MakeButton(Vector3.zero, unset, "Purchase"));
+		Press(MakeButton(unset, "Purchase", Vector3.zero));
 		Assert.Equal("Purchasing Unavailable", Device.Alerts.Single().title);
 		Assert.Empty(Store.Requested);
 		AssertNoErrors();
@@ -54,7 +54,7 @@ public class StoreTests : SceneTest
 		GameObject banner = Make("Ad banner");
 		banner.AddComponent<RemoveIf>();
 		Engine.RunFrames(2);
-		Tap(MakeButton(Vector3.zero, item, "Purchase"));
+		Press(MakeButton(item, "Purchase", Vector3.zero));
 		Assert.True(LoadingBlock.main.gameObject.active);
 		Assert.Equal(new[] { "test.biscuits" }, Store.Requested);
 		Engine.RunFrames(2);
@@ -75,7 +75,7 @@ public class StoreTests : SceneTest
 		banner.AddComponent<RemoveIf>();
 		Engine.RunFrames(2);
 		Store.ApproveNextPurchase();
-		Tap(MakeButton(Vector3.zero, item, "Purchase"));
+		Press(MakeButton(item, "Purchase", Vector3.zero));
 		Engine.RunFrames(2);
 		Assert.False(LoadingBlock.main.gameObject.active);
 		Assert.Equal(500, Score.biscuits);
@@ -118,13 +118,13 @@ public class StoreTests : SceneTest
 	public void RestoreTurnsProModeAdsOffOrSaysItFailed()
 	{
 		MakeMenuWithStore();
-		UIButton restore = MakeButton(Vector3.zero, Make<SettingsPage>("Settings"), "RestorePurchases");
-		Tap(restore);
+		UIButton restore = MakeButton(Make<SettingsPage>("Settings"), "RestorePurchases", Vector3.zero);
+		Press(restore);
 		Engine.RunFrames(2);
 		Assert.Equal("Restore Purchases Failed", Device.Alerts.Single().title);
 		Fuse.Config["proMode.purchaseKey"] = "test.pro";
 		Store.RegisterOwned("test.pro");
-		Tap(restore);
+		Press(restore);
 		Engine.RunFrames(2);
 		Assert.Equal("Restored Pro Mode", Device.Alerts.Last().title);
 		Assert.Equal(1, PlayerPrefs.GetInt("RemoveAdsPurchased"));
@@ -145,7 +145,7 @@ public class StoreTests : SceneTest
 		Engine.RunSeconds(1.5f);
 		Assert.False(liked.active || baker.active);
 		Assert.True(likeOffer.active && bakerOffer.active);
-		Tap(MakeButton(Vector3.zero, store, "StoreButtonFacebook", "like"));
+		Press(MakeButton(store, "StoreButtonFacebook", Vector3.zero, "like"));
 		Assert.True(LoadingBlock.main.gameObject.active);
 		Assert.NotEmpty(Engine.OpenedUrls);
 		Engine.RunSeconds(4.5f);
@@ -155,7 +155,7 @@ public class StoreTests : SceneTest
 		Assert.False(LoadingBlock.main.gameObject.active);
 		Assert.True(liked.active);
 		Assert.False(likeOffer.active);
-		Tap(MakeButton(new Vector3(2, 0, 0), store, "StoreButtonBiscuitBaker"));
+		Press(MakeButton(store, "StoreButtonBiscuitBaker", new Vector3(2, 0, 0)));
 		Engine.RunFrames(2);
 		Assert.True(baker.active);
 		Assert.False(bakerOffer.active);
@@ -185,7 +185,7 @@ public class StoreTests : SceneTest
 		var hide = menu.bribeButtonFreeBiscuits.AddComponent<iTweenEvent>();
 		hide.tweenName = "GetFreeBiscuitsEventReversed";
 		hide.values = iTween.Hash("scale", Vector3.zero, "time", 0.3f);
-		Tap(MakeButton(Vector3.zero, menu, "PlayAd"));
+		Press(MakeButton(menu, "PlayAd", Vector3.zero));
 		Engine.RunSeconds(0.5f);
 		Assert.Contains("SuperSonic.showBrandConnect", Ads.Requests);
 		Assert.Equal(Vector3.zero, menu.bribeButtonFreeBiscuits.transform.localScale);
