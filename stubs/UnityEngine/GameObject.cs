@@ -105,6 +105,7 @@ namespace UnityEngine
 				foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (needed != null && GetComponent(needed) == null) AddComponent(needed);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			Cloner.FillSerializedDefaults(c);
 			c.gameObject = this;
 			components.Add(c);
 			if (activeSelf && IsLive) Engine.Activate(c);

@@ -130,7 +130,7 @@ namespace UnityEngine
 
 	/// <summary>Copies a GameObject hierarchy the way Instantiate does: serialized fields copied,
 	/// references into the copied hierarchy pointed at the copies.</summary>
-	static class Cloner
+	internal static class Cloner
 	{
 		public static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
@@ -200,6 +200,27 @@ namespace UnityEngine
 			{
 				if (!IsEngineType(f.DeclaringType) && !IsSerializable(f.FieldType)) continue;
 				f.SetValue(to, CopyValue(f.GetValue(from), map, IsEngineType(f.DeclaringType)));
+			}
+		}
+
+		/// <summary>What Unity's serializer gives a new script: empty arrays and lists, empty strings
+		/// and new instances of serializable classes where the code left null.</summary>
+		internal static void FillSerializedDefaults(object target, int depth = 0)
+		{
+			if (depth > 7 || IsEngineType(target.GetType())) return;
+			foreach (FieldInfo f in CopiedFields(target.GetType()))
+			{
+				Type t = f.FieldType;
+				if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || !IsSerializable(t)) continue;
+				if (t == typeof(string)) f.SetValue(target, "");
+				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
+				else if (!t.IsValueType && !t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				{
+					object value = Activator.CreateInstance(t, true);
+					FillSerializedDefaults(value, depth + 1);
+					f.SetValue(target, value);
+				}
 			}
 		}
 
