@@ -1280,8 +1280,9 @@ public class NewMenuController : MonoBehaviour {
 			if(myCollectionInfo){
 				myCollectionInfo.current.SetMainMenuFields();
 				
-				// Started by name so PopupTextCloud can stop earlier dialog runs started the same
-				// way.
+				// An earlier dialog run is stopped by name here; stopped from inside, the new run
+				// would end at its first wait.
+				StopCoroutine("PopupTextCloud");
 				StartCoroutine("PopupTextCloud", displayingSequence.dialogBeforeGame);
 			}
 			SpinnyBoard3D.main.RenderToBackBuffer(levelMap.gameObject);
@@ -1299,11 +1300,10 @@ public class NewMenuController : MonoBehaviour {
 	
 	/// <summary>
 	/// Shows the pregame or postgame speech. A conversation waits for ConversationNextButton
-	/// between statements, and a single line is picked at random otherwise. Stopping by name first
-	/// keeps two dialogs from running at once.
+	/// between statements, and a single line is picked at random otherwise. Callers stop an earlier
+	/// run by name first, so two dialogs never run at once.
 	/// </summary>
 	IEnumerator PopupTextCloud(PregameDialog dialog){
-		this.StopCoroutine("PopupTextCloud");
         RightBoard rightBoard = activeRightSideSubmenu.GetComponent<RightBoard>();
 
         if (dialog.type == DialogType.Conversation && rightBoard != null && rightBoard.nextButton != null && rightBoard.nextConversationButton != null) {
@@ -1392,6 +1392,7 @@ public class NewMenuController : MonoBehaviour {
 				}
 			}
 			
+			StopCoroutine("PopupTextCloud");
 			StartCoroutine("PopupTextCloud", _cloudTextOutput);
 		}
 		SpinnyBoard3D.main.RenderToBackBuffer(levelMap.gameObject);
@@ -2156,6 +2157,7 @@ public class NewMenuController : MonoBehaviour {
 	}
 
     void Update() {
+        Tickets.RegenerateTicketsIfNecessary();
         if (Input.GetKeyDown("s")) {
             SplashScreen.Show();
         }

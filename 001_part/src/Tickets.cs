@@ -140,6 +140,7 @@ public class Tickets : MonoBehaviour
 			// Moves forward by whole intervals, so leftover time carries over toward the next
 			// ticket.
 			lastTicketTime += ticketInterval*secondsToTicks;//so that the NEXT tick is always counting from the last one in whole increments, tested.
+			SaveTickets();
 		}
 	}
 	public static int ticketInterval
