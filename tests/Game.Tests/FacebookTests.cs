@@ -54,7 +54,7 @@ public class FacebookTests : SceneTest, IDisposable
 		PlayIcon play = null;
 		Engine.RegisterLevel(1, "Main Menu", () =>
 		{
-			menu = MakeMenu();
+			menu = MakeFriendMenu();
 			Make<LoadingBlock>("Loading").Hide();
 			play = Make<PlayIcon>("FriendCompetition");
 			login = MakeButton(Make<FacebookLoginButton>("Login"), "Trigger", new Vector3(0, -2, 0));
@@ -164,7 +164,7 @@ public class FacebookTests : SceneTest, IDisposable
 	[Fact]
 	public void ANewFriendModeBestIsPostedKeptAndLeadsToItsShareBoards()
 	{
-		NewMenuController menu = MakeMenu();
+		NewMenuController menu = MakeFriendMenu();
 		UIButton skip = MakeButton(Make<FacebookSkipButton>("Skip"), "Trigger", new Vector3(0, -3, 0));
 		FacebookLeaderboard board = SignIn(3000, ("Ann Smith", 4000, true), ("Bob Jones", 6000, true));
 		// As the friend competition does when a run ends with a new best.
@@ -193,7 +193,7 @@ public class FacebookTests : SceneTest, IDisposable
 	[Fact]
 	public void ShareOpensTheDialogAndTheMenuGoesOnAfterShareOrSkip()
 	{
-		NewMenuController menu = MakeMenu();
+		NewMenuController menu = MakeFriendMenu();
 		UIButton share = MakeButton(Make<FacebookShareButton>("Share"), "Trigger", new Vector3(0, -3, 0), "100");
 		UIButton skip = MakeButton(Make<FacebookSkipButton>("Skip"), "Trigger", new Vector3(0, 3, 0));
 		// Alone on the board, a first score is both a personal best and the top score.
