@@ -194,7 +194,7 @@ public class FacebookTests : SceneTest, IDisposable
 	public void ShareOpensTheDialogAndTheMenuGoesOnAfterShareOrSkip()
 	{
 		NewMenuController menu = MakeFriendMenu();
-		UIButton share = MakeButton(Make<FacebookShareButton>("Share"), "Trigger", new Vector3(0, -3, 0), "100");
+		UIButton share = MakeButton(Make<FacebookShareButton>("Share"), "Trigger", new Vector3(0, -3, 0), parameter: "100");
 		UIButton skip = MakeButton(Make<FacebookSkipButton>("Skip"), "Trigger", new Vector3(0, 3, 0));
 		// Alone on the board, a first score is both a personal best and the top score.
 		FacebookLeaderboard board = SignIn(-1);

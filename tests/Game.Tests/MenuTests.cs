@@ -85,11 +85,11 @@ public class MenuTests : SceneTest
 	public void FrontMenuToMapFirstThroughTheStoryThenBackSettingsStoreAndAchievements()
 	{
 		NewMenuController menu = MakeMenu();
-		UIButton play = MakeButton("Play", new Vector3(0, -2, 0), menu.frontMenu, menu, "GoToBoard");
-		UIButton settings = MakeButton("Settings", new Vector3(-4, 3, 0), menu.frontMenu, menu, "ActivateSettingsMenu");
-		UIButton achievements = MakeButton("Achievements", new Vector3(-2, 3, 0), menu.frontMenu, menu, "ActivateAchievementsMenu");
-		UIButton store = MakeButton("Store", new Vector3(4, 3, 0), menu.levelMap, menu, "GoToStore");
-		UIButton back = MakeButton("Back", new Vector3(-5, 4, 0), menu.backButton.transform, menu, "BackButton");
+		UIButton play = MakeButton(menu, "GoToBoard", new Vector3(0, -2, 0), menu.frontMenu);
+		UIButton settings = MakeButton(menu, "ActivateSettingsMenu", new Vector3(-4, 3, 0), menu.frontMenu);
+		UIButton achievements = MakeButton(menu, "ActivateAchievementsMenu", new Vector3(-2, 3, 0), menu.frontMenu);
+		UIButton store = MakeButton(menu, "GoToStore", new Vector3(4, 3, 0), menu.levelMap);
+		UIButton back = MakeButton(menu, "BackButton", new Vector3(-5, 4, 0), menu.backButton.transform);
 		Engine.RunFrames(2);
 		Vector3 over = Camera.main.WorldToScreenPoint(play.transform.position);
 		Controls.PressMouse(new Vector2(over.x, over.y));
@@ -101,29 +101,29 @@ public class MenuTests : SceneTest
 		Engine.RunSeconds(6f);
 		Assert.True(menu.gameStartAgentPage.gameObject.active);
 		Assert.Equal(Vector3.zero, menu.transform.position);
-		Tap(menu.gameStartAgentPage.transform.Find("ButtonRight/Holder/Button"));
+		Press(menu.gameStartAgentPage.transform.Find("ButtonRight/Holder/Button"));
 		Engine.RunSeconds(1.5f);
 		Assert.Equal(new Vector3(-20, 0, 0), menu.transform.position);
 		Assert.True(menu.levelMapSubmenu.submenuActive && menu.backButton.submenuActive && menu.isShowingBoard);
 		Assert.False(menu.settingsButton.submenuActive || menu.backGround.submenuActive);
-		Tap(store);
+		Press(store);
 		Engine.RunSeconds(1.5f);
 		Assert.Equal(new Vector3(-40, 0, 0), menu.transform.position);
 		Assert.True(menu.storeItemsMenu.submenuActive);
 		Assert.Contains(Analytics.Fuse, e => e.name == "StorePageOpened");
-		Tap(back);
+		Press(back);
 		Engine.RunSeconds(1.5f);
 		Assert.Equal(new Vector3(-20, 0, 0), menu.transform.position);
-		Tap(back);
+		Press(back);
 		Engine.RunSeconds(1.5f);
 		Assert.Equal(Vector3.zero, menu.transform.position);
 		Assert.True(menu.settingsButton.submenuActive && menu.backGround.submenuActive);
 		Assert.False(menu.backButton.submenuActive || menu.backButton.gameObject.active);
-		Tap(settings);
+		Press(settings);
 		Engine.RunSeconds(2.5f);
 		Assert.True(menu.settingsMenu.menuContents.submenuActive && menu.settingsMenu.collider.enabled);
 		Assert.Equal(1f, menu.settingsMenu.background.material.color.a);
-		Tap(achievements);
+		Press(achievements);
 		Assert.Equal(1, GameCenter.AchievementBoardShows);
 		AssertNoErrors();
 	}
@@ -166,8 +166,8 @@ public class MenuTests : SceneTest
 		stage.mapPaths = Make("Paths", Vector3.zero, menu.levelMap);
 		path = Make<MapPathTracer>("TutorialToMine", Vector3.zero, stage.mapPaths.transform);
 		path.pathPoints = new[] { Make<tk2dSprite>("Dot 1", new Vector3(-1, 0, 0), path.transform), Make<tk2dSprite>("Dot 2", new Vector3(1, 0, 0), path.transform) };
-		play = MakeButton("Play", new Vector3(0, -2, 0), menu.frontMenu, menu, "GoToBoard");
-		back = MakeButton("Back", new Vector3(-5, 4, 0), menu.backButton.transform, menu, "BackButton");
+		play = MakeButton(menu, "GoToBoard", new Vector3(0, -2, 0), menu.frontMenu);
+		back = MakeButton(menu, "BackButton", new Vector3(-5, 4, 0), menu.backButton.transform);
 	}
 
 	[Fact]
@@ -177,18 +177,18 @@ public class MenuTests : SceneTest
 		Engine.RegisterLevel(2, "Main Menu", BuildMap);
 		Application.LoadLevel("Main Menu");
 		Engine.RunFrames(2);
-		Tap(play);
+		Press(play);
 		Engine.RunSeconds(1.5f);
 		tk2dSprite sprite = stage.GetComponent<tk2dSprite>();
 		Assert.False(stage.myButton.enabled);
 		Assert.Equal(sprite.GetSpriteIdByName("cup_locked"), sprite.spriteId);
-		Tap(stage);
+		Press(stage);
 		Assert.False(menu.levelPregameSubmenu.submenuActive);
 
 		SequenceCollection.FindByMode(ModeType.Tutorial).current.hasBeenCompleted = true;
 		Application.LoadLevel("Main Menu");
 		Engine.RunFrames(2);
-		Tap(play);
+		Press(play);
 		Engine.RunSeconds(1.6f);
 		sprite = stage.GetComponent<tk2dSprite>();
 		Assert.True(stage.unlockIcon.gameObject.active);
@@ -199,10 +199,10 @@ public class MenuTests : SceneTest
 		Assert.True(stage.myButton.enabled && path.pathPoints.All(p => p.gameObject.active));
 		Assert.Contains(Analytics.Fuse, e => e.name == "NewModeUnlocked");
 
-		Tap(stage);
+		Press(stage);
 		Engine.RunSeconds(1.5f);
 		Assert.True(menu.levelPregameSubmenu.submenuActive);
-		Tap(back);
+		Press(back);
 		Engine.RunFrames(2);
 		Assert.False(stage.unlockIcon.gameObject.active);
 		Assert.True(path.pathPoints.All(p => p.gameObject.active));
@@ -224,9 +224,9 @@ public class MenuTests : SceneTest
 		LevelSelector dailyStage = MakeStage("Daily", daily, menu.levelMap, new Vector3(-3, 0, 0));
 		dailyStage.dailyDiveSticky = MakeBoard("Sticky", dailyStage.transform);
 		LevelSelector friendStage = MakeStage("FriendCompetition", friends, menu.levelMap, new Vector3(3, 0, 0));
-		UIButton play = MakeButton("Play", new Vector3(0, -2, 0), menu.frontMenu, menu, "GoToBoard");
+		UIButton play = MakeButton(menu, "GoToBoard", new Vector3(0, -2, 0), menu.frontMenu);
 		Engine.RunFrames(2);
-		Tap(play);
+		Press(play);
 		Engine.RunSeconds(1.5f);
 		Assert.Matches(@"^\d\d:\d\d:\d\d$", dailyStage.labelText.text);
 		Assert.False(dailyStage.myButton.enabled || daily.IsAvailable());
@@ -236,7 +236,7 @@ public class MenuTests : SceneTest
 		Assert.StartsWith("Open for:", dailyStage.mapInfoBox.GetComponentInChildren<tk2dTextMesh>().text);
 		Assert.True(dailyStage.myButton.enabled);
 		Assert.Equal("1 ticket\nFree event !!!", friendStage.mapInfoBox.GetComponentInChildren<tk2dTextMesh>().text);
-		Tap(friendStage);
+		Press(friendStage);
 		Engine.RunSeconds(1.5f);
 		Assert.True(menu.facebookLoginSubmenu.submenuActive);
 		Assert.False(menu.levelPregameSubmenu.submenuActive || menu.facebookPregameSubmenu.submenuActive);
@@ -260,10 +260,10 @@ public class MenuTests : SceneTest
 		boss.current.unlockEarlyBribeCost = 40;
 		LevelSelector cupStage = MakeStage("Cup", cup, menu.levelMap, new Vector3(3, 0, 0));
 		LevelSelector bossStage = MakeStage("Boss", boss, menu.levelMap, new Vector3(-3, 0, 0));
-		UIButton back = MakeButton("Back", new Vector3(-5, 4, 0), menu.backButton.transform, menu, "BackButton");
+		UIButton back = MakeButton(menu, "BackButton", new Vector3(-5, 4, 0), menu.backButton.transform);
 		menu.GoToBoardInstant();
 		Engine.RunFrames(2);
-		Tap(cupStage);
+		Press(cupStage);
 		Engine.RunSeconds(2f);
 		SubmenuController right = menu.rightSidePregameSubmenu;
 		Assert.True(menu.levelPregameSubmenu.submenuActive && right.submenuActive);
@@ -275,14 +275,14 @@ public class MenuTests : SceneTest
 		Assert.Equal("Ready to sink?", speech.text);
 		UIButton next = right.GetComponent<RightBoard>().nextConversationButton.GetComponent<UIButton>();
 		Assert.True(next.gameObject.active && next.collider.enabled);
-		Tap(next);
+		Press(next);
 		Engine.RunSeconds(1f);
 		Assert.Equal("Then dive!", speech.text);
 		Assert.False(next.collider.enabled);
 
-		Tap(back);
+		Press(back);
 		Engine.RunSeconds(1.2f);
-		Tap(bossStage);
+		Press(bossStage);
 		Engine.RunSeconds(1.2f);
 		Assert.True(menu.rightSideNotHighEnoughLevelSubmenu.submenuActive);
 		Assert.False(right.submenuActive);
@@ -308,22 +308,22 @@ public class MenuTests : SceneTest
 		Score.cakes = 20;
 		NewMenuController menu = MakeMenu();
 		LevelSelector stage = MakeCupStage(menu);
-		UIButton buy = MakeButton("Buy", new Vector3(0, -2, 0), menu.buyTicketsSubmenu.transform, menu, "BuyTicketsButton");
+		UIButton buy = MakeButton(menu, "BuyTicketsButton", new Vector3(0, -2, 0), menu.buyTicketsSubmenu.transform);
 		Engine.RunFrames(2);
-		Tap(stage);
+		Press(stage);
 		Engine.RunSeconds(1.2f);
 		Assert.True(menu.buyTicketsSubmenu.submenuActive);
 		Assert.False(menu.levelPregameSubmenu.submenuActive);
-		Tap(buy);
+		Press(buy);
 		Engine.RunSeconds(2f);
 		Assert.Equal(8, Score.cakes);
 		Assert.Equal(5, Tickets.tickets);
 		Assert.Equal(5, PlayerPrefs.GetInt("Tickets"));
 		Assert.False(menu.buyTicketsSubmenu.submenuActive);
 		Assert.True(menu.levelMapSubmenu.submenuActive);
-		Tap(stage);
+		Press(stage);
 		Engine.RunSeconds(1.2f);
-		Tap(menu.playButton);
+		Press(menu.playButton);
 		Assert.Equal(4, PlayerPrefs.GetInt("Tickets"));
 		AssertNoErrors();
 	}
@@ -335,21 +335,21 @@ public class MenuTests : SceneTest
 		NewMenuController menu = MakeMenu();
 		LevelSelector stage = MakeCupStage(menu);
 		Engine.RunFrames(2);
-		Tap(stage);
+		Press(stage);
 		Engine.RunSeconds(5f);
 		AgentPage page = AgentPageController.GetPageOfType(AgentPageType.TICKET_REFILL);
 		Assert.True(page.gameObject.active);
 		Assert.False(menu.levelPregameSubmenu.submenuActive);
 		Transform collect = page.transform.Find("ButtonRight/Holder/Button");
-		Tap(collect);
+		Press(collect);
 		Engine.RunSeconds(1f);
-		Tap(collect);
+		Press(collect);
 		Engine.RunSeconds(8f);
 		Assert.False(page.gameObject.active);
 		Assert.Equal(5, Tickets.tickets);
 		Assert.Equal(1, PlayerPrefs.GetInt("FreeRefillGranted"));
 		Tickets.Buy(5);
-		Tap(stage);
+		Press(stage);
 		Engine.RunSeconds(1.2f);
 		Assert.True(menu.buyTicketsSubmenu.submenuActive);
 		Assert.False(page.gameObject.active);
@@ -408,9 +408,9 @@ public class MenuTests : SceneTest
 			game.current.sequence.allPlatforms = new[] { new CompetitionPlatform { jumpFrom = platform } };
 		});
 		Engine.RunFrames(2);
-		Tap(stage);
+		Press(stage);
 		Engine.RunSeconds(1.2f);
-		Tap(menu.playButton);
+		Press(menu.playButton);
 		Assert.Equal("Mine.Cup.0.", CompetitionSequenceBase.loadCompetitionUponLevelStarting);
 		Assert.True(SequenceCollection.HasPlayedMode(ModeType.Cup));
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Mine", 90));

@@ -227,16 +227,6 @@ public abstract class SceneTest
 		FacebookLeaderboard.isLoading = false;
 	}
 
-	/// <summary>Presses the mouse over a button's collider for a frame, then releases it.</summary>
-	protected static void Tap(Component button)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(button.transform.position);
-		Controls.PressMouse(new Vector2(p.x, p.y));
-		Engine.RunFrames(1);
-		Controls.ReleaseMouse();
-		Engine.RunFrames(1);
-	}
-
 	// ---- store, purchases, ads, achievements, notifications ----
 	/// <summary>A scene object whose unset public component and GameObject fields each get a plain new
 	/// object, as the scene would have wired them; setup runs before it wakes.</summary>
@@ -322,12 +312,14 @@ public abstract class SceneTest
 		}
 	}
 
-	/// <summary>A button at the position with a collider, sending message (with parameter) to listener when pressed.</summary>
-	protected static UIButton MakeButton(MonoBehaviour listener, string message, Vector3 position, string parameter = null)
+	/// <summary>A button with a collider and a sprite at the position (local to the parent, if given), sending
+	/// message (with parameter) to listener when pressed.</summary>
+	protected static UIButton MakeButton(MonoBehaviour listener, string message, Vector3 position, Transform parent = null, string parameter = null, string name = null)
 	{
-		GameObject go = Make(message + " Button", position);
-		go.AddComponent<BoxCollider>();
-		UIButton button = go.AddComponent<UIButton>();
+		var button = Make<UIButton>(name ?? message + " Button", Vector3.zero, parent);
+		button.transform.localPosition = position;
+		button.gameObject.AddComponent<BoxCollider>();
+		button.gameObject.AddComponent<tk2dSprite>();
 		button.messageListener = listener;
 		button.messageToSend = message;
 		button.parameter = parameter;
@@ -335,23 +327,12 @@ public abstract class SceneTest
 	}
 
 	/// <summary>Presses and releases the mouse over the button, a frame each.</summary>
-	protected static void Press(UIButton button)
+	protected static void Press(Component button)
 	{
 		Controls.PressMouse(Camera.main.WorldToScreenPoint(button.transform.position));
 		Engine.RunFrames(1);
 		Controls.ReleaseMouse();
 		Engine.RunFrames(1);
-	}
-
-	protected static UIButton MakeButton(string name, Vector3 localPosition, Transform parent, MonoBehaviour listener, string message)
-	{
-		var button = Make<UIButton>(name, Vector3.zero, parent);
-		button.transform.localPosition = localPosition;
-		button.gameObject.AddComponent<BoxCollider>();
-		button.gameObject.AddComponent<tk2dSprite>();
-		button.messageListener = listener;
-		button.messageToSend = message;
-		return button;
 	}
 
 	/// <summary>A board: slides by its offset, names its text children as fields.</summary>
@@ -408,7 +389,7 @@ public abstract class SceneTest
 		Make("Background", Vector3.zero, go.transform).AddComponent<BoxCollider>();
 		MakeBubble(go.transform);
 		foreach (string side in new[] { "ButtonRight", "ButtonLeft" })
-			MakeButton("Button", Vector3.zero, MakeBoard("Holder", Make(side, new Vector3(side == "ButtonRight" ? 3 : -3, -3, 0), go.transform).transform).transform, null, null);
+			MakeButton(null, null, Vector3.zero, MakeBoard("Holder", Make(side, new Vector3(side == "ButtonRight" ? 3 : -3, -3, 0), go.transform).transform).transform, name: "Button");
 		return page;
 	}
 
@@ -448,11 +429,11 @@ public abstract class SceneTest
 			f.SetValue(menu, board);
 		}
 		RightBoard right = menu.rightSidePregameSubmenu.GetComponent<RightBoard>();
-		right.nextButton = MakeButton("Play Button", new Vector3(2, -2, 0), menu.rightSidePregameSubmenu.transform, menu, "PregamePlayButton").gameObject;
+		right.nextButton = MakeButton(menu, "PregamePlayButton", new Vector3(2, -2, 0), menu.rightSidePregameSubmenu.transform).gameObject;
 		menu.playButton = right.nextButton.transform;
 		Transform holder = Make("Dialog Holder", Vector3.zero, menu.rightSidePregameSubmenu.transform).transform;
 		holder.localPosition = Vector3.zero;
-		right.nextConversationButton = MakeButton("Next Dialog Button", new Vector3(-2, -2, 0), holder, menu, "ConversationNextButton").gameObject;
+		right.nextConversationButton = MakeButton(menu, "ConversationNextButton", new Vector3(-2, -2, 0), holder, name: "Next Dialog Button").gameObject;
 		right.nextConversationButton.AddComponent<Animation>();
 		menu.moonShine = Make<tk2dSprite>("Moonshine", Vector3.zero, root.transform);
 		menu.screenDimmer = Make<MeshRenderer>("Dimmer", Vector3.zero, root.transform);

@@ -145,7 +145,7 @@ public class StoreTests : SceneTest
 		Engine.RunSeconds(1.5f);
 		Assert.False(liked.active || baker.active);
 		Assert.True(likeOffer.active && bakerOffer.active);
-		Press(MakeButton(store, "StoreButtonFacebook", Vector3.zero, "like"));
+		Press(MakeButton(store, "StoreButtonFacebook", Vector3.zero, parameter: "like"));
 		Assert.True(LoadingBlock.main.gameObject.active);
 		Assert.NotEmpty(Engine.OpenedUrls);
 		Engine.RunSeconds(4.5f);
