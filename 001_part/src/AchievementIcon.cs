@@ -10,7 +10,7 @@ public class AchievementIcon : MonoBehaviour {
 	public string achievementID = "LevelAbandonedMinePlatform0";
 	
 	/// <summary>
-	/// Prefix combined with achievementID to form the key checked in Score.
+	/// An id prefix that matches none of this game's achievements; Score is asked for achievementID alone.
 	/// </summary>
 	public static string rootAchievement{
 		get{
@@ -21,6 +21,6 @@ public class AchievementIcon : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Evaluated every frame so the lock icon follows the completion state as it changes.
-		lockIcon.enabled = Score.IsAchievementDone(rootAchievement + "." + achievementID);
+		lockIcon.enabled = !Score.IsAchievementDone(achievementID);
 	}
 }
