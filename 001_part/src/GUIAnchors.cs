@@ -47,8 +47,8 @@ public class GUIAnchors : MonoBehaviour
 			}
 			else
 			{
+				changed = this.currentMultiplier != compareValue;
 				this.currentMultiplier = compareValue;
-				changed = false;
 			}
 			
 			if ( changed )

@@ -48,6 +48,8 @@ public class SpinnyBoard : MonoBehaviour {
 		
 		if(!(m_all.Contains(this)))
 			m_all.Add(this);
+		if(spinOnEnable)
+			StartCoroutine(SpinMe());
 	}
 	
 	/// <summary>

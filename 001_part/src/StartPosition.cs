@@ -62,6 +62,7 @@ public class StartPosition : MonoBehaviour
 	}
 	public void Initialize()
 	{
+		DeInitialize();
 		if(bringForwardSubmenuBeforeLevel != null && bringForwardSubmenuBeforeLevel.Length > 0)
 		{
 			for(int i = 0; i < bringForwardSubmenuBeforeLevel.Length; i++)

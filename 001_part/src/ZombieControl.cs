@@ -230,6 +230,8 @@ public class ZombieControl : MonoBehaviour
 		SmashOnCollision smashable = collision.collider.GetComponent<SmashOnCollision>();
 		if (!isInFlight || collision.transform.IsChildOf(head) || (smashable && smashable.destructible))
 			return;
+		if (ParticleSpawnMaster.main)
+			ParticleSpawnMaster.main.SpawnFor(collision);
 		float speed = collision.relativeVelocity.magnitude;
 		if (speed > headPopSpeed && IsHeadAttached() && collision.contacts[0].thisCollider.transform.IsChildOf(head))
 			head.GetComponent<StumpGraphics>().RemoveHead();
