@@ -326,7 +326,7 @@ public class FriendModeCompetition : CompetitionSequenceBase
 	/// This only marks the attempt as bribed. The loop in RunCompetitionSequence reads
 	/// didBribeForExtraAttempt to repeat the platform and to hold back its score.
 	/// </summary>
-	public void BribeForExtraAttempt(bool freeBribe)
+	public override void BribeForExtraAttempt(bool freeBribe)
 	{
 		bribes ++;
 

@@ -383,7 +383,7 @@ InGameMenuController.main.SetBoardFieldActiveState(forInfoBoard, "Text Fouls Ful
 		Debug.Log("Bribe button pressed");
 	}
 
-	public void BribeForExtraAttempt(bool freeBribe)
+	public override void BribeForExtraAttempt(bool freeBribe)
 	{
 		bribes ++;
 

@@ -175,7 +175,7 @@ public class StandardCompetition : CompetitionSequenceBase {
         Debug.Log("Bribe button pressed");
     }
     
-    public void BribeForExtraAttempt(bool freeBribe) {
+    public override void BribeForExtraAttempt(bool freeBribe) {
         // Adds one attempt to the current platform; the limit is read again from the platform on
         // the next one.
         maxAttempts ++;

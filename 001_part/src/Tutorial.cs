@@ -386,7 +386,7 @@ public class Tutorial : CompetitionSequenceBase
 	}
 
 	
-	public void BribeForExtraAttempt(bool freeBribe)
+	public override void BribeForExtraAttempt(bool freeBribe)
 	{
 		// maxAttempts is only raised here; the retry loop does not read it.
 		maxAttempts += 1;

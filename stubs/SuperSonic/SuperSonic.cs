@@ -26,12 +26,22 @@ public static class SuperSonicManager
 {
 	public static event Action brandConnectNoMoreOffersEvent;
 	public static event Action<Dictionary<string, object>> brandConnectDidInitWithCampaignInfoEvent;
-#pragma warning disable 67 // no window opens, no ad finishes and init does not fail here
+#pragma warning disable 67, 414 // no window opens, no ad finishes and init does not fail here
 	public static event Action brandConnectWindowWillOpenEvent;
 	public static event Action brandConnectWindowDidCloseEvent;
 	public static event Action<Dictionary<string, object>> brandConnectDidFinishAdEvent;
 	public static event Action<Dictionary<string, object>> brandConnectDidFailInitWithErrorEvent;
-#pragma warning restore 67
+#pragma warning restore 67, 414
+
+	/// <summary>The listeners belong to the scene: a reset scene leaves none.</summary>
+	static SuperSonicManager()
+	{
+		Engine.Resetting += () =>
+		{
+			brandConnectNoMoreOffersEvent = brandConnectWindowWillOpenEvent = brandConnectWindowDidCloseEvent = null;
+			brandConnectDidInitWithCampaignInfoEvent = brandConnectDidFinishAdEvent = brandConnectDidFailInitWithErrorEvent = null;
+		};
+	}
 
 	internal static void NoMoreOffers() { brandConnectNoMoreOffersEvent?.Invoke(); }
 	internal static void CampaignInfo(Dictionary<string, object> info) { brandConnectDidInitWithCampaignInfoEvent?.Invoke(info); }

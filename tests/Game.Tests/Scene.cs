@@ -304,4 +304,228 @@ public abstract class SceneTest
 		Controls.ReleaseMouse();
 		Engine.RunFrames(1);
 	}
+
+	// ---- competitions: a level with its competition, the in-game menus, judges and the hand-back to the menu ----
+
+	/// <summary>
+	/// A level running a T: the dive scene's competition "Mine.Cup.0." replaced by a T of this mode, picked by the
+	/// GameModeTester, with a platform per requirement jumping from "P0", "P1"; the in-game menu with its boards (fields named
+	/// as the menus look them up), the play button "Play (play)", three judges with a clip for each score band and their
+	/// signs; dialog, spotlight, spinning board, splash, agent pages and audio muter. The sequence starts on the second frame.
+	/// </summary>
+	protected static T BuildLevel<T>(ModeType mode, params ScoreRequirements[] requirements) where T : CompetitionSequenceBase
+	{
+		Dialog.AddStringsToDialogPool("");
+		Dialog.GetStringFromPoolAndFlush();
+		DiveScene dive = BuildDive(requirements[0]);
+		GameObject entry = dive.competition.gameObject, zombie = dive.competition.zombiePrefab;
+		entry.active = false;
+		UnityEngine.Object.DestroyImmediate(dive.competition);
+		T c = entry.AddComponent<T>();
+		c.zombiePrefab = zombie;
+		c.sequence.allPlatforms = new CompetitionPlatform[requirements.Length];
+		for (int i = 0; i < requirements.Length; i++)
+			c.sequence.allPlatforms[i] = new CompetitionPlatform { m_jumpFromName = "P" + i, allRequirements = new[] { requirements[i] }, randomDialogStrings = new string[0] };
+		SequenceCollection collection = entry.transform.parent.GetComponent<SequenceCollection>();
+		collection.levelMode = mode;
+		collection.sequences = new CompetitionSequenceBase[] { c };
+		entry.active = true;
+		CompetitionSequenceBase.loadCompetitionUponLevelStarting = null;
+		Build<GameModeTester>("Game Mode Tester", g => g.testGameModeObj = c);
+
+		InGameMenuController m = InGameMenuController.main;
+		Transform t = m.transform;
+		m.gameObject.AddComponent<AudioSource>();
+		m.defaultScoreBoard = Board("Score Board", t, "Text Jump Success", "Field Judge Points", "Field Score", "Field Score Total", "Field Biscuits",
+			"Checkmark Jump", "Checkmark SS", "Checkmark Angle", "Checkmark Extra", "Checkmark DiveIn", "BG Stickynote Total", "Field Stickynote Total");
+		m.defaultGameOverBoard = Board("Game Over Board", t, "Field Bribe Text", "Field Biscuits Required", "FailMark");
+		m.defaultVictoryBoard = Board("Victory Board", t, "Field Score Total", "Field Score Goal", "FailMark");
+		m.defaultInfoBoard = Board("Info Board", t, "Field Bribe Text", "Field Fouls");
+		m.defaultBribeAcceptedBoard = Board("Bribe Accepted Board", t);
+		m.defaultBribeDeniedBoard = Board("Bribe Denied Board", t);
+		m.pauseBoard = Board("Pause Board", t);
+		m.bribeButton = Board("Bribe Button", t, "Field Biscuits Required");
+		m.boostButton = Board("Boost Button", t, "Icon Boost");
+		m.boostButton.alwaysStartTransitionsOver = true;
+		m.playButton = Board("Play (play)", t);
+		m.nonStandardBoards = new[] { Board("Board FB Leaderboard", t, "SubtotalText") };
+		m.judgeHands = new[] { Board("Hand 1", t), Board("Hand 2", t), Board("Hand 3", t) };
+		m.fieldsJudgeRatings = new[] { Make<tk2dTextMesh>("Rating 1", Vector3.zero, t), Make<tk2dTextMesh>("Rating 2", Vector3.zero, t), Make<tk2dTextMesh>("Rating 3", Vector3.zero, t) };
+		m.bribeButtonClock = Tweens("Alarm Clock", t, "AlarmClockEvent", "AlarmClockEventReversed");
+		Make<tk2dAnimatedSprite>("Clock Face", Vector3.zero, m.bribeButtonClock.transform);
+		m.bribeButtonFreeBiscuits = Tweens("Free Biscuits", t, "GetFreeBiscuitsEvent", "GetFreeBiscuitsEventReversed");
+		m.bribeButtonClockBellRight = Tweens("Bell Right", t, "AlarmClockBellRight");
+		m.bribeButtonClockBellLeft = Tweens("Bell Left", t, "AlarmClockBellLeft");
+		m.closeStoreButton = Make("Close Store", Vector3.zero, t);
+		m.closeStoreButton.AddComponent<BoxCollider>();
+		m.friendWinStreakField = Make("Win Streak Field", Vector3.zero, t);
+		m.friendWinStreakField.AddComponent<Animation>();
+		m.stickynoteBreakPrefab = Engine.MakePrefab("Sticky Note Break");
+		m.idealTrajectoryLaunchPath = Make<LaunchPath>("Launch Path Ideal Trajectory");
+		m.scoreNeedleMaximumAngle = 262;
+		Fill(m);
+		m.spriteNewBestScore = null;
+		foreach (FieldInfo f in typeof(InGameMenuController).GetFields())
+			if (f.Name.StartsWith("_cached")) f.SetValue(m, null);
+		m.enabled = true;
+
+		for (int i = 0; i < 3; i++)
+			Build<JudgeAnimationControl>("Judge " + (i + 1), j =>
+			{
+				j.myIndex = i;
+				j.judgeHead = j.gameObject.AddComponent<Animation>();
+				foreach (string band in new[] { "LowScore", "MidScore", "GoodScore", "HighScore" }) j.judgeHead.AddClip(Assets.AnimationClip(band, 0.1f), band);
+				j.judgeBody = Make<Animation>("Body", Vector3.zero, j.transform);
+				j.judgeHeadSpriteAnim = Make<tk2dAnimatedSprite>("Face", Vector3.zero, j.transform);
+			});
+		Build<JudgeSignControl>("Judge Signs", s =>
+		{
+			s.signSubmenus = new[] { Make<SubmenuController>("Signs", Vector3.zero, s.transform) };
+			s.baseTexts = new tk2dTextMesh[3];
+			s.biscuitSprites = new tk2dSprite[3];
+			for (int i = 0; i < 3; i++)
+			{
+				s.baseTexts[i] = Make<tk2dTextMesh>("Sign Word " + i, Vector3.zero, s.transform);
+				s.biscuitSprites[i] = Make<tk2dSprite>("Sign Biscuit " + i, Vector3.zero, s.transform);
+			}
+			s.randomWantBiscuitsSigns = new[] { new SignData { automaticString = "Biscuits <> please" } };
+			s.randomCongratsSigns = new[] { new SignData { automaticString = "Well done zombie" } };
+			s.randomFailureSigns = new[] { new SignData { automaticString = "Not good enough" } };
+		});
+		Build<Dialog>("Dialog", d =>
+		{
+			d.backgrounds = Make("Bubble", Vector3.zero, d.transform);
+			d.textMesh = Make<tk2dTextMesh>("Dialog Text", Vector3.zero, d.transform);
+			d.guiCamera = Camera.main;
+		});
+		Build<SpotlightCircle>("Spotlight", s =>
+		{
+			s.spotlightMat = new Material((Shader)null);
+			s.matchOrthoCamera = Camera.main;
+			s.matchCameraRotation = Camera.main.transform;
+		});
+		Build<SplashScreen>("Splash", s =>
+		{
+			s.transform.parent = Make("Splash Root").transform;
+			s.loadingText = Make<SubmenuController>("Loading Text", Vector3.zero, s.transform);
+			s.background = Make<MeshRenderer>("Splash Background", Vector3.zero, s.transform);
+		});
+		Make<ZombieHeadAnimations>("Head Animations");
+		Make<LoadingBlock>("Loading Block");
+		Make<SpinnyBoard3D>("Spinny Board");
+		Make<AudioMuter>("Audio Muter");
+		Make<AgentPageController>("Agent Pages");
+		return c;
+	}
+
+	/// <summary>A board as the menus find it: a primary container, hidden, with a child for each field: a sprite for checkmarks,
+	/// icons and marks, a sprite with its own submenu for sticky-note backgrounds ("BG ..."), else a text mesh.</summary>
+	protected static SubmenuController Board(string name, Transform parent, params string[] fields)
+	{
+		return Build<SubmenuController>(name, b =>
+		{
+			b.transform.parent = parent;
+			b.isPrimaryContainer = true;
+			b.startsActive = false;
+			foreach (string field in fields)
+				if (field.StartsWith("BG ")) Make<tk2dSprite>(field, Vector3.zero, b.transform).gameObject.AddComponent<SubmenuController>().startsActive = false;
+				else if (field.StartsWith("Checkmark") || field.StartsWith("Icon") || field == "FailMark") Make<tk2dSprite>(field, Vector3.zero, b.transform);
+				else Make<tk2dTextMesh>(field, Vector3.zero, b.transform);
+		});
+	}
+
+	/// <summary>An object holding named tween events, as the bribe button's clock, bells and free-biscuits sign do.</summary>
+	protected static GameObject Tweens(string name, Transform parent, params string[] events)
+	{
+		GameObject go = Make(name, Vector3.zero, parent);
+		foreach (string e in events)
+		{
+			iTweenEvent tween = go.AddComponent<iTweenEvent>();
+			tween.tweenName = e;
+			tween.type = iTweenEvent.TweenType.RotateBy;
+		}
+		return go;
+	}
+
+	/// <summary>The text a board's field shows.</summary>
+	protected static string Text(SubmenuController board, string field)
+	{
+		return board.transform.Find(field).GetComponent<tk2dTextMesh>().text;
+	}
+
+	/// <summary>Runs until the zombie waits on its platform with its jump begun and any dialog has come up.</summary>
+	protected static ZombieControl WaitToAim()
+	{
+		Assert.True(Engine.RunUntil(() => ZombieControl.main && ZombieControl.main.canBeLaunched && InGameMenuController.main.ingameButtonsEnabled));
+		Engine.RunSeconds(0.3f);
+		return ZombieControl.main;
+	}
+
+	/// <summary>A tap away from the zombie and the buttons, a frame each for press and release.</summary>
+	protected static void Tap()
+	{
+		Controls.PressMouse(new Vector2(4, 4));
+		Engine.RunFrames(1);
+		Controls.ReleaseMouse();
+		Engine.RunFrames(1);
+	}
+
+	/// <summary>When the zombie can be aimed, taps away any dialog, then ends the dive in the oil as OilContainer does, after
+	/// turning this many degrees clockwise in flight: none passes a dive needing no spin, 200 fails it (half the points).</summary>
+	protected static void Dive(float turned = 0)
+	{
+		ZombieControl z = WaitToAim();
+		Tap();
+		z.canBeLaunched = false;
+		z.isInFlight = true;
+		z.totalClockwiseRotation = turned;
+		z.LandInOil(z.transform.position);
+	}
+
+	/// <summary>
+	/// A friend-mode level: BuildLevel's, signed in to Facebook with this previous best and two friends who play (Ann 30,000,
+	/// Bob 5,000), the friends' page (rows of name, score and rank) on the leaderboard board, the tutorial hints the friend
+	/// dive hides and the win-streak meter with its lights (sprites named by streak value, player level and percentage).
+	/// </summary>
+	protected static FriendModeCompetition BuildFriendLevel(int previousBest, params ScoreRequirements[] requirements)
+	{
+		FacebookService.SessionOpen = true;
+		FacebookService.Scores[FacebookService.PlayerId] = previousBest * 1000 + Score.level;
+		FacebookService.AddFriend("2", "Ann Smith");
+		FacebookService.Scores["2"] = 30000 * 1000 + 3;
+		FacebookService.AddFriend("3", "Bob Jones");
+		FacebookService.Scores["3"] = 5000 * 1000 + 3;
+		FacebookLeaderboard.main = null;
+		FacebookLeaderboard.isLoading = false;
+		FacebookLeaderboard.Load();
+		Engine.RunFrames(2);
+		FriendModeCompetition c = BuildLevel<FriendModeCompetition>(ModeType.Friend, requirements);
+		GameObject row = Engine.MakePrefab("Friend Row");
+		foreach (string field in new[] { "Name", "Score", "Rank" }) Make<tk2dTextMesh>(field, Vector3.zero, row.transform);
+		Build<FacebookPage>("Friends Page", p =>
+		{
+			p.transform.parent = InGameMenuController.main.nonStandardBoards[0].transform;
+			var list = Make<FacebookFriendList>("List", Vector3.zero, p.transform);
+			list.friendRowPrefab = row;
+			list.inviteRowPrefab = Engine.MakePrefab("Invite Row");
+		});
+		Make<SubmenuController>("TutorialTapHere");
+		Make("TutorialDragHere");
+		Build<FriendModeWinStreak>("Win Streak", w =>
+		{
+			w.gameObject.AddComponent<AudioSource>();
+			Func<string, int[], GameObject> lights = (name, levels) =>
+			{
+				GameObject go = Make(name, Vector3.zero, w.transform);
+				foreach (int level in levels) Make<tk2dSprite>(level.ToString(), Vector3.zero, go.transform);
+				return go;
+			};
+			int[] streaks = { 2, 4, 6, 8, 10, 12, 15 };
+			w.greenLights = lights("Green", streaks);
+			w.redLights = lights("Red", streaks);
+			w.percentages = lights("Percentages", streaks);
+			w.neutralLights = lights("Neutral", new[] { 0, 5, 9, 17, 32, 50 });
+		});
+		return c;
+	}
 }

@@ -1,0 +1,385 @@
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+public class CompetitionTests : SceneTest, System.IDisposable
+{
+	/// <summary>The hand-back leaves the postgame in the menu's statics for the next menu; no menu comes here, so clear them.</summary>
+	public void Dispose()
+	{
+		NewMenuController.displayPanelOnLaunch = NewMenuController.displaySequenceDictString = string.Empty;
+		NewMenuController.displayXPAdded = NewMenuController.displayBiscuitsCollected = NewMenuController.displayBonusBiscuits = 0;
+		NewMenuController.comingFromGame = NewMenuController.displayPostgameBoardOnLaunch = NewMenuController.displayLevelUp = false;
+		CompetitionSequenceBase.loadCompetitionUponLevelStarting = null;
+		FacebookLeaderboard.main = null;
+	}
+
+	static ScoreRequirements NoSpin(int judgePoints = 20)
+	{
+		return new ScoreRequirements { spinRequired = 0, requiredJudgePoints = judgePoints };
+	}
+
+	[Fact]
+	public void TheStandardCompetitionScoresEachPassAndEndsInGameOverWithTheBribeOffer()
+	{
+		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin());
+		std.sequence.allPlatforms[1].maxAttempts = 2;
+		InGameMenuController menu = InGameMenuController.main;
+		WaitToAim();
+		DragAndRelease(new Vector3(1.2f, 1, 0));
+		Engine.RunSeconds(10);
+		Assert.True(menu.scoreBoard.submenuActive);
+		Assert.Equal("Jump succeeded!", Text(menu.scoreBoard, "Text Jump Success"));
+		menu.PlayButton();
+		Engine.RunFrames(1);
+		Assert.Equal(10000, std.GetCurrentScore());
+		for (int attempt = 1; attempt <= 2; attempt++)
+		{
+			Dive(200);
+			Engine.RunSeconds(10);
+			Assert.Equal("Jump failed!", Text(menu.scoreBoard, "Text Jump Success"));
+			Assert.False(menu.gameOverBoard.submenuActive);
+			menu.PlayButton();
+		}
+		Engine.RunFrames(2);
+		Assert.True(menu.gameOverBoard.submenuActive && menu.bribeButton.submenuActive);
+		Assert.Equal("100", Text(menu.bribeButton, "Field Biscuits Required"));
+		Assert.Equal(10000, std.GetCurrentScore());
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheLadderCountsFoulsSavesTheHighestPlatformAndHandsBackAWinAtTheTop()
+	{
+		LadderCompetition ladder = BuildLevel<LadderCompetition>(ModeType.Ladder, NoSpin(), NoSpin());
+		ladder.totalLives = 1;
+		InGameMenuController menu = InGameMenuController.main;
+		foreach (float turned in new float[] { 200, 0, 0 })
+		{
+			Dive(turned);
+			Engine.RunSeconds(10);
+			menu.PlayButton();
+			Engine.RunFrames(1);
+		}
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(1, ladder.fouls);
+		Assert.Equal(2, PlayerPrefs.GetInt("Ladder_highestPlatform"));
+		Assert.True(menu.victoryBoard.submenuActive);
+		Assert.True(ladder.hasBeenCompleted);
+		menu.PlayButton();
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.True(NewMenuController.displayVictory);
+		Assert.Equal(2, NewMenuController.displayLastPlatformReached);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ACupAddsEveryDiveTowardItsGoalOffersTheBribeWhenShortAndWinsItsLeague()
+	{
+		GameCenterBinding.authenticateLocalPlayer();
+		CumulativeScoreCompetition cup = BuildLevel<CumulativeScoreCompetition>(ModeType.Cup, NoSpin(), NoSpin());
+		cup.totalScoreGoal = 70;
+		Score.biscuits = 150;
+		InGameMenuController menu = InGameMenuController.main;
+		foreach (float turned in new float[] { 0, 200 })
+		{
+			Dive(turned);
+			Engine.RunSeconds(10);
+			menu.PlayButton();
+		}
+		Engine.RunFrames(5);
+		Assert.Equal(46, cup.currentScore);
+		Assert.True(menu.gameOverBoard.submenuActive && menu.bribeButton.submenuActive);
+
+		menu.BribeMenu();
+		Assert.True(menu.bribeAcceptedBoard.submenuActive);
+		Assert.Equal(50, Score.biscuits);
+		menu.PlayButton();
+		Dive();
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(5);
+		Assert.True(menu.victoryBoard.submenuActive);
+		Assert.Equal(("76", "70"), (Text(menu.victoryBoard, "Field Score Total"), Text(menu.victoryBoard, "Field Score Goal")));
+		Assert.True(cup.hasBeenCompleted);
+		Assert.True(GameCenter.Achievements.ContainsKey(Achievement.NoMoreRookies));
+		menu.PlayButton();
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.True(NewMenuController.displayVictory);
+		Assert.Equal(76, NewMenuController.displayLastScoreTotal);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheScoreBoardRevealsTheJudgesOneByOneThenTheChecksNeedleAndBiscuitsForAPassOnly()
+	{
+		LadderCompetition ladder = BuildLevel<LadderCompetition>(ModeType.Ladder, NoSpin(), NoSpin(31));
+		InGameMenuController menu = InGameMenuController.main;
+		JudgeAnimationControl[] judges = new JudgeAnimationControl[3];
+		foreach (JudgeAnimationControl j in Object.FindObjectsOfType(typeof(JudgeAnimationControl))) judges[j.myIndex] = j;
+		Dive();
+		Engine.RunSeconds(3.5f);
+		Assert.True(menu.judgeHands[0].submenuActive && !menu.judgeHands[1].submenuActive);
+		Assert.Equal(("HighScore", "OffScreen"), (judges[0].lastAnim, judges[1].lastAnim));
+		Engine.RunSeconds(6);
+		Assert.True(menu.judgeHands[1].submenuActive && menu.judgeHands[2].submenuActive);
+		Assert.All(judges, j => Assert.Equal("HighScore", j.lastAnim));
+		Assert.Equal(("10", "30"), (menu.fieldsJudgeRatings[2].text, Text(menu.scoreBoard, "Field Judge Points")));
+		SubmenuController board = menu.scoreBoard;
+		System.Func<string, int> mark = field => board.transform.Find(field).GetComponent<tk2dSprite>().spriteId;
+		Assert.Equal(new[] { 27, 27, 27, 10 }, new[] { mark("Checkmark Jump"), mark("Checkmark SS"), mark("Checkmark DiveIn"), mark("Checkmark Extra") });
+		Assert.Equal(262, menu.GetNeedleAngle());
+		Assert.Equal(120, menu.passNeedle.eulerAngles.z, 3);
+		Assert.Equal("+50", Text(board, "Field Stickynote Total"));
+		Assert.True(board.transform.Find("BG Stickynote Total").GetComponent<SubmenuController>().submenuActive);
+		Assert.Equal(50, ladder.biscuitsRunningTotal);
+
+		// The next platform asks more than the judges can give: full marks on the needle, a failure, no biscuits.
+		menu.PlayButton();
+		ladder.displayJudgeScoreAsBoolean = true;
+		Dive();
+		Engine.RunSeconds(10);
+		Assert.Equal("Jump failed!", Text(board, "Text Jump Success"));
+		Assert.Equal(10, mark("Checkmark Jump"));
+		Assert.Equal(262, menu.GetNeedleAngle());
+		Assert.False(board.transform.Find("BG Stickynote Total").GetComponent<SubmenuController>().submenuActive);
+		Assert.Equal(50, ladder.biscuitsRunningTotal);
+		Assert.Equal("Not good enough", string.Join(" ", System.Array.ConvertAll(JudgeSignControl.main.baseTexts, w => w.text)));
+		Assert.True(JudgeSignControl.main.signSubmenus[0].submenuActive);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void BribesBuyAnotherAttemptOrASkipAtRisingCostsAndAreDeniedWhenBiscuitsRunShort()
+	{
+		GameCenterBinding.authenticateLocalPlayer();
+		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin());
+		Score.biscuits = 150;
+		InGameMenuController menu = InGameMenuController.main;
+		Dive(200);
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		Assert.True(menu.gameOverBoard.submenuActive);
+		Assert.Equal(new[] { 100, 200 }, System.Array.ConvertAll(menu.bribeOptions, o => o.biscuitsRequired));
+		Assert.StartsWith("Judges, let's make a deal!", Text(menu.gameOverBoard, "Field Bribe Text"));
+
+		menu.BribeMenu();
+		Assert.True(menu.bribeAcceptedBoard.submenuActive && !menu.gameOverBoard.submenuActive);
+		Assert.Equal((50, 100, 1), (Score.biscuits, Score.biscuitsSpent, PlayerPrefs.GetInt("TotalTimesBribed")));
+		Assert.True(GameCenter.Achievements.ContainsKey(Achievement.NibbleThat));
+		menu.PlayButton();
+		Dive(200);
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		Assert.True(menu.gameOverBoard.submenuActive);
+		Assert.Equal("120", Text(menu.bribeButton, "Field Biscuits Required"));
+
+		menu.StartCoroutine("SwitchBribeButtonRight");
+		Engine.RunSeconds(0.5f);
+		Assert.Equal("200", Text(menu.gameOverBoard, "Field Biscuits Required"));
+		Assert.StartsWith("Judges, I have an offer!", Text(menu.gameOverBoard, "Field Bribe Text"));
+		menu.BribeMenu();
+		Assert.True(menu.bribeDeniedBoard.submenuActive && !menu.bribeAcceptedBoard.submenuActive);
+		Assert.Equal(50, Score.biscuits);
+		menu.PlayAd();
+		Engine.RunFrames(2);
+		Assert.Equal(50, Score.biscuits);
+		Score.biscuits = 250;
+		menu.BribeMenu();
+		Assert.True(menu.bribeAcceptedBoard.submenuActive);
+		Assert.Equal((50, 1), (Score.biscuits, std.currentStartIndex));
+		Assert.Equal(1, ZombieControl.main.transform.position.y);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheInfoCardPauseAndRestartWorkAndEndingAMissedCupHandsBackALoss()
+	{
+		CumulativeScoreCompetition cup = BuildLevel<CumulativeScoreCompetition>(ModeType.Cup, NoSpin(), NoSpin());
+		cup.totalScoreGoal = 70;
+		cup.infoCard = Board("Info Card", null);
+		InfoCardEndGameButton endGame = Make<InfoCardEndGameButton>("End Game", Vector3.zero, cup.infoCard.transform);
+		cup.showInfoCardBeforeDive = true;
+		InGameMenuController menu = InGameMenuController.main;
+		Engine.RunSeconds(1);
+		Assert.True(cup.infoCard.submenuActive && !endGame.gameObject.active);
+		Assert.False(ZombieControl.main.canBeLaunched && menu.ingameButtonsEnabled);
+		menu.SendMessage("DismissInfoCard");
+		Dive();
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+
+		WaitToAim();
+		menu.SendMessage("InfoMenuButton");
+		Assert.True(cup.infoCard.submenuActive && endGame.gameObject.active);
+		menu.SendMessage("DismissInfoCard");
+		Engine.RunFrames(2);
+		Assert.False(cup.infoCard.submenuActive);
+		menu.SendMessage("PauseMenu");
+		Assert.True(menu.pauseBoard.submenuActive && menu.restartGameButton.submenuActive);
+		Assert.False(menu.ingameButtonsEnabled);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		Assert.True(!menu.pauseMenu.submenuActive && menu.ingameButtonsEnabled);
+
+		menu.SendMessage("ResetButton");
+		menu.SendMessage("DismissInfoCard");
+		Assert.Equal(9, WaitToAim().transform.position.y);
+		Assert.Equal((0, 0), (cup.currentScore, cup.currentStartIndex));
+		foreach (float turned in new float[] { 200, 200 })
+		{
+			Dive(turned);
+			Engine.RunSeconds(10);
+			menu.PlayButton();
+		}
+		Engine.RunFrames(5);
+		Assert.True(menu.gameOverBoard.submenuActive && menu.bribeButton.submenuActive && menu.levelSelectButton.submenuActive);
+		menu.SendMessage("EndCompetitionButton");
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.False(NewMenuController.displayVictory);
+		Assert.Equal(32, NewMenuController.displayLastScoreTotal);
+		Assert.Equal(1, AgentPageController.failedCompetitions);
+		Assert.True(SequenceCollection.HasPlayedMode(ModeType.Cup));
+		AssertNoErrors();
+	}
+
+	static string Rows(Transform rows)
+	{
+		string[] shown = new string[rows.childCount];
+		for (int i = 0; i < shown.Length; i++)
+			shown[i] = rows.GetChild(i).Find("Name").GetComponent<tk2dTextMesh>().text + " " + rows.GetChild(i).Find("Score").GetComponent<tk2dTextMesh>().text;
+		return string.Join("|", shown);
+	}
+
+	[Fact]
+	public void AFriendDiveShowsTheFriendsAfterEachPlatformAndItsEndPostsTheBestAndKeepsTheStreak()
+	{
+		FriendModeCompetition friend = BuildFriendLevel(9000, NoSpin(), NoSpin());
+		InGameMenuController menu = InGameMenuController.main;
+		SubmenuController friends = menu.nonStandardBoards[0];
+		Transform rows = friends.transform.Find("Friends Page/List");
+		for (int platform = 0; platform < 2; platform++)
+		{
+			Engine.RunSeconds(1);
+			Assert.True(menu.infoBoard.submenuActive);
+			menu.PlayButton();
+			Dive();
+			Engine.RunSeconds(10);
+			Assert.Equal("Jump succeeded!", Text(menu.scoreBoard, "Text Jump Success"));
+			Assert.Equal(2 * (platform + 1), FriendModeWinStreak.main.currentWinStreak);
+			menu.PlayButton();
+			Engine.RunFrames(2);
+			Assert.True(friends.submenuActive);
+			Assert.Equal(platform == 0 ? "Ann Smith 15,000|Local Player 10,200|Previous Best 4,500" : "Ann Smith 30,000|Local Player 20,600|Previous Best 9,000", Rows(rows));
+			if (platform == 0) menu.PlayButton();
+		}
+		Assert.True(menu.levelSelectButton.submenuActive && !menu.playButton.submenuActive);
+		menu.SendMessage("EndCompetitionButton");
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.Equal(20600 * 1000 + Score.level, FacebookService.Scores[FacebookService.PlayerId]);
+		Assert.Equal(4, PlayerPrefs.GetInt("CurrentFriendDiveWinStreak"));
+		Assert.Equal((102, 2), (NewMenuController.displayBiscuitsCollected, NewMenuController.displayBonusBiscuits));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheWinStreakIsBoostedWithCakesWarnsOnAFailAndIsLostWhenTheBribeClockRunsOut()
+	{
+		PlayerPrefs.SetInt("HasBoostedWinStreakBefore", 1);
+		Score.level = 7;
+		Score.cakes = 20;
+		Score.biscuits = 150;
+		BuildFriendLevel(9000, NoSpin(), NoSpin());
+		InGameMenuController menu = InGameMenuController.main;
+		FriendModeWinStreak streak = null;
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		Dive();
+		Engine.RunSeconds(10);
+		streak = FriendModeWinStreak.main;
+		Assert.Equal(2, streak.currentWinStreak);
+		Assert.True(menu.boostButton.submenuActive);
+		menu.SendMessage("BoostWinStreakButton");
+		Assert.True(menu.boostBoard.submenuActive);
+		Engine.RunSeconds(1.1f);
+		Assert.Equal(20, Score.cakes);
+		menu.SendMessage("BoostWinStreakButton");
+		Assert.Equal((6, 15), (Score.cakes, streak.currentWinStreak));
+		Assert.True(streak.IsWinStreakBoosted());
+
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		Dive(200);
+		Engine.RunSeconds(10);
+		Assert.Equal("Jump failed!", Text(menu.scoreBoard, "Text Jump Success"));
+		Assert.Equal(0, streak.greenLights.transform.Find("2").GetComponent<tk2dSprite>().color.a);
+		Assert.Equal(15, streak.currentWinStreak);
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		Assert.True(menu.bribeButton.submenuActive);
+		Engine.RunSeconds(8);
+		Assert.False(menu.bribeButton.submenuActive);
+		Assert.Equal(1, streak.currentWinStreak);
+		Assert.Equal(1, PlayerPrefs.GetInt("CurrentFriendDiveWinStreak"));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheTutorialGuidesItsDivesWithPausesAndStoryAndIsWonOnceForItsXP()
+	{
+		Tutorial tutorial = BuildLevel<Tutorial>(ModeType.Tutorial, NoSpin(), NoSpin());
+		tutorial.gameObject.AddComponent<JumppingDialog>().jumpStrings = new[] { "Pull me back and let go!" };
+		CompetitionPlatform first = tutorial.sequence.allPlatforms[0];
+		first.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Welcome to the pool!") } };
+		first.pauseAfterSeconds1 = 0.3f;
+		first.actionsAfterFirstPause = new[] { new StoryAction { myDialogText = new DialogData("Tap and hold to tuck!") } };
+		Make<LaunchPath>("Launch Path - previous trajectory");
+		Make<SubmenuController>("TutorialTapHere").gameObject.AddComponent<Animation>();
+		Build<TutorialPathTracer>("TutorialDragHere", p =>
+		{
+			p.tutorialLaunchPath = Make<LaunchPath>("Tutorial Path");
+			p.pathTracer = Make<tk2dSprite>("Hand");
+			p.pathPoints = new[] { Make<tk2dSprite>("Dot 1"), Make<tk2dSprite>("Dot 2") };
+		});
+		tk2dTextMesh said = Dialog.main.textMesh;
+		Engine.RunSeconds(1);
+		Assert.Equal("Welcome to the pool!", said.text);
+		Assert.False(InGameMenuController.main.ingameButtonsEnabled);
+		Tap();
+		ZombieControl zombie = WaitToAim();
+		Assert.Equal("Pull me back and let go!", said.text);
+		Assert.True(GameObject.Find("TutorialDragHere"));
+		DragAndRelease(new Vector3(1.2f, 1, 0));
+		Engine.RunSeconds(1);
+		Assert.Equal(0, Time.timeScale);
+		Assert.Equal("Tap and hold to tuck!", said.text);
+		Vector3 frozen = zombie.transform.position;
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(frozen, zombie.transform.position);
+		Tap();
+		Assert.True(Engine.RunUntil(() => !zombie.isInFlight, 300));
+		Assert.Equal(JumpResult.JumpPassed, tutorial.currentResult);
+		Assert.Equal(1, Time.timeScale);
+
+		Dive();
+		Engine.RunSeconds(10);
+		Assert.Equal("Jump succeeded!", Text(InGameMenuController.main.scoreBoard, "Text Jump Success"));
+		InGameMenuController.main.PlayButton();
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.True(NewMenuController.displayVictory);
+		Assert.Equal(6, NewMenuController.displayXPAdded);
+		Assert.Equal(1, PlayerPrefs.GetInt("HasWonTutorial"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Mine.Cup.0.hasBeenCompleted"));
+		AssertNoErrors();
+	}
+}
