@@ -1756,8 +1756,8 @@ public class InGameMenuController : MonoBehaviour
 		SetBoardFieldActiveState(gameOverBoard, "Text New Best", false);
 		SetBoardFieldActiveState(gameOverBoard, "Field New Best", false);
 		SetRighthandBoardFields(gameOverBoard, false);
-		// Reads lastRevealedScore, so ScoreBoard has to have run at least once before the
-		// game-over menu.
+		// Before any score board (a first dive crashed) the last dive's score stands in.
+		if (lastRevealedScore == null) lastRevealedScore = CompetitionSequenceBase.current.lastJumpScoreData;
 		Debug.Log("Requirements: " + lastRevealedScore.myRequirements.bellyFlop);
 		CompetitionSequenceBase.current.SetCompetitionSpecificScoreFields(gameOverBoard, lastRevealedScore, 0);
 		// Mine Cup competitions never update the best total score.

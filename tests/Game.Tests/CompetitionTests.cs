@@ -75,6 +75,29 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
+	public void ALadderIsCompleteAtTheClimbTargetOfTheLastProgressionAndKeepsOnlyItsHighestPlatform()
+	{
+		GameCenterBinding.authenticateLocalPlayer();
+		LadderCompetition ladder = BuildLevel<LadderCompetition>(ModeType.Ladder, NoSpin(), NoSpin());
+		ladder.numLadderPlatformsToClimb = 1;
+		PlayerPrefs.SetString("previousProgressionSequence", "Mine.Cup.0.");
+		Dive();
+		Engine.RunSeconds(10);
+		InGameMenuController.main.PlayButton();
+		Engine.RunFrames(5);
+		Assert.True(ladder.hasBeenCompleted);
+		Assert.Equal((1, 1), (ladder.currentStartIndex, LadderCompetition.highestPlatform));
+		foreach (int platform in new[] { 8, 7, 16, 21, 5 }) LadderCompetition.highestPlatform = platform;
+		Assert.Equal(21, PlayerPrefs.GetInt("Ladder_highestPlatform"));
+		Assert.False(GameCenter.Achievements.ContainsKey(Achievement.MouseintheHouse));
+		Assert.True(GameCenter.Achievements.ContainsKey(Achievement.Eggtraordinary) && GameCenter.Achievements.ContainsKey(Achievement.OnTopoftheWorld));
+		// A retry bought through the base, as ending a competition after a taken special offer buys it, is one more life.
+		((CompetitionSequenceBase)ladder).BribeForExtraAttempt(false);
+		Assert.Equal(4, ladder.totalLives);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void ACupAddsEveryDiveTowardItsGoalOffersTheBribeWhenShortAndWinsItsLeague()
 	{
 		GameCenterBinding.authenticateLocalPlayer();
@@ -158,10 +181,16 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin());
 		Score.biscuits = 150;
 		InGameMenuController menu = InGameMenuController.main;
-		Dive(200);
-		Engine.RunSeconds(10);
-		menu.PlayButton();
+		// The first dive hits a wall: a crash, no score board before the game over.
+		GameObject wall = Make("Wall", new Vector3(-2, 4, 0));
+		wall.AddComponent<BoxCollider>().size = new Vector3(1, 10, 1);
+		WaitToAim();
+		DragAndRelease(new Vector3(1.2f, 1, 0));
+		Assert.True(Engine.RunUntil(() => ZombieControl.main.isCrashed, 300));
+		Engine.RunSeconds(1);
+		Tap();
 		Engine.RunFrames(2);
+		UnityEngine.Object.Destroy(wall);
 		Assert.True(menu.gameOverBoard.submenuActive);
 		Assert.Equal(new[] { 100, 200 }, System.Array.ConvertAll(menu.bribeOptions, o => o.biscuitsRequired));
 		Assert.StartsWith("Judges, let's make a deal!", Text(menu.gameOverBoard, "Field Bribe Text"));
@@ -259,7 +288,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	[Fact]
 	public void AFriendDiveShowsTheFriendsAfterEachPlatformAndItsEndPostsTheBestAndKeepsTheStreak()
 	{
-		FriendModeCompetition friend = BuildFriendLevel(9000, NoSpin(), NoSpin());
+		BuildFriendLevel(9000, NoSpin(), NoSpin());
 		InGameMenuController menu = InGameMenuController.main;
 		SubmenuController friends = menu.nonStandardBoards[0];
 		Transform rows = friends.transform.Find("Friends Page/List");
@@ -297,12 +326,11 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Score.biscuits = 150;
 		BuildFriendLevel(9000, NoSpin(), NoSpin());
 		InGameMenuController menu = InGameMenuController.main;
-		FriendModeWinStreak streak = null;
 		Engine.RunSeconds(1);
 		menu.PlayButton();
 		Dive();
 		Engine.RunSeconds(10);
-		streak = FriendModeWinStreak.main;
+		FriendModeWinStreak streak = FriendModeWinStreak.main;
 		Assert.Equal(2, streak.currentWinStreak);
 		Assert.True(menu.boostButton.submenuActive);
 		menu.SendMessage("BoostWinStreakButton");
@@ -313,6 +341,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal((6, 15), (Score.cakes, streak.currentWinStreak));
 		Assert.True(streak.IsWinStreakBoosted());
 
+		// Past the friends' board and the next platform's info, then a failed dive.
 		menu.PlayButton();
 		Engine.RunSeconds(1);
 		menu.PlayButton();
