@@ -37,7 +37,7 @@ public class CameraAndEffectsTests : SceneTest
 		Vector3 body = dive.zombie.body.position;
 		Assert.InRange(new Vector2(follower.transform.position.x - body.x, follower.transform.position.y - body.y).magnitude, 0, 0.01f);
 		Assert.False(follower.isDraggingCamera || follower.isSlowTracking);
-		DragAndRelease(new Vector3(1.2f, 1, 0));
+		DragAndRelease(poolPull);
 		Engine.RunSeconds(0.3f);
 		Assert.True(dive.zombie.isInFlight);
 		Assert.InRange(follower.transform.position.x - Mapped(follower, dive.zombie.body.position.x), -0.1f, 0.1f);
@@ -48,7 +48,7 @@ public class CameraAndEffectsTests : SceneTest
 	public void AnExplosionPushesBodiesAndTheDiverAwayAndShakesTheView()
 	{
 		DiveScene dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
-		DragAndRelease(new Vector3(1.2f, 1, 0));
+		DragAndRelease(poolPull);
 		Vector3 at = dive.zombie.body.position;
 		Rigidbody crate = Make("Crate", at + new Vector3(3.5f, 0, 0)).AddComponent<Rigidbody>();
 		crate.gameObject.AddComponent<BoxCollider>();
@@ -88,7 +88,7 @@ public class CameraAndEffectsTests : SceneTest
 		zone.theseParticles.AddComponent<ParticleEmitter>();
 		foreach (float x in new[] { -6.5f, -5.5f })
 			Make("Post", new Vector3(x, 9, 0)).AddComponent<BoxCollider>().size = new Vector3(0.2f, 1, 1);
-		DragAndRelease(new Vector3(1.2f, 1, 0));
+		DragAndRelease(poolPull);
 		Engine.RunSeconds(0.6f);
 		Assert.True(dive.zombie.isInFlight && !dive.zombie.isCrashed);
 		Assert.InRange(zone.theseParticles.particleEmitter.particleCount, 5, 15);

@@ -26,7 +26,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		std.sequence.allPlatforms[1].maxAttempts = 2;
 		InGameMenuController menu = InGameMenuController.main;
 		WaitToAim();
-		DragAndRelease(new Vector3(1.2f, 1, 0));
+		DragAndRelease(poolPull);
 		Engine.RunSeconds(10);
 		Assert.True(menu.scoreBoard.submenuActive);
 		Assert.Equal("Jump succeeded!", Text(menu.scoreBoard, "Text Jump Success"));
@@ -185,7 +185,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		GameObject wall = Make("Wall", new Vector3(-2, 4, 0));
 		wall.AddComponent<BoxCollider>().size = new Vector3(1, 10, 1);
 		WaitToAim();
-		DragAndRelease(new Vector3(1.2f, 1, 0));
+		DragAndRelease(poolPull);
 		Assert.True(Engine.RunUntil(() => ZombieControl.main.isCrashed, 300));
 		Engine.RunSeconds(1);
 		Tap();
@@ -230,7 +230,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	{
 		CumulativeScoreCompetition cup = BuildLevel<CumulativeScoreCompetition>(ModeType.Cup, NoSpin(), NoSpin());
 		cup.totalScoreGoal = 70;
-		cup.infoCard = Board("Info Card", null);
+		cup.infoCard = MakeBoard("Info Card", null, false);
 		InfoCardEndGameButton endGame = Make<InfoCardEndGameButton>("End Game", Vector3.zero, cup.infoCard.transform);
 		cup.showInfoCardBeforeDive = true;
 		InGameMenuController menu = InGameMenuController.main;
@@ -281,7 +281,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	{
 		string[] shown = new string[rows.childCount];
 		for (int i = 0; i < shown.Length; i++)
-			shown[i] = rows.GetChild(i).Find("Name").GetComponent<tk2dTextMesh>().text + " " + rows.GetChild(i).Find("Score").GetComponent<tk2dTextMesh>().text;
+			shown[i] = Text(rows.GetChild(i), "Name") + " " + Text(rows.GetChild(i), "Score");
 		return string.Join("|", shown);
 	}
 
@@ -387,7 +387,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		ZombieControl zombie = WaitToAim();
 		Assert.Equal("Pull me back and let go!", said.text);
 		Assert.True(GameObject.Find("TutorialDragHere"));
-		DragAndRelease(new Vector3(1.2f, 1, 0));
+		DragAndRelease(poolPull);
 		Engine.RunSeconds(1);
 		Assert.Equal(0, Time.timeScale);
 		Assert.Equal("Tap and hold to tuck!", said.text);

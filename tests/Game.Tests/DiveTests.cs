@@ -4,9 +4,6 @@ using Xunit;
 
 public class DiveTests : SceneTest
 {
-	// Pulling back (1.2, 1) from the platform at (-8, 9) throws the zombie at (3.6, 3) into the pool.
-	static readonly Vector3 poolPull = new Vector3(1.2f, 1, 0);
-
 	static ZombieControl Land(DiveScene dive, Vector3 pull)
 	{
 		DragAndRelease(pull);

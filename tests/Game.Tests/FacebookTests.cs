@@ -15,8 +15,7 @@ public class FacebookTests : SceneTest, IDisposable
 
 	public FacebookTests()
 	{
-		FacebookLeaderboard.main = null;
-		FacebookLeaderboard.isLoading = false;
+		ResetMenuStatics();
 		NewMenuController.shareContinue = true;
 		AgentPageController.numNewFriends = 0;
 		GameCenterBinding.authenticateLocalPlayer();
@@ -24,27 +23,10 @@ public class FacebookTests : SceneTest, IDisposable
 
 	public void Dispose() { CompetitionSequenceBase.loadCompetitionUponLevelStarting = null; }
 
-	/// <summary>Opens a session with these friends (score -1: none posted) and the player's posted score, then loads the leaderboard.</summary>
-	static FacebookLeaderboard SignIn(int myScore, params (string name, int score, bool plays)[] friends)
-	{
-		FacebookService.SessionOpen = true;
-		if (myScore >= 0) FacebookService.Scores[FacebookService.PlayerId] = myScore * 1000 + Score.level;
-		for (int i = 0; i < friends.Length; i++)
-		{
-			FacebookService.AddFriend((i + 2).ToString(), friends[i].name, friends[i].plays);
-			if (friends[i].score >= 0) FacebookService.Scores[(i + 2).ToString()] = friends[i].score * 1000 + 3;
-		}
-		FacebookLeaderboard.Load();
-		Engine.RunFrames(2);
-		return FacebookLeaderboard.main;
-	}
-
 	static FacebookFriend Friend(string id, int score, bool plays = true, bool me = false)
 	{
 		return new FacebookFriend { friendId = id, friendName = id, firstName = id, score = score, isAppUser = plays, isMe = me };
 	}
-
-	static string Text(Component row, string field) { return row.transform.Find(field).GetComponent<tk2dTextMesh>().text; }
 
 	[Fact]
 	public void LoginOpensTheSessionPaysTheRewardOnceAndGoesOnToPlay()
@@ -54,8 +36,7 @@ public class FacebookTests : SceneTest, IDisposable
 		PlayIcon play = null;
 		Engine.RegisterLevel(1, "Main Menu", () =>
 		{
-			menu = MakeFriendMenu();
-			Make<LoadingBlock>("Loading").Hide();
+			menu = MakeMenu();
 			play = Make<PlayIcon>("FriendCompetition");
 			login = MakeButton(Make<FacebookLoginButton>("Login"), "Trigger", new Vector3(0, -2, 0));
 			login.messageListener.GetComponent<FacebookLoginButton>().playbutton = play.gameObject;
@@ -136,14 +117,7 @@ public class FacebookTests : SceneTest, IDisposable
 	[Fact]
 	public void TheFriendsPageRanksFriendsWhoPlayThenInvitesAndShowsThreeRowsInARun()
 	{
-		GameObject row = Engine.MakePrefab("Friend Row");
-		foreach (string field in new[] { "Name", "Score", "Rank" }) Make<tk2dTextMesh>(field, Vector3.zero, row.transform);
-		var page = Build<FacebookPage>("Leaderboard", p =>
-		{
-			var list = Make<FacebookFriendList>("List", Vector3.zero, p.transform);
-			list.friendRowPrefab = row;
-			list.inviteRowPrefab = Engine.MakePrefab("Invite Row");
-		});
+		FacebookPage page = MakeFriendsPage();
 		Transform rows = page.transform.Find("List");
 		SignIn(3000, ("Ann Smith", 5000, true), ("Bob Jones", 1000, true), ("Cy Young", 9000, false), ("Di Long", 4000, true));
 
@@ -164,7 +138,7 @@ public class FacebookTests : SceneTest, IDisposable
 	[Fact]
 	public void ANewFriendModeBestIsPostedKeptAndLeadsToItsShareBoards()
 	{
-		NewMenuController menu = MakeFriendMenu();
+		NewMenuController menu = MakeMenu(MakeCollection<FriendModeCompetition>("Mine", ModeType.FriendMode));
 		UIButton skip = MakeButton(Make<FacebookSkipButton>("Skip"), "Trigger", new Vector3(0, -3, 0));
 		FacebookLeaderboard board = SignIn(3000, ("Ann Smith", 4000, true), ("Bob Jones", 6000, true));
 		// As the friend competition does when a run ends with a new best.
@@ -193,7 +167,7 @@ public class FacebookTests : SceneTest, IDisposable
 	[Fact]
 	public void ShareOpensTheDialogAndTheMenuGoesOnAfterShareOrSkip()
 	{
-		NewMenuController menu = MakeFriendMenu();
+		NewMenuController menu = MakeMenu(MakeCollection<FriendModeCompetition>("Mine", ModeType.FriendMode));
 		UIButton share = MakeButton(Make<FacebookShareButton>("Share"), "Trigger", new Vector3(0, -3, 0), parameter: "100");
 		UIButton skip = MakeButton(Make<FacebookSkipButton>("Skip"), "Trigger", new Vector3(0, 3, 0));
 		// Alone on the board, a first score is both a personal best and the top score.

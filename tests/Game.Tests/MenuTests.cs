@@ -484,21 +484,4 @@ public class MenuTests : SceneTest
 		Assert.False(daily.DailyDiveOpened());
 		Assert.Equal(0, daily.sequenceIndex);
 	}
-
-	static string Text(SubmenuController board, string field)
-	{
-		return board.transform.Find(field).GetComponent<tk2dTextMesh>().text;
-	}
-
-	static SplashScreen MakeSplash()
-	{
-		GameObject go = Make("Splash", Vector3.zero, Make("Splash Root").transform);
-		go.active = false;
-		var splash = go.AddComponent<SplashScreen>();
-		splash.loadingText = MakeBoard("Loading Text", go.transform);
-		splash.background = Make<MeshRenderer>("Cover", Vector3.zero, go.transform);
-		splash.background.material.color = Color.clear;
-		go.active = true;
-		return splash;
-	}
 }

@@ -41,6 +41,29 @@ public abstract class SceneTest
 		return c;
 	}
 
+	/// <summary>Gives each empty public field of c that holds a GameObject, a Transform or a component a child object of the
+	/// field's name (with that component; a mesh renderer for a renderer).</summary>
+	protected static void Fill(Component c)
+	{
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type t = f.FieldType;
+			if (f.GetValue(c) as UnityEngine.Object || t.IsAbstract || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+			GameObject go = Make(f.Name, Vector3.zero, c.transform);
+			f.SetValue(c, t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : go.AddComponent(t == typeof(Renderer) ? typeof(MeshRenderer) : t));
+		}
+	}
+
+	/// <summary>A scene object whose unset public fields are filled (see Fill), as the scene would have wired them; setup runs before it wakes.</summary>
+	protected static T Wired<T>(string name, Action<T> setup = null) where T : Component
+	{
+		return Build<T>(name, c =>
+		{
+			Fill(c);
+			if (setup != null) setup(c);
+		});
+	}
+
 	/// <summary>An orthographic main camera at z = -10 looking at the origin.</summary>
 	protected static Camera MakeCamera(float size = 5f)
 	{
@@ -186,6 +209,9 @@ public abstract class SceneTest
 		return dive;
 	}
 
+	/// <summary>Pulling back (1.2, 1) from the platform at (-8, 9) throws the zombie at (3.6, 3) into the pool.</summary>
+	protected static readonly Vector3 poolPull = new Vector3(1.2f, 1, 0);
+
 	/// <summary>Presses on the zombie, pulls back by a world offset and lets go, a frame each.</summary>
 	protected static void DragAndRelease(Vector3 pull)
 	{
@@ -227,68 +253,47 @@ public abstract class SceneTest
 		FacebookLeaderboard.isLoading = false;
 	}
 
-	// ---- store, purchases, ads, achievements, notifications ----
-	/// <summary>A scene object whose unset public component and GameObject fields each get a plain new
-	/// object, as the scene would have wired them; setup runs before it wakes.</summary>
-	protected static T Wired<T>(string name, Action<T> setup = null) where T : Component
+	// ---- achievements ----
+	/// <summary>An achievement reported on an earlier run (signed in to Game Center, then signed out), none loaded back yet.</summary>
+	protected static void EarnedOnAnEarlierRun(string achievement)
 	{
-		return Build<T>(name, c =>
-		{
-			foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
-				if (f.GetValue(c) != null || f.FieldType.IsAbstract) continue;
-				else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Make(f.Name));
-				else if (f.FieldType == typeof(Transform)) f.SetValue(c, Make(f.Name).transform);
-				else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, Make(f.Name).AddComponent(f.FieldType));
-			if (setup != null) setup(c);
-		});
+		Score.AchievementsLoaded(null);
+		GameCenter.SignedIn = true;
+		AchievementManager.LogAchievement(achievement);
+		GameCenter.SignedIn = false;
 	}
 
-	/// <summary>The main menu with its store, as the menu scene joins them.</summary>
-	protected static StoreManager MakeMenuWithStore()
+	// ---- Facebook: signing in, the friends' page, the post-game board, a button press ----
+
+	/// <summary>Opens a session with these friends (ids "2", "3", …; score -1: none posted) and the player's posted score, then
+	/// loads the leaderboard afresh.</summary>
+	protected static FacebookLeaderboard SignIn(int myScore, params (string name, int score, bool plays)[] friends)
 	{
-		if (!Camera.main) MakeCamera();
-		if (!SpinnyBoard3D.main) Make<SpinnyBoard3D>("Spinny Board");
-		if (!LoadingBlock.main) Make<LoadingBlock>("Loading Block").Hide();
-		StoreManager store = StoreManager.main ? StoreManager.main : Make<StoreManager>("Store");
-		Wired<NewMenuController>("Menu", m => m.buttonBuyBiscuits.enabled = false);
-		return store;
+		FacebookService.SessionOpen = true;
+		if (myScore >= 0) FacebookService.Scores[FacebookService.PlayerId] = myScore * 1000 + Score.level;
+		for (int i = 0; i < friends.Length; i++)
+		{
+			FacebookService.AddFriend((i + 2).ToString(), friends[i].name, friends[i].plays);
+			if (friends[i].score >= 0) FacebookService.Scores[(i + 2).ToString()] = friends[i].score * 1000 + 3;
+		}
+		FacebookLeaderboard.main = null;
+		FacebookLeaderboard.isLoading = false;
+		FacebookLeaderboard.Load();
+		Engine.RunFrames(2);
+		return FacebookLeaderboard.main;
 	}
 
-	// ---- Facebook: the menu's boards, the post-game board, a button press ----
-
-	/// <summary>The menu as its boards need it (Start not run): every board hidden, a primary container with an "FB SubText" field,
-	/// the post-game board in its board, the map, the speech bubble, the spinning board; the shown collection is the friend dive's.</summary>
-	protected static NewMenuController MakeFriendMenu()
+	/// <summary>The friends' page: a list with a row prefab (name, score and rank) and an invite row prefab.</summary>
+	protected static FacebookPage MakeFriendsPage(Transform parent = null)
 	{
-		if (!Camera.main) MakeCamera();
-		Make<SpinnyBoard3D>("Spinny Board");
-		var collection = Make<SequenceCollection>("Friend Events");
-		collection.isFriendMode = true;
-		// The friend dive just played, as the menu finds it when it comes back from the run.
-		CompetitionSequenceBase.loadCompetitionUponLevelStarting = Build<FriendModeCompetition>("Friend Dive", d =>
+		GameObject row = Engine.MakePrefab("Friend Row");
+		foreach (string field in new[] { "Name", "Score", "Rank" }) Make<tk2dTextMesh>(field, Vector3.zero, row.transform);
+		return Build<FacebookPage>("Friends Page", p =>
 		{
-			d.transform.parent = collection.transform;
-			collection.sequences = new CompetitionSequenceBase[] { d };
-		}).GetUniqueIdentifier();
-		return Build<NewMenuController>("Menu", m =>
-		{
-			m.enabled = false;
-			foreach (FieldInfo f in typeof(NewMenuController).GetFields())
-			{
-				if (f.FieldType != typeof(SubmenuController)) continue;
-				f.SetValue(m, Build<SubmenuController>(f.Name, b =>
-				{
-					b.transform.parent = m.transform;
-					b.isPrimaryContainer = true;
-					b.startsActive = false;
-					b.neverChangeActivationStateOnThese = new Transform[0];
-					Make<tk2dTextMesh>("FB SubText", Vector3.zero, b.transform);
-					if (f.Name == "facebookPostGameSubmenu") MakePostgameBoard(b.transform);
-				}));
-			}
-			m.levelMap = Make("Map", Vector3.zero, m.transform).transform;
-			m.speachBubble = Make<SpeachBubble>("Speech", Vector3.zero, m.transform);
-			typeof(NewMenuController).GetField("displayingSequenceCollection", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, collection);
+			p.transform.parent = parent;
+			var list = Make<FacebookFriendList>("List", Vector3.zero, p.transform);
+			list.friendRowPrefab = row;
+			list.inviteRowPrefab = Engine.MakePrefab("Invite Row");
 		});
 	}
 
@@ -300,16 +305,6 @@ public abstract class SceneTest
 		Fill(board.pane1);
 		Fill(board.pane2);
 		return board;
-	}
-
-	/// <summary>Gives each empty public field of c that holds a component a child object of the field's name with that component.</summary>
-	protected static void Fill(Component c)
-	{
-		foreach (FieldInfo f in c.GetType().GetFields())
-		{
-			if (!typeof(Component).IsAssignableFrom(f.FieldType) || (Component)f.GetValue(c)) continue;
-			f.SetValue(c, Make(f.Name, Vector3.zero, c.transform).AddComponent(f.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : f.FieldType));
-		}
 	}
 
 	/// <summary>A button with a collider and a sprite at the position (local to the parent, if given), sending
@@ -329,13 +324,11 @@ public abstract class SceneTest
 	/// <summary>Presses and releases the mouse over the button, a frame each.</summary>
 	protected static void Press(Component button)
 	{
-		Controls.PressMouse(Camera.main.WorldToScreenPoint(button.transform.position));
-		Engine.RunFrames(1);
-		Controls.ReleaseMouse();
-		Engine.RunFrames(1);
+		Tap(Camera.main.WorldToScreenPoint(button.transform.position));
 	}
 
-	/// <summary>A board: slides by its offset, names its text children as fields.</summary>
+	/// <summary>A board: slides by its offset, names its children as fields: a sprite for checkmarks, icons and marks, a sprite
+	/// with its own hidden submenu for sticky-note backgrounds ("BG ..."), else a text mesh.</summary>
 	protected static SubmenuController MakeBoard(string name, Transform parent, params string[] fields)
 	{
 		return MakeBoard(name, parent, true, fields);
@@ -350,7 +343,10 @@ public abstract class SceneTest
 		board.startsActive = startsActive;
 		board.isPrimaryContainer = true;
 		board.neverChangeActivationStateOnThese = new Transform[0];
-		foreach (string field in fields) Make<tk2dTextMesh>(field, Vector3.zero, go.transform);
+		foreach (string field in fields)
+			if (field.StartsWith("BG ")) Make<tk2dSprite>(field, Vector3.zero, go.transform).gameObject.AddComponent<SubmenuController>().startsActive = false;
+			else if (field.StartsWith("Checkmark") || field.StartsWith("Icon") || field == "FailMark") Make<tk2dSprite>(field, Vector3.zero, go.transform);
+			else Make<tk2dTextMesh>(field, Vector3.zero, go.transform);
 		go.active = true;
 		return board;
 	}
@@ -393,9 +389,10 @@ public abstract class SceneTest
 		return page;
 	}
 
-	/// <summary>The menu scene's panning root with every board it switches, the singletons it uses, a
-	/// front menu at x 0, the map at x 20 and the store at x 40.</summary>
-	protected static NewMenuController MakeMenu()
+	/// <summary>The menu scene's panning root with every board it switches (the friend post-game board in its board), the
+	/// singletons it uses, a front menu at x 0, the map at x 20 and the store at x 40. Given the collection whose run just
+	/// ended, the menu is as it comes back from that run: its boards show the collection and its current competition is loaded.</summary>
+	protected static NewMenuController MakeMenu(SequenceCollection played = null)
 	{
 		MakeCamera();
 		Make<SpinnyBoard3D>("Spinny Board");
@@ -406,10 +403,13 @@ public abstract class SceneTest
 		pages.AddComponent<AgentPageController>();
 		pages.active = true;
 		Make<StoreManager>("Store Manager");
+		Make<LoadingBlock>("Loading Block").Hide();
 		GameObject root = Make("Menu Root");
 		root.active = false;
 		var menu = root.AddComponent<NewMenuController>();
 		menu.gameStartAgentPage = story;
+		typeof(NewMenuController).GetField("displayingSequenceCollection", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu, played);
+		if (played) CompetitionSequenceBase.loadCompetitionUponLevelStarting = played.current.GetUniqueIdentifier();
 		menu.frontMenu = Make("Front Menu", Vector3.zero, root.transform).transform;
 		menu.levelMap = Make("Map", new Vector3(20, 0, 0), root.transform).transform;
 		menu.storeMenu = Make("Store", new Vector3(40, 0, 0), root.transform).transform;
@@ -422,10 +422,12 @@ public abstract class SceneTest
 				"levelPregameSubmenu" => new[] { "Field Opponent Name" },
 				"rightSidePregameSubmenu" => new[] { "Field Competition Name", "Text Competition Requirements", "Field Competition Reward" },
 				"rightSideNotHighEnoughLevelSubmenu" => new[] { "Field Level Required", "Field Bribe Cakes" },
+				"facebookBeatFriendSubmenu" or "facebookHighScoreSubmenu" => new[] { "FB SubText" },
 				_ => new string[0]
 			};
 			var board = MakeBoard(f.Name, menu.levelMap, f.Name.StartsWith("backGround") || f.Name.EndsWith("sButton") || f.Name == "upperBoard", fields);
 			if (f.Name.StartsWith("rightSide")) board.gameObject.AddComponent<RightBoard>();
+			if (f.Name == "facebookPostGameSubmenu") MakePostgameBoard(board.transform);
 			f.SetValue(menu, board);
 		}
 		RightBoard right = menu.rightSidePregameSubmenu.GetComponent<RightBoard>();
@@ -540,20 +542,20 @@ public abstract class SceneTest
 		InGameMenuController m = InGameMenuController.main;
 		Transform t = m.transform;
 		m.gameObject.AddComponent<AudioSource>();
-		m.defaultScoreBoard = Board("Score Board", t, "Text Jump Success", "Field Judge Points", "Field Score", "Field Score Total", "Field Biscuits",
+		m.defaultScoreBoard = MakeBoard("Score Board", t, false, "Text Jump Success", "Field Judge Points", "Field Score", "Field Score Total", "Field Biscuits",
 			"Checkmark Jump", "Checkmark SS", "Checkmark Angle", "Checkmark Extra", "Checkmark DiveIn", "BG Stickynote Total", "Field Stickynote Total");
-		m.defaultGameOverBoard = Board("Game Over Board", t, "Field Bribe Text", "Field Biscuits Required", "FailMark");
-		m.defaultVictoryBoard = Board("Victory Board", t, "Field Score Total", "Field Score Goal", "FailMark");
-		m.defaultInfoBoard = Board("Info Board", t, "Field Bribe Text", "Field Fouls");
-		m.defaultBribeAcceptedBoard = Board("Bribe Accepted Board", t);
-		m.defaultBribeDeniedBoard = Board("Bribe Denied Board", t);
-		m.pauseBoard = Board("Pause Board", t);
-		m.bribeButton = Board("Bribe Button", t, "Field Biscuits Required");
-		m.boostButton = Board("Boost Button", t, "Icon Boost");
+		m.defaultGameOverBoard = MakeBoard("Game Over Board", t, false, "Field Bribe Text", "Field Biscuits Required", "FailMark");
+		m.defaultVictoryBoard = MakeBoard("Victory Board", t, false, "Field Score Total", "Field Score Goal", "FailMark");
+		m.defaultInfoBoard = MakeBoard("Info Board", t, false, "Field Bribe Text", "Field Fouls");
+		m.defaultBribeAcceptedBoard = MakeBoard("Bribe Accepted Board", t, false);
+		m.defaultBribeDeniedBoard = MakeBoard("Bribe Denied Board", t, false);
+		m.pauseBoard = MakeBoard("Pause Board", t, false);
+		m.bribeButton = MakeBoard("Bribe Button", t, false, "Field Biscuits Required");
+		m.boostButton = MakeBoard("Boost Button", t, false, "Icon Boost");
 		m.boostButton.alwaysStartTransitionsOver = true;
-		m.playButton = Board("Play (play)", t);
-		m.nonStandardBoards = new[] { Board("Board FB Leaderboard", t, "SubtotalText") };
-		m.judgeHands = new[] { Board("Hand 1", t), Board("Hand 2", t), Board("Hand 3", t) };
+		m.playButton = MakeBoard("Play (play)", t, false);
+		m.nonStandardBoards = new[] { MakeBoard("Board FB Leaderboard", t, false, "SubtotalText") };
+		m.judgeHands = new[] { MakeBoard("Hand 1", t, false), MakeBoard("Hand 2", t, false), MakeBoard("Hand 3", t, false) };
 		m.fieldsJudgeRatings = new[] { Make<tk2dTextMesh>("Rating 1", Vector3.zero, t), Make<tk2dTextMesh>("Rating 2", Vector3.zero, t), Make<tk2dTextMesh>("Rating 3", Vector3.zero, t) };
 		m.bribeButtonClock = Tweens("Alarm Clock", t, "AlarmClockEvent", "AlarmClockEventReversed");
 		Make<tk2dAnimatedSprite>("Clock Face", Vector3.zero, m.bribeButtonClock.transform);
@@ -608,12 +610,7 @@ public abstract class SceneTest
 			s.matchOrthoCamera = Camera.main;
 			s.matchCameraRotation = Camera.main.transform;
 		});
-		Build<SplashScreen>("Splash", s =>
-		{
-			s.transform.parent = Make("Splash Root").transform;
-			s.loadingText = Make<SubmenuController>("Loading Text", Vector3.zero, s.transform);
-			s.background = Make<MeshRenderer>("Splash Background", Vector3.zero, s.transform);
-		});
+		MakeSplash();
 		Make<ZombieHeadAnimations>("Head Animations");
 		Make<LoadingBlock>("Loading Block");
 		Make<SpinnyBoard3D>("Spinny Board");
@@ -622,19 +619,15 @@ public abstract class SceneTest
 		return c;
 	}
 
-	/// <summary>A board as the menus find it: a primary container, hidden, with a child for each field: a sprite for checkmarks,
-	/// icons and marks, a sprite with its own submenu for sticky-note backgrounds ("BG ..."), else a text mesh.</summary>
-	protected static SubmenuController Board(string name, Transform parent, params string[] fields)
+	/// <summary>The splash screen under its root (kept across level loads): a loading-text board and a clear cover.</summary>
+	protected static SplashScreen MakeSplash()
 	{
-		return Build<SubmenuController>(name, b =>
+		return Build<SplashScreen>("Splash", s =>
 		{
-			b.transform.parent = parent;
-			b.isPrimaryContainer = true;
-			b.startsActive = false;
-			foreach (string field in fields)
-				if (field.StartsWith("BG ")) Make<tk2dSprite>(field, Vector3.zero, b.transform).gameObject.AddComponent<SubmenuController>().startsActive = false;
-				else if (field.StartsWith("Checkmark") || field.StartsWith("Icon") || field == "FailMark") Make<tk2dSprite>(field, Vector3.zero, b.transform);
-				else Make<tk2dTextMesh>(field, Vector3.zero, b.transform);
+			s.transform.parent = Make("Splash Root").transform;
+			s.loadingText = MakeBoard("Loading Text", s.transform);
+			s.background = Make<MeshRenderer>("Cover", Vector3.zero, s.transform);
+			s.background.material.color = Color.clear;
 		});
 	}
 
@@ -651,8 +644,8 @@ public abstract class SceneTest
 		return go;
 	}
 
-	/// <summary>The text a board's field shows.</summary>
-	protected static string Text(SubmenuController board, string field)
+	/// <summary>The text a board's (or a row's) field shows.</summary>
+	protected static string Text(Component board, string field)
 	{
 		return board.transform.Find(field).GetComponent<tk2dTextMesh>().text;
 	}
@@ -665,10 +658,10 @@ public abstract class SceneTest
 		return ZombieControl.main;
 	}
 
-	/// <summary>A tap away from the zombie and the buttons, a frame each for press and release.</summary>
-	protected static void Tap()
+	/// <summary>A tap at a screen point, by default away from the zombie and the buttons, a frame each for press and release.</summary>
+	protected static void Tap(Vector2? at = null)
 	{
-		Controls.PressMouse(new Vector2(4, 4));
+		Controls.PressMouse(at ?? new Vector2(4, 4));
 		Engine.RunFrames(1);
 		Controls.ReleaseMouse();
 		Engine.RunFrames(1);
@@ -693,26 +686,9 @@ public abstract class SceneTest
 	/// </summary>
 	protected static FriendModeCompetition BuildFriendLevel(int previousBest, params ScoreRequirements[] requirements)
 	{
-		FacebookService.SessionOpen = true;
-		FacebookService.Scores[FacebookService.PlayerId] = previousBest * 1000 + Score.level;
-		FacebookService.AddFriend("2", "Ann Smith");
-		FacebookService.Scores["2"] = 30000 * 1000 + 3;
-		FacebookService.AddFriend("3", "Bob Jones");
-		FacebookService.Scores["3"] = 5000 * 1000 + 3;
-		FacebookLeaderboard.main = null;
-		FacebookLeaderboard.isLoading = false;
-		FacebookLeaderboard.Load();
-		Engine.RunFrames(2);
+		SignIn(previousBest, ("Ann Smith", 30000, true), ("Bob Jones", 5000, true));
 		FriendModeCompetition c = BuildLevel<FriendModeCompetition>(ModeType.Friend, requirements);
-		GameObject row = Engine.MakePrefab("Friend Row");
-		foreach (string field in new[] { "Name", "Score", "Rank" }) Make<tk2dTextMesh>(field, Vector3.zero, row.transform);
-		Build<FacebookPage>("Friends Page", p =>
-		{
-			p.transform.parent = InGameMenuController.main.nonStandardBoards[0].transform;
-			var list = Make<FacebookFriendList>("List", Vector3.zero, p.transform);
-			list.friendRowPrefab = row;
-			list.inviteRowPrefab = Engine.MakePrefab("Invite Row");
-		});
+		MakeFriendsPage(InGameMenuController.main.nonStandardBoards[0].transform);
 		Make<SubmenuController>("TutorialTapHere");
 		Make("TutorialDragHere");
 		Build<FriendModeWinStreak>("Win Streak", w =>

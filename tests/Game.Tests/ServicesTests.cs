@@ -26,13 +26,11 @@ public class ServicesTests : SceneTest
 	[Fact]
 	public void SigningInToGameCenterLoadsTheAchievementsBack()
 	{
+		ResetMenuStatics();
 		Score.DescriptionsLoaded(null);
-		Score.AchievementsLoaded(null);
-		GameCenter.SignedIn = true; // earned on an earlier run
-		AchievementManager.LogAchievement(Achievement.WaytoGo);
-		GameCenter.SignedIn = false;
+		EarnedOnAnEarlierRun(Achievement.WaytoGo);
 		PlayerPrefs.SetInt("IsPlayerUnderage", 0);
-		MakeMenuWithStore();
+		MakeMenu();
 		Engine.RunSeconds(2f);
 		Assert.False(Score.IsAchievementDone(Achievement.WaytoGo));
 		Engine.RunSeconds(1f);

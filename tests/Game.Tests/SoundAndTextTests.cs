@@ -6,7 +6,6 @@ using Xunit;
 public class SoundAndTextTests : SceneTest
 {
 	static readonly ScoreRequirements anyDive = new ScoreRequirements { spinRequired = 0, requiredJudgePoints = 20 };
-	static readonly Vector3 poolPull = new Vector3(1.2f, 1, 0);
 
 	public SoundAndTextTests()
 	{
@@ -215,10 +214,7 @@ public class SoundAndTextTests : SceneTest
 	[Fact]
 	public void AchievementIconDropsItsLockOnceGameCenterLoadsTheAchievementAsDone()
 	{
-		Score.AchievementsLoaded(null);
-		GameCenter.SignedIn = true; // earned on an earlier run
-		AchievementManager.LogAchievement(Achievement.WaytoGo);
-		GameCenter.SignedIn = false;
+		EarnedOnAnEarlierRun(Achievement.WaytoGo);
 		AchievementIcon wayToGo = Wired<AchievementIcon>("Way to Go", a => a.achievementID = Achievement.WaytoGo);
 		AchievementIcon topGun = Wired<AchievementIcon>("Top Gun", a => a.achievementID = Achievement.TopGun);
 		Engine.RunFrames(1);

@@ -8,19 +8,19 @@ public class StoreTests : SceneTest
 {
 	public StoreTests()
 	{
+		ResetMenuStatics();
 		FuseConfig.fuseAvailable = true;
 		RemoveIf.destroyed = false;
 		RemoveIf.removeables.Clear();
-		NewMenuController.displayPanelOnLaunch = "";
 		typeof(NewMenuController).GetField("lastAdShownAt", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0L);
 	}
 
 	/// <summary>A store item under the store, sold as the product id given in the remote config.</summary>
-	static StoreItem Item(StoreManager store, string key, StoreItem.PurchaseType type, string productId = null, string amount = null)
+	static StoreItem Item(string key, StoreItem.PurchaseType type, string productId = null, string amount = null)
 	{
 		if (productId != null) Fuse.Config[key + ".purchaseKey"] = productId;
 		if (amount != null) Fuse.Config[key + ".purchaseAmount"] = amount;
-		return Wired<StoreItem>("Item " + key, i => { i.priceKey = key; i.purchaseType = type; i.transform.parent = store.transform; });
+		return Wired<StoreItem>("Item " + key, i => { i.priceKey = key; i.purchaseType = type; i.transform.parent = StoreManager.main.transform; });
 	}
 
 	[Fact]
@@ -29,9 +29,9 @@ public class StoreTests : SceneTest
 		Fuse.Config["cakes.title"] = "Stack of Cakes";
 		Fuse.Config["cakes.priceText"] = "Only {0}";
 		Store.RegisterProduct("test.cakes", "$1.99");
-		StoreManager store = MakeMenuWithStore();
-		StoreItem cakes = Item(store, "cakes", StoreItem.PurchaseType.Cake, "test.cakes", "40");
-		StoreItem unset = Item(store, "unset", StoreItem.PurchaseType.Biscuit);
+		MakeMenu();
+		StoreItem cakes = Item("cakes", StoreItem.PurchaseType.Cake, "test.cakes", "40");
+		StoreItem unset = Item("unset", StoreItem.PurchaseType.Biscuit);
 		Engine.RunFrames(3);
 		NewMenuController.main.GoToStore();
 		Engine.RunFrames(1);
@@ -50,7 +50,8 @@ public class StoreTests : SceneTest
 	[Fact]
 	public void UnpaidPurchaseShowsPurchaseFailedAndGrantsNothing()
 	{
-		StoreItem item = Item(MakeMenuWithStore(), "biscuits", StoreItem.PurchaseType.Biscuit, "test.biscuits", "500");
+		MakeMenu();
+		StoreItem item = Item("biscuits", StoreItem.PurchaseType.Biscuit, "test.biscuits", "500");
 		GameObject banner = Make("Ad banner");
 		banner.AddComponent<RemoveIf>();
 		Engine.RunFrames(2);
@@ -70,7 +71,8 @@ public class StoreTests : SceneTest
 	public void ApprovedPurchaseGrantsTheItemCountsItAndRemovesTheAds()
 	{
 		Fuse.Config["InterstitialAdsDisabled"] = "0";
-		StoreItem item = Item(MakeMenuWithStore(), "biscuits", StoreItem.PurchaseType.Biscuit, "test.biscuits", "500");
+		MakeMenu();
+		StoreItem item = Item("biscuits", StoreItem.PurchaseType.Biscuit, "test.biscuits", "500");
 		GameObject banner = Make("Ad banner");
 		banner.AddComponent<RemoveIf>();
 		Engine.RunFrames(2);
@@ -81,7 +83,7 @@ public class StoreTests : SceneTest
 		Assert.Equal(500, Score.biscuits);
 		Assert.Equal(1, Score.purchasesMade);
 		Assert.False(banner);
-		Engine.RegisterLevel(1, "Main Menu", () => { MakeMenuWithStore(); Make("Ad banner").AddComponent<RemoveIf>(); });
+		Engine.RegisterLevel(1, "Main Menu", () => { MakeMenu(); Make("Ad banner").AddComponent<RemoveIf>(); });
 		NewMenuController.displayPanelOnLaunch = "Store";
 		Application.LoadLevel("Main Menu");
 		Engine.RunFrames(3);
@@ -94,10 +96,10 @@ public class StoreTests : SceneTest
 	[Fact]
 	public void PurchaseGrantsDependOnTheItemType()
 	{
-		StoreManager store = MakeMenuWithStore();
-		StoreItem biscuits = Item(store, "b", StoreItem.PurchaseType.Biscuit, "test.b", "300");
-		StoreItem cakes = Item(store, "c", StoreItem.PurchaseType.Cake, "test.c", "7");
-		StoreItem pro = Item(store, "pro", StoreItem.PurchaseType.RemoveAds, "test.pro");
+		MakeMenu();
+		StoreItem biscuits = Item("b", StoreItem.PurchaseType.Biscuit, "test.b", "300");
+		StoreItem cakes = Item("c", StoreItem.PurchaseType.Cake, "test.c", "7");
+		StoreItem pro = Item("pro", StoreItem.PurchaseType.RemoveAds, "test.pro");
 		Fuse.Config["proMode.cakesAdded"] = "20";
 		Engine.RunFrames(2);
 		foreach (var (item, biscuitsAfter, cakesAfter) in new[] { (biscuits, 300, 0), (cakes, 300, 7), (pro, 2300, 27) })
@@ -117,7 +119,7 @@ public class StoreTests : SceneTest
 	[Fact]
 	public void RestoreTurnsProModeAdsOffOrSaysItFailed()
 	{
-		MakeMenuWithStore();
+		MakeMenu();
 		UIButton restore = MakeButton(Make<SettingsPage>("Settings"), "RestorePurchases", Vector3.zero);
 		Press(restore);
 		Engine.RunFrames(2);
@@ -135,7 +137,8 @@ public class StoreTests : SceneTest
 	[Fact]
 	public void StorePageButtonsPayTheLikeRewardAfterItsWaitAndShowTheBakerList()
 	{
-		StoreManager store = MakeMenuWithStore();
+		MakeMenu();
+		StoreManager store = StoreManager.main;
 		GameObject liked = Make("Liked"), likeOffer = Make("Like offer"), baker = Make("Baker owned"), bakerOffer = Make("Baker offer");
 		store.likeHideItemsEnabled.Add(liked);
 		store.likeHideItemsDisabled.Add(likeOffer);
@@ -167,7 +170,7 @@ public class StoreTests : SceneTest
 	{
 		Fuse.Config["InterstitialAdsDisabled"] = "0";
 		NewMenuController.displayPanelOnLaunch = "Store";
-		MakeMenuWithStore();
+		MakeMenu();
 		Engine.RunFrames(3);
 		Assert.Equal(new[] { "Fuse.CheckAdAvailable" }, Ads.Requests.Where(r => r.StartsWith("Fuse")));
 		Assert.False(NewMenuController.main.adShowing);
@@ -196,7 +199,7 @@ public class StoreTests : SceneTest
 	[Fact]
 	public void InterstitialTimingRules()
 	{
-		MakeMenuWithStore();
+		MakeMenu();
 		MethodInfo canShowAd = typeof(NewMenuController).GetMethod("CanShowAd", BindingFlags.NonPublic | BindingFlags.Instance);
 		bool Allowed() { return (bool)canShowAd.Invoke(NewMenuController.main, null); }
 		Assert.False(Allowed()); // off unless the remote config turns ads on
