@@ -201,19 +201,16 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			if (name.Contains("/"))
-			{
-				string path = name.TrimStart('/');
-				int slash = path.IndexOf('/');
-				string rootName = slash < 0 ? path : path.Substring(0, slash);
-				foreach (GameObject root in Engine.SceneObjects().Where(g => g.transform.parent == null && g.name == rootName))
-				{
-					Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
-					if (t != null && t.gameObject.activeSelf) return t.gameObject;
-				}
-				return null;
-			}
-			return Engine.SceneObjects().FirstOrDefault(g => g.activeSelf && g.name == name);
+			// A path names the object and its parents upward; only a leading '/' ties the first name to a root.
+			string[] path = name.TrimStart('/').Split('/');
+			return Engine.SceneObjects().FirstOrDefault(g => g.activeSelf && EndsWith(g.transform, path, name.StartsWith("/")));
+		}
+
+		static bool EndsWith(Transform t, string[] path, bool rooted)
+		{
+			for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+				if (t == null || t.name != path[i]) return false;
+			return !rooted || t == null;
 		}
 
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }

@@ -363,7 +363,8 @@ namespace UnityEngine
 			bool found = false;
 			foreach (Collider c in Colliders())
 			{
-				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				// As in Unity, a collider that holds the ray's origin is not hit.
+				if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.bounds.Contains(origin)) continue;
 				if (!IntersectRay(c.bounds, ray, out float d) || d > distance || (found && d >= hitInfo.distance)) continue;
 				hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = -ray.direction };
 				found = true;

@@ -732,4 +732,76 @@ public abstract class SceneTest
 		});
 		return c;
 	}
+
+	// ---- back from a level: the postgame, level-up, daily dive, agent pages and settings on the menu that loads ----
+
+	/// <summary>
+	/// The loop between the menu and the level "Mine", started in the level with the splash that persists: level 2 "Main Menu" is
+	/// MakeMenu's with the audio muter, the stages, the postgame board (reward, cake reward and result texts, pass/fail icon; Next,
+	/// Rate and Restart buttons) and what menuScene adds; level 3 "Mine" holds the stages (their competitions held: HandBack ends
+	/// them), the audio muter and the agent pages.
+	/// </summary>
+	protected static void MenuAndLevel(Action stages, Action<NewMenuController> menuScene = null)
+	{
+		Engine.RegisterLevel(2, "Main Menu", () =>
+		{
+			NewMenuController menu = MakeMenu();
+			Make<AudioMuter>("Audio Muter");
+			stages();
+			SubmenuController board = SwapBoard(menu, "rightSidePostgameSubmenu", "Field Competition Reward", "Field Competition Cake Reward", "Text Competition Result", "Icon Pass/Fail");
+			board.gameObject.AddComponent<RightBoard>();
+			MakeButton(menu, "PostgameNextButton", new Vector3(2, -2, 0), board.transform, name: "Next Button");
+			MakeButton(menu, "RateButton", new Vector3(0, -2, 0), board.transform, name: "Rate Button");
+			MakeButton(menu, "PostgameNextButton", new Vector3(-2, -2, 0), board.transform, name: "Restart Button");
+			board.gameObject.SetActiveRecursively(false);
+			if (menuScene != null) menuScene(menu);
+		});
+		Engine.RegisterLevel(3, "Mine", () =>
+		{
+			stages();
+			foreach (CompetitionSequenceBase c in UnityEngine.Object.FindObjectsOfType(typeof(CompetitionSequenceBase))) c.enabled = false;
+			Make<AudioMuter>("Audio Muter");
+			Make<AgentPageController>("Agent Pages");
+		});
+		Build<SplashScreen>("Splash", s =>
+		{
+			s.transform.parent = Make("Splash Root").transform;
+			s.loadingText = MakeBoard("Loading Text", s.transform);
+			s.background = Make<MeshRenderer>("Splash Cover", Vector3.zero, s.transform);
+		});
+		Application.LoadLevel("Mine");
+		Engine.RunFrames(1);
+	}
+
+	/// <summary>The competition played in the level ends as the competitions end it (a win completes it) and hands this result
+	/// back; runs until the menu has loaded and opened its board.</summary>
+	protected static NewMenuController HandBack(bool won, int biscuits)
+	{
+		CompetitionSequenceBase played = CompetitionSequenceBase.current;
+		if (won) played.hasBeenCompleted = true;
+		NewMenuController.DisplayPostgamePanelFromOtherScene(played, won, 1, biscuits);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu" && NewMenuController.main, 120));
+		Engine.RunSeconds(1.5f);
+		return NewMenuController.main;
+	}
+
+	/// <summary>Swaps the menu's board in the named field for a Board with these fields, centred on the map.</summary>
+	protected static SubmenuController SwapBoard(NewMenuController menu, string field, params string[] fields)
+	{
+		FieldInfo f = typeof(NewMenuController).GetField(field);
+		UnityEngine.Object.DestroyImmediate(((Component)f.GetValue(menu)).gameObject);
+		Vector3 at = menu.transform.position;
+		menu.transform.position = -menu.levelMap.localPosition;
+		SubmenuController board = Board(field, menu.levelMap, fields);
+		menu.transform.position = at;
+		f.SetValue(menu, board);
+		return board;
+	}
+
+	/// <summary>Agent pages (MakeAgentPage's, saying "TYPE offer" then "Take it?") of these types under a controller of their own,
+	/// which becomes the one the game asks.</summary>
+	protected static AgentPageController AgentPages(params AgentPageType[] types)
+	{
+		return Build<AgentPageController>("Agent Pages", a => { foreach (AgentPageType t in types) MakeAgentPage(t, a.transform, t + " offer", "Take it?"); });
+	}
 }
