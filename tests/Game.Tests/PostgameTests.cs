@@ -149,7 +149,7 @@ public class PostgameTests : SceneTest, System.IDisposable
 			stage = MakeStage("Daily", SequenceCollection.FindByMode(ModeType.Daily), m.levelMap, new Vector3(-4, 2, 0));
 			stage.dailyDiveSticky = MakeBoard("Sticky", stage.transform);
 			System.Func<SubmenuController, SubmenuController[]> days = b => System.Array.ConvertAll(new[] { 1, 2, 3, 4, 5 },
-				i => Board("Day " + i, b.transform, "Text Below", "Lock", "Sprite Dimmer", "Field Biscuit Reward", "Field Braincake Reward"));
+				i => MakeBoard("Day " + i, b.transform, false, "Text Below", "Lock", "Sprite Dimmer", "Field Biscuit Reward", "Field Braincake Reward"));
 			m.dailyDivesWhenAvailable = days(m.dailyDiveBoardAvailable);
 			m.dailyDivesWhenUnavailable = days(m.dailyDiveBoardUnavailable);
 			MakeButton(m, "DailyDiveNextButton", new Vector3(2, -2, 0), m.dailyDiveBoardAvailable.transform);

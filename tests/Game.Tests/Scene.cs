@@ -766,10 +766,7 @@ public abstract class SceneTest
 	{
 		FieldInfo f = typeof(NewMenuController).GetField(field);
 		UnityEngine.Object.DestroyImmediate(((Component)f.GetValue(menu)).gameObject);
-		Vector3 at = menu.transform.position;
-		menu.transform.position = -menu.levelMap.localPosition;
-		SubmenuController board = Board(field, menu.levelMap, fields);
-		menu.transform.position = at;
+		SubmenuController board = MakeBoard(field, menu.levelMap, false, fields);
 		f.SetValue(menu, board);
 		return board;
 	}
