@@ -13,6 +13,9 @@ public static class Utilities
 	/// <summary>Eased fraction for u in 0..1: Sinerp eases out, Berp overshoots the end and settles on it.</summary>
 	static float Ease(LerpType type, float u)
 	{
+		u = Mathf.Clamp01(u);
+		if (u >= 1f)
+			return 1f;
 		if (type == LerpType.Berp)
 			return 1f - (1f - u) * (1f - u) * Mathf.Cos(2.5f * Mathf.PI * u);
 		return Mathf.Sin(u * Mathf.PI * 0.5f);
@@ -20,18 +23,12 @@ public static class Utilities
 
 	public static float LerpWithType(LerpType type, float a, float b, float u)
 	{
-		u = Mathf.Clamp01(u);
-		if (u >= 1f)
-			return b;
 		float f = Ease(type, u);
 		return a * (1f - f) + b * f;
 	}
 
 	public static Vector3 LerpWithType(LerpType type, Vector3 a, Vector3 b, float u)
 	{
-		u = Mathf.Clamp01(u);
-		if (u >= 1f)
-			return b;
 		float f = Ease(type, u);
 		return a * (1f - f) + b * f;
 	}
