@@ -2,10 +2,11 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The player character (the zombie diver). On the platform a press at dragStartsFrom starts aiming:
-/// pulling back gives the launch velocity the other way, as a slingshot, shown on the main launch
-/// path; the release launches every body of the ragdoll. In flight a held press tucks and spins it
-/// the allowed way. The oil or a hard hit ends the dive, which is reported to the current competition.
+/// The player character (the zombie diver). On the platform, with no menu showing, a press at
+/// dragStartsFrom starts aiming: pulling back gives the launch velocity the other way, as a
+/// slingshot, shown on the main launch path; the release launches every body of the ragdoll. In
+/// flight a held press tucks and spins it the allowed way. The oil (which oils the zombie's sprites)
+/// or a hard hit ends the dive, which is reported to the current competition.
 /// </summary>
 public class ZombieControl : MonoBehaviour
 {
@@ -47,7 +48,7 @@ public class ZombieControl : MonoBehaviour
 	{
 		if (divingLocked)
 			return;
-		if (canBeLaunched)
+		if (canBeLaunched && !InGameMenuController.main.isMenuShowing)
 			Aim();
 		else if (isInFlight && !isSpinLocked && Utilities.IsTappingOrClicking() != isContracted)
 			Tuck(!isContracted);
@@ -192,6 +193,8 @@ public class ZombieControl : MonoBehaviour
 			return;
 		isLanded = true;
 		landingPosition = surfacePosition;
+		// The oil skips the zombie's own colliders, so the zombie oils its own sprites.
+		BroadcastMessage("GetOily", OilContainer.main.oilyStringSuffix, SendMessageOptions.DontRequireReceiver);
 		EndDive(true);
 	}
 

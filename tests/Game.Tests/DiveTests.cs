@@ -166,4 +166,59 @@ public class DiveTests : SceneTest
 			AssertNoErrors();
 		}
 	}
+
+	static string SpriteName(tk2dSprite sprite)
+	{
+		return sprite.Collection.inst.spriteDefinitions[sprite.spriteId].name;
+	}
+
+	[Fact]
+	public void TheOilEntryOilsTheZombiesOwnSprites()
+	{
+		DiveScene dive = BeginDive(new ScoreRequirements());
+		tk2dSprite head = dive.zombie.head.GetComponent<tk2dSprite>(), arm = dive.zombie.transform.Find("Arm").GetComponent<tk2dSprite>();
+		Assert.Equal(("Head", "Arm"), (SpriteName(head), SpriteName(arm)));
+		Land(dive, poolPull);
+		Assert.True(dive.zombie.isLanded);
+		Assert.Equal(("Head_Oily", "Arm_Oily"), (SpriteName(head), SpriteName(arm)));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void APullUnderAMenuNeitherAimsNorLaunchesAndOnceTheMenuIsGoneItLaunches()
+	{
+		DiveScene dive = BeginDive(new ScoreRequirements());
+		ZombieControl zombie = dive.zombie;
+		InGameMenuController.main.isMenuShowing = true;
+		Controls.PressMouse(Camera.main.WorldToScreenPoint(zombie.dragStartsFrom.position));
+		Engine.RunFrames(1);
+		Controls.MoveMouse(Camera.main.WorldToScreenPoint(zombie.dragStartsFrom.position - poolPull));
+		Engine.RunFrames(1);
+		Assert.False(zombie.isDragging || dive.path.showingPath);
+		Controls.ReleaseMouse();
+		Engine.RunFrames(1);
+		Assert.True(zombie.canBeLaunched && !zombie.isInFlight);
+		InGameMenuController.main.isMenuShowing = false;
+		DragAndRelease(poolPull);
+		Assert.True(zombie.isInFlight);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AfterThePoseTheHeadShowsItsVictoryFaceOnAPassAndItsFailureFaceOtherwise()
+	{
+		BuildLevel<StandardCompetition>(ModeType.Cup, new ScoreRequirements { spinRequired = 0, requiredJudgePoints = 20 }, new ScoreRequirements { spinRequired = 360, requiredJudgePoints = 20 });
+		foreach (string face in new[] { "Victory", "Failure" })
+		{
+			WaitToAim();
+			tk2dAnimatedSprite head = ZombieControl.main.head.GetComponent<tk2dAnimatedSprite>();
+			DragAndRelease(poolPull);
+			Engine.RunSeconds(10);
+			Assert.Equal(face == "Victory", InGameMenuController.main.previousJumpSucceeded);
+			Assert.True(head.isPlaying && head.clipId == head.GetClipIdByName(face));
+			Assert.False(ZombieHeadAnimations.main.readyToShowVictoryOrFailure);
+			InGameMenuController.main.PlayButton();
+		}
+		AssertNoErrors();
+	}
 }

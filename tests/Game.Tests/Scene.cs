@@ -102,7 +102,8 @@ public abstract class SceneTest
 	/// holds the launch path; camera and follower, wind, goals, spin meter and slow motion. The zombie
 	/// prefab: a kinematic root body (the torso, 1 x 2) with the crash trigger, and a hinged head above
 	/// it with its stump; each pose puts its own spring target on the neck hinge (default 0, crouched
-	/// 10, contracted 20, opened 30, crashed 40, victory 50, failure 60).
+	/// 10, contracted 20, opened 30, crashed 40, victory 50, failure 60). The head's face (sprite "Head", with its
+	/// "Victory" and "Failure" clips) and an "Arm" sprite turn oily.
 	/// </summary>
 	protected static DiveScene BuildDive(ScoreRequirements requirements)
 	{
@@ -179,6 +180,15 @@ public abstract class SceneTest
 		neck.defaultProperties = pose(0); neck.defaultCrouchedProperties = pose(10); neck.contractedProperties = pose(20);
 		neck.openedProperties = pose(30); neck.crashedProperties = pose(40); neck.victoryProperties = pose(50); neck.failureProperties = pose(60);
 		head.AddComponent<StumpGraphics>().watchJoint = neck.hingeJoint;
+		var face = head.AddComponent<tk2dAnimatedSprite>();
+		face.anim.clips = Array.ConvertAll(new[] { "Victory", "Failure" }, clip => new tk2dSpriteAnimationClip
+			{ name = clip, frames = new[] { new tk2dSpriteAnimationFrame { spriteId = face.GetSpriteIdByName("Head " + clip) } } });
+		face.spriteId = face.GetSpriteIdByName("Head");
+		head.AddComponent<ZombieHeadAnimations>();
+		var arm = Make<tk2dSprite>("Arm", Vector3.zero, zombie.transform);
+		arm.spriteId = arm.GetSpriteIdByName("Arm");
+		foreach (tk2dSprite part in new[] { face, arm })
+			part.gameObject.AddComponent<SpriteSwapToBecomeOily>();
 		var control = zombie.AddComponent<ZombieControl>();
 		control.body = control.centerPointForAngleCalculation = control.dragStartsFrom = zombie.transform;
 		control.head = head.transform;
@@ -611,7 +621,6 @@ public abstract class SceneTest
 			s.matchCameraRotation = Camera.main.transform;
 		});
 		MakeSplash();
-		Make<ZombieHeadAnimations>("Head Animations");
 		Make<LoadingBlock>("Loading Block");
 		Make<SpinnyBoard3D>("Spinny Board");
 		Make<AudioMuter>("Audio Muter");
