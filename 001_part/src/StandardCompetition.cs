@@ -5,7 +5,7 @@ using System.Collections;
 
 /// <summary>
 /// Runs the platforms in order with limited attempts per platform, adding the raw score of every
-/// passed jump.
+/// passed jump, and ends on the victory board once the last platform is passed.
 /// </summary>
 public class StandardCompetition : CompetitionSequenceBase {
 
@@ -27,7 +27,9 @@ public class StandardCompetition : CompetitionSequenceBase {
     public override IEnumerator RunCompetitionSequence() {
         Debug.Log("Beginning Competition Sequence '"+gameObject.name+"'");
         runningScore = 0; 
-        foreach (CompetitionPlatform thisPlatform in sequence.allPlatforms) {
+        currentStartIndex = 0;
+        while (currentStartIndex < sequence.allPlatforms.Length) {
+            CompetitionPlatform thisPlatform = sequence.allPlatforms[currentStartIndex];
             int attempt = 0;
             // Stored in a field instead of a local so BribeForExtraAttempt can raise the limit
             // while the loop runs.
@@ -35,8 +37,7 @@ public class StandardCompetition : CompetitionSequenceBase {
             bool retryingJump = true;
             bool showInfoMenuNextTry = true;
             Wind.main.Set(thisPlatform.minWind, thisPlatform.maxWind);
-            // Uses currentStartIndex, not the loop's platform, so the start position follows a
-            // skip bribe even though the loop still moves by its own enumeration.
+            // The loop moves by currentStartIndex, so the start position follows a skip bribe.
             StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);
             
             yield return StartCoroutine(RunStoryAction(thisPlatform.actionsBeforeJump));
@@ -46,6 +47,8 @@ public class StandardCompetition : CompetitionSequenceBase {
             // from later ones.
             CompetitionSequenceBase.current.timesBribedThisJump = 0;
             while (retryingJump == true) {
+                // Read again on each try, because BribeToSkipLevel can move currentStartIndex while the menu waits.
+                thisPlatform = sequence.allPlatforms[currentStartIndex];
                 AddDialogTextsFromPreviousJumpResults();
                 if (showInfoMenuNextTry) {
                     yield return (StartCoroutine(InGameMenuController.main.InfoMenu(thisPlatform.jumpFrom, thisPlatform.requirements, attempt+1, maxAttempts, true)));
@@ -92,8 +95,16 @@ public class StandardCompetition : CompetitionSequenceBase {
                 
             }
             yield return StartCoroutine(RunStoryAction(thisPlatform.actionsAfterPassing));
+            // The index is clamped to the last platform, so the loop stops there without moving it on.
+            if (currentStartIndex >= sequence.allPlatforms.Length - 1) {
+                break;
+            }
+            currentStartIndex++;
         }
-        yield return 0;
+        InGameMenuController.main.VictoryMenu(runningScore);
+        hasBeenCompleted = true;
+        yield return StartCoroutine(InGameMenuController.main.WaitForPlayButton());
+        NewMenuController.DisplayPostgamePanelFromOtherScene(this, true, sequence.allPlatforms.Length, biscuitsRunningTotal, biscuitRewardAfterPassing, 0);
     }
     #endregion
     
@@ -161,8 +172,7 @@ public class StandardCompetition : CompetitionSequenceBase {
         }
     }
     public void BribeToSkipLevel(bool freeBribe) {
-        // Only moves the start index and reset position; the running foreach is not advanced by
-        // this.
+        // Moves the start index, which the loop reads again on the next try, and the reset position.
         currentStartIndex++;
         StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);
         InGameMenuController.main.previousJumpWasBribed = true;
@@ -192,14 +202,15 @@ public class StandardCompetition : CompetitionSequenceBase {
     
     #region UpCounter
     
+    // The needle shows the dive's judge points out of 30 against the platform's required points.
     public override float GetNeedlePass() {
-        return 0.25f;
+        return (float)sequence.allPlatforms[currentStartIndex].requirements.requiredJudgePoints / 30f;
     }
     public override int GetNeedleMax() {
-        return 1;
+        return 30;
     }
     public override int GetNeedleCurrent() {
-        return 0;
+        return lastJumpScoreData.totalJudgeScore;
     }
     #endregion
 }

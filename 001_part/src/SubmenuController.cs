@@ -117,7 +117,7 @@ public class SubmenuController : MonoBehaviour
 		UIElementGeneric uiElement;
 		if(allUIElements!=null &&  allUIElements.TryGetValue(fieldName, out uiElement))
 		{
-			if(uiElement.ApplySpriteID(newID))
+			if(!uiElement.ApplySpriteID(newID))
 			{
 				InGameMenuController.FieldErrorLog("UI Element " + fieldName + " is not the right kind!");
 			}	
@@ -139,7 +139,7 @@ public class SubmenuController : MonoBehaviour
 		UIElementGeneric uiElement;
 		if(allUIElements!=null &&  allUIElements.TryGetValue(fieldName, out uiElement))
 		{
-			if(uiElement.ApplySpriteID(newSpriteName))
+			if(!uiElement.ApplySpriteID(newSpriteName))
 			{
 				InGameMenuController.FieldErrorLog("UI Element " + fieldName + " is not the right kind!");
 			}	
@@ -248,6 +248,7 @@ public class SubmenuController : MonoBehaviour
 	{
 		StopAllCoroutines();
 		isSkippingNextTransition = true;
+		m_active = b;
 		StartCoroutine(SetActivationState(b));
 	}
 	

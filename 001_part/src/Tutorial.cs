@@ -463,10 +463,11 @@ public class Tutorial : CompetitionSequenceBase
 			}
 			
             // StartPauseSequence runs to the end of the flight, so this branch normally starts it
-            // once per jump.
+            // once per jump; with no timed freezes it ends at once, so a frame is let pass after it.
             if (paused == false)
             {
                 yield return StartCoroutine(StartPauseSequence(pauseAfterSeconds1, pauseAfterSeconds2, pause1Actions, pause2Actions, pause3Actions, actionsAfterSwipingAttempted));
+                yield return 0;
             }
             else
             {

@@ -49,6 +49,37 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
+	public void TheStandardCompetitionDivesEachPlatformFromItsOwnStartShowsTheJudgePointsOnTheNeedleAndHandsBackTheWin()
+	{
+		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin(), NoSpin());
+		Make<StartPosition>("P2", new Vector3(-8, 4, 0), StartPositions.main.transform);
+		StartPositions.main.SetAllChildrenHeights();
+		InGameMenuController menu = InGameMenuController.main;
+		var starts = new System.Collections.Generic.List<float>();
+		for (int platform = 0; platform < 3; platform++)
+		{
+			starts.Add(WaitToAim().transform.position.y);
+			DragAndRelease(poolPull);
+			Engine.RunSeconds(10);
+			if (platform == 0)
+			{
+				Assert.Equal(("30", 262f), (Text(menu.scoreBoard, "Field Judge Points"), menu.GetNeedleAngle()));
+				Assert.Equal(50, std.biscuitsRunningTotal);
+			}
+			menu.PlayButton();
+		}
+		Assert.Equal(new float[] { 9, 1, 5 }, starts);
+		Engine.RunFrames(5);
+		Assert.True(menu.victoryBoard.submenuActive && std.hasBeenCompleted);
+		menu.PlayButton();
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.True(NewMenuController.displayVictory);
+		Assert.Equal(30000, NewMenuController.displayLastScoreTotal);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void TheLadderCountsFoulsSavesTheHighestPlatformAndHandsBackAWinAtTheTop()
 	{
 		LadderCompetition ladder = BuildLevel<LadderCompetition>(ModeType.Ladder, NoSpin(), NoSpin());
@@ -178,7 +209,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	public void BribesBuyAnotherAttemptOrASkipAtRisingCostsAndAreDeniedWhenBiscuitsRunShort()
 	{
 		GameCenterBinding.authenticateLocalPlayer();
-		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin());
+		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), new ScoreRequirements { spinRequired = 360, requiredJudgePoints = 20 });
 		Score.biscuits = 150;
 		InGameMenuController menu = InGameMenuController.main;
 		// The first dive hits a wall: a crash, no score board before the game over.
@@ -222,6 +253,13 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.True(menu.bribeAcceptedBoard.submenuActive);
 		Assert.Equal((50, 1), (Score.biscuits, std.currentStartIndex));
 		Assert.Equal(1, ZombieControl.main.transform.position.y);
+		// The dive after the skip is judged on the next platform's somersault: a clean throw fails it.
+		menu.PlayButton();
+		WaitToAim();
+		DragAndRelease(poolPull);
+		Engine.RunSeconds(10);
+		Assert.Same(std.sequence.allPlatforms[1].requirements, std.lastJumpScoreData.myRequirements);
+		Assert.Equal(JumpResult.JumpFailedByTrick, std.currentResult);
 		AssertNoErrors();
 	}
 
@@ -399,7 +437,10 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal(JumpResult.JumpPassed, tutorial.currentResult);
 		Assert.Equal(1, Time.timeScale);
 
-		Dive();
+		// The second platform has no timed freeze: a real throw flies, lands and is judged.
+		zombie = WaitToAim();
+		DragAndRelease(poolPull);
+		Assert.True(Engine.RunUntil(() => !zombie.isInFlight, 300));
 		Engine.RunSeconds(10);
 		Assert.Equal("Jump succeeded!", Text(InGameMenuController.main.scoreBoard, "Text Jump Success"));
 		InGameMenuController.main.PlayButton();

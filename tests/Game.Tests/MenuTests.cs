@@ -148,6 +148,37 @@ public class MenuTests : SceneTest
 		Assert.Equal(0f, board.transform.localPosition.x);
 	}
 
+	[Fact]
+	public void SetMenuActiveShowsAHiddenPanelAtOnceAndHidesItAgain()
+	{
+		SubmenuController board = MakeBoard("Board", Make("Menu").transform, false);
+		Engine.RunFrames(1);
+		Assert.Equal(-1f, board.transform.localPosition.x);
+		// As the bribes bring back the play button: switched on, then shown.
+		board.gameObject.SetActiveRecursively(true);
+		board.SetMenuActive(true);
+		Assert.True(board.submenuActive);
+		Assert.Equal(0f, board.transform.localPosition.x);
+		board.SetMenuActive(false);
+		Assert.False(board.submenuActive);
+		Assert.Equal(-1f, board.transform.localPosition.x);
+	}
+
+	[Fact]
+	public void ASpriteChangeOnABoardLogsAFieldErrorOnlyForAFieldWithNoSprite()
+	{
+		SetStatic(typeof(InGameMenuController), "fieldErrors", null);
+		SubmenuController board = MakeBoard("Board", Make("Menu").transform, "Icon", "Field");
+		tk2dSprite icon = board.transform.Find("Icon").GetComponent<tk2dSprite>();
+		board.SetBoardSpriteIndex("Icon", 3);
+		board.SetBoardSpriteIndex("Icon", "star");
+		Assert.Equal(icon.GetSpriteIdByName("star"), icon.spriteId);
+		board.SetBoardSpriteIndex("Field", 3);
+		var errors = (System.Collections.Generic.List<string>)typeof(InGameMenuController).GetField("fieldErrors",
+			System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		Assert.Equal(new[] { "UI Element Field is not the right kind!" }, errors);
+	}
+
 	NewMenuController menu;
 	LevelSelector stage;
 	MapPathTracer path;
