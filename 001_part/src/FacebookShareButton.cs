@@ -48,9 +48,11 @@ public class FacebookShareButton : MonoBehaviour {
 		Debug.Log(error);
 		Utils.logObject (result);
 
-		int value = int.Parse(input);
-		// The reward is added every time this runs; nothing here stops it being paid twice.
-		Score.biscuitsRaw += value;
+		if(string.IsNullOrEmpty(error)){
+			int value = int.Parse(input);
+			// The reward is added every time a share succeeds; nothing here stops it being paid twice.
+			Score.biscuitsRaw += value;
+		}
 		NewMenuController.shareContinue = true;
 	}
 	
