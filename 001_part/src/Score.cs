@@ -50,17 +50,18 @@ public class Score : MonoBehaviour
 		}
 	}
 	private static int _highestPlatformInt = -1;
+	private static string _highestPlatformLevel;
 	
 	public static int highestPlatformInt
 	{
 		get
 		{
-			// The value is read from PlayerPrefs once and cached; a negative cache means it has
-			// not been read yet. The cache is not keyed by level, so switching currentLevel keeps
-			// the old value.
-			if(_highestPlatformInt < 0)
+			// The value is read from PlayerPrefs once per level and cached; a negative cache means
+			// it has not been read yet.
+			if(_highestPlatformInt < 0 || _highestPlatformLevel != currentLevel)
 			{
 				_highestPlatformInt = PlayerPrefs.GetInt(currentLevel + "_highestPlatformInt");
+				_highestPlatformLevel = currentLevel;
 			}
 			return _highestPlatformInt;
 		}
@@ -68,6 +69,7 @@ public class Score : MonoBehaviour
 		{
 			PlayerPrefs.SetInt(currentLevel + "_highestPlatformInt", value);
 			_highestPlatformInt = value;
+			_highestPlatformLevel = currentLevel;
 		}
 	}
 	public static int currentTotalScore

@@ -95,6 +95,10 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(1, ladder.fouls);
 		Assert.Equal(2, PlayerPrefs.GetInt("Ladder_highestPlatform"));
+		// The highest platform of the start positions is kept per level; another level reads its own.
+		Score.currentLevel = "Beach";
+		Assert.Equal(0, Score.highestPlatformInt);
+		Score.currentLevel = "Mine";
 		Assert.True(menu.victoryBoard.submenuActive);
 		Assert.True(ladder.hasBeenCompleted);
 		menu.PlayButton();
