@@ -107,7 +107,7 @@ public class FacebookLeaderboard
                     }
                 }
                 Hashtable leaderboardResultParameters = new Hashtable (){
-					{"NumberOfFriends", list.Count}
+					{"NumberOfFriends", friendResult.Count}
 				};
                 StatisticsManager.RegisterEvent ("FacebookLoginSucceeded", leaderboardResultParameters);
                 Prime31.Utils.logObject (friendResult);
@@ -497,9 +497,8 @@ public class FacebookLeaderboard
             List<FacebookFriend> finalList = new List<FacebookFriend> ();
             for (int i = 0; i < 4; i++)
             {
-                // The int Range upper bound is exclusive and is given as Count - 1, so the last
-                // list entry is never picked.
-                int num = UnityEngine.Random.Range (0, nonInstalledFriends.Count - 1);
+                // The int Range upper bound is exclusive, so any list entry may be picked.
+                int num = UnityEngine.Random.Range (0, nonInstalledFriends.Count);
                 finalList.Add (nonInstalledFriends [num]);
                 nonInstalledFriends.RemoveAt (num);
             }

@@ -51,6 +51,7 @@ public class FacebookPostgameBoard : MonoBehaviour
         }
         else
         {
+            invitableFriend4.gameObject.SetActiveRecursively (true);
             StartCoroutine (Utilities.LoadAvatarImage (potentialFriends [3].avatarUrl, invitableFriend4));
             invitableFriendId4 = potentialFriends [3].friendId;
         }
@@ -60,6 +61,7 @@ public class FacebookPostgameBoard : MonoBehaviour
         }
         else
         {
+            invitableFriend3.gameObject.SetActiveRecursively (true);
             StartCoroutine (Utilities.LoadAvatarImage (potentialFriends [2].avatarUrl, invitableFriend3));
             invitableFriendId3 = potentialFriends [2].friendId;
         }
@@ -69,6 +71,7 @@ public class FacebookPostgameBoard : MonoBehaviour
         }
         else
         {
+            invitableFriend2.gameObject.SetActiveRecursively (true);
             StartCoroutine (Utilities.LoadAvatarImage (potentialFriends [1].avatarUrl, invitableFriend2));
             invitableFriendId2 = potentialFriends [1].friendId;
         }
@@ -78,6 +81,7 @@ public class FacebookPostgameBoard : MonoBehaviour
         }
         else
         {
+            invitableFriend1.gameObject.SetActiveRecursively (true);
             StartCoroutine (Utilities.LoadAvatarImage (potentialFriends [0].avatarUrl, invitableFriend1));
             invitableFriendId1 = potentialFriends [0].friendId;
         }

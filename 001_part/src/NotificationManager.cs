@@ -126,7 +126,7 @@ public class NotificationManager : MonoBehaviour {
 				
 				int difference = friendScore - playerScore;
 				
-				return text + ticketsRefilledBeatFriendsMessage.Replace("{points}", difference.ToString()).Replace("{name}", friend.firstName);
+				return text + " " + ticketsRefilledBeatFriendsMessage.Replace("{points}", difference.ToString()).Replace("{name}", friend.firstName);
 			}
 		}
 		
