@@ -21,6 +21,8 @@ public class FriendModeCompetition : CompetitionSequenceBase
 	private int currentPotentialScore;
 	private int currentRecommendedScore;
 	private bool didBribeForExtraAttempt;
+	// The jump the leaderboard menu is showing, before the run loop has added it.
+	private ScoreData pendingJumpScore;
 
 	public override string GetCompetitionDisplayTitle()
 	{
@@ -127,7 +129,9 @@ public class FriendModeCompetition : CompetitionSequenceBase
 				{
 					// The leaderboard is shown with the total as it would be if this jump counts,
 					// before the score has really been added.
+					pendingJumpScore = lastJumpScoreData;
 					yield return StartCoroutine(InGameMenuController.main.FacebookLeaderboardMenu(platformIndex, currentScore + lastJumpScoreData.rawScore));
+					pendingJumpScore = null;
 					// A bribe taken in the post-jump menu throws this attempt away: nothing is
 					// added to the total, and the loop runs the same platform again.
 					if (!didBribeForExtraAttempt)
@@ -255,10 +259,9 @@ public class FriendModeCompetition : CompetitionSequenceBase
 		bool newFriendHighScore = false;
 		int oldHighScore = 0;
 		FacebookLeaderboard.main.oldHighScore = FacebookLeaderboard.main.GetHighScore();
-		// The last jump and its streak bonus are added here, which matches the total shown on the
-		// leaderboard menu. This assumes the last jump's score was not already added inside the
-		// run loop.
-		int friendDiveNewScore = currentScore + lastJumpScoreData.rawScore + FriendModeWinStreak.CalculateScoreBonus(lastJumpScoreData);
+		// A jump still waiting on the leaderboard menu is added here with its streak bonus, which
+		// matches the total shown there; a jump the run loop already added is not added again.
+		int friendDiveNewScore = currentScore + (pendingJumpScore != null ? pendingJumpScore.rawScore + FriendModeWinStreak.CalculateScoreBonus(pendingJumpScore) : 0);
 		// The stored high score only ever goes up; lastScore is written every time, whether or not
 		// a new high was reached.
 		if (friendDiveNewScore > FacebookLeaderboard.main.GetHighScore())

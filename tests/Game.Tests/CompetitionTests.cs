@@ -356,6 +356,30 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
+	public void AFriendDiveEndedFromTheInfoCardOnTheNextPlatformPostsTheCountedTotalOnce()
+	{
+		FriendModeCompetition friend = BuildFriendLevel(9000, NoSpin(), NoSpin());
+		friend.infoCard = MakeBoard("Info Card", null, false);
+		Make<InfoCardEndGameButton>("End Game", Vector3.zero, friend.infoCard.transform);
+		InGameMenuController menu = InGameMenuController.main;
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		Dive();
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		WaitToAim();
+		menu.SendMessage("InfoMenuButton");
+		menu.SendMessage("EndCompetitionButton");
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.Equal((10200, 10200 * 1000 + Score.level), (FacebookLeaderboard.main.lastScore, FacebookService.Scores[FacebookService.PlayerId]));
+	}
+
+	[Fact]
 	public void TheWinStreakIsBoostedWithCakesWarnsOnAFailAndIsLostWhenTheBribeClockRunsOut()
 	{
 		PlayerPrefs.SetInt("HasBoostedWinStreakBefore", 1);
