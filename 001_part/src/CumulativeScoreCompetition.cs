@@ -160,6 +160,7 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 				// Retries always use the last platform, whatever index the main loop left behind.
 				currentStartIndex = sequence.allPlatforms.Length - 1;
 				CompetitionPlatform thisPlatform = sequence.allPlatforms[currentStartIndex];
+				StartPositions.main.ResetZombie(thisPlatform.jumpFrom);
 				InGameMenuController.main.ExitMenu();
 				if(InGameMenuController.main.idealTrajectoryLaunchPath)
 					InGameMenuController.main.idealTrajectoryLaunchPath.showVelocity = lastJumpTrajectory;

@@ -146,10 +146,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal(46, cup.currentScore);
 		Assert.True(menu.gameOverBoard.submenuActive && menu.bribeButton.submenuActive);
 
+		ZombieControl.main.transform.position = new Vector3(0, -10, 0);
 		menu.BribeMenu();
 		Assert.True(menu.bribeAcceptedBoard.submenuActive);
 		Assert.Equal(50, Score.biscuits);
 		menu.PlayButton();
+		Assert.Equal(1, WaitToAim().transform.position.y);
 		Dive();
 		Engine.RunSeconds(10);
 		menu.PlayButton();
