@@ -197,8 +197,8 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 				
 				SpotlightCircle.FreeSpotlight();
 				yield return StartCoroutine(RunStoryAction(thisPlatform.actionsAfterPassing));
-				// Raises currentStartIndex past the last index, so the loss panel and analytics
-				// report one platform beyond the array after a retry.
+				// Raises currentStartIndex to the platform count, as the main loop leaves it, so the
+				// loss panel reports every platform reached.
 				currentStartIndex ++;
 			}
 		}
@@ -308,11 +308,13 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 		{
 			forScoreBoard.SetBoardFieldText("Field Objects Smashed", revealingScore.objectsSmashed);
 			
-			// The lifetime smash count is stored in PlayerPrefs and raised every time this board
-			// is filled, so the achievements at 10 and 100 build up across competitions.
+			// The lifetime smash count is stored in PlayerPrefs and raised once a jump, when its
+			// last judge (index 3) is revealed, so the achievements at 10 and 100 build up across
+			// competitions.
 			int totalObjectsSmashed = PlayerPrefs.GetInt("TotalObjectsSmashed", 0);
 			
-			totalObjectsSmashed += revealingScore.objectsSmashed;
+			if(judgeIndex == 3)
+				totalObjectsSmashed += revealingScore.objectsSmashed;
 			PlayerPrefs.SetInt("TotalObjectsSmashed", totalObjectsSmashed);
 			if (totalObjectsSmashed >= 10)
 			{
@@ -346,7 +348,7 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 	public override void SetCompetitionSpecificVictoryFields (SubmenuController forVictoryBoard)
 	{
 		forVictoryBoard.SetBoardFieldText("Field Score", currentScore);
-		forVictoryBoard.SetBoardFieldText("Field Score Goal", CalculateTotalPossiblePoints());
+		forVictoryBoard.SetBoardFieldText("Field Score Goal", totalScoreGoal);
 	}
 	
 	public override BribeOption[] GetBribeOptions ()
@@ -384,9 +386,8 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 
 	public override void CompetitionEnded()
 	{
-		// Ends the timed event under its plain name, while RunCompetitionSequence logged it with
-		// the object name appended.
-		FlurryAnalytics.endTimedEvent("Competition Begun");
+		// Ends the timed event under the name RunCompetitionSequence started it with.
+		FlurryAnalytics.endTimedEvent("Competition Begun" + gameObject.name);
 		Hashtable eventValues;
 		Dictionary<string, string> flurryEventValues = new Dictionary<string, string>();
 		eventValues = new Hashtable();
@@ -402,7 +403,7 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 		eventValues.Add("CakesSpent", Score.cakesSpent);
 		eventValues.Add("BiscuitBalance", Score.biscuitsRaw);
 		eventValues.Add("CakeBalance", Score.cakes);
-        eventValues.Add("PlatformReached", currentStartIndex + 1);
+        eventValues.Add("PlatformReached", Mathf.Min(currentStartIndex + 1, sequence.allPlatforms.Length));
 		
 		flurryEventValues.Add("FailedAttempts", failedAttempts.ToString());
 		flurryEventValues.Add("NumberOfBribes", bribes.ToString());
@@ -600,9 +601,9 @@ public class CumulativeScoreCompetition : CompetitionSequenceBase {
 						numCompleted ++;
 				}
 			}
-			// Keeps the header from showing more completed than exist in the league.
-			if(numCompleted > numInLeague)
-				numCompleted = numInLeague;
+			// Keeps the header from showing a competition number beyond the league's count.
+			if(numCompleted + addforMainMenu > numInLeague)
+				numCompleted = numInLeague - addforMainMenu;
 			return "Competition " + (numCompleted+addforMainMenu) + "/" + numInLeague;
 		}
 		return "Competition";
