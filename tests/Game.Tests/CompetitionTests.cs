@@ -150,10 +150,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal(46, cup.currentScore);
 		Assert.True(menu.gameOverBoard.submenuActive && menu.bribeButton.submenuActive);
 
+		ZombieControl.main.transform.position = new Vector3(0, -10, 0);
 		menu.BribeMenu();
 		Assert.True(menu.bribeAcceptedBoard.submenuActive);
 		Assert.Equal(50, Score.biscuits);
 		menu.PlayButton();
+		Assert.Equal(1, WaitToAim().transform.position.y);
 		Dive();
 		Engine.RunSeconds(10);
 		menu.PlayButton();
@@ -357,6 +359,30 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal(4, PlayerPrefs.GetInt("CurrentFriendDiveWinStreak"));
 		Assert.Equal((102, 2), (NewMenuController.displayBiscuitsCollected, NewMenuController.displayBonusBiscuits));
 		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AFriendDiveEndedFromTheInfoCardOnTheNextPlatformPostsTheCountedTotalOnce()
+	{
+		FriendModeCompetition friend = BuildFriendLevel(9000, NoSpin(), NoSpin());
+		friend.infoCard = MakeBoard("Info Card", null, false);
+		Make<InfoCardEndGameButton>("End Game", Vector3.zero, friend.infoCard.transform);
+		InGameMenuController menu = InGameMenuController.main;
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		Dive();
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		menu.PlayButton();
+		WaitToAim();
+		menu.SendMessage("InfoMenuButton");
+		menu.SendMessage("EndCompetitionButton");
+		Engine.RunSeconds(2);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.Equal((10200, 10200 * 1000 + Score.level), (FacebookLeaderboard.main.lastScore, FacebookService.Scores[FacebookService.PlayerId]));
 	}
 
 	[Fact]
