@@ -48,7 +48,7 @@ public class GoalsSubmenu : MonoBehaviour {
 	/// calls.
 	/// </summary>
 	void Update(){
-		if(CompetitionSequenceBase.current.hasCompetitionStarted && CompetitionSequenceBase.current.modeType != ModeType.Tutorial && !InGameMenuController.main.isMenuShowing && ZombieControl.main != null && ZombieControl.main.canBeLaunched || ZombieControl.main.isDragging && !ZombieControl.main.goodLaunchVelocityExists){
+		if(CompetitionSequenceBase.current.hasCompetitionStarted && CompetitionSequenceBase.current.modeType != ModeType.Tutorial && !InGameMenuController.main.isMenuShowing && ZombieControl.main != null && (ZombieControl.main.canBeLaunched || ZombieControl.main.isDragging && !ZombieControl.main.goodLaunchVelocityExists)){
 			Show();
 		}else{
 			Hide();

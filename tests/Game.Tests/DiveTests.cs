@@ -95,6 +95,18 @@ public class DiveTests : SceneTest
 	}
 
 	[Fact]
+	public void TheGoalsStayHiddenInTheTutorialWhileTheDiverIsPulledBack()
+	{
+		DiveScene dive = BeginDive(new ScoreRequirements());
+		Object.FindObjectOfType<SequenceCollection>().levelMode = ModeType.Tutorial;
+		Controls.PressMouse(Camera.main.WorldToScreenPoint(dive.zombie.dragStartsFrom.position));
+		Engine.RunFrames(2);
+		Assert.True(dive.zombie.isDragging);
+		Assert.False(GoalsSubmenu.main.GetComponent<SubmenuController>().submenuActive);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void ABadAimIsRefusedAndReportedAndAGoodOneStillLaunches()
 	{
 		DiveScene dive = BeginDive(new ScoreRequirements());
