@@ -122,7 +122,9 @@ public class CameraFollower : MonoBehaviour
 			t += Time.deltaTime;
 		}
 		// Snaps exactly onto the target because the loop ends with normT just under 1.
-		transform.position = toFollowAfterTracking.position + offsetFromFollower;
+		if (toFollowAfterTracking) {
+			transform.position = toFollowAfterTracking.position + offsetFromFollower;
+		}
 		isSlowTracking = false;
 		following = toFollowAfterTracking;
 	}
@@ -236,6 +238,7 @@ public class CameraFollower : MonoBehaviour
 	{
 		// Ends any drag, slow track or earlier jump so only the jump coroutines move the camera.
 		StopAllCoroutines();
+		isSlowTracking = isDraggingCamera = isSlidingAfterDragging = false;
 		StartCoroutine(JumpCoroutineY());
 		StartCoroutine(JumpCoroutineX());
 	}

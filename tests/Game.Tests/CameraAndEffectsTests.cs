@@ -45,6 +45,24 @@ public class CameraAndEffectsTests : SceneTest
 	}
 
 	[Fact]
+	public void AJumpBegunDuringASlowTrackOrADragFreesTheView()
+	{
+		DiveScene dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
+		DragAndRelease(poolPull);
+		Assert.False(dive.cameraFollower.isSlowTracking);
+		Engine.Reset();
+		dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
+		Assert.True(Engine.RunUntil(() => !dive.cameraFollower.isSlowTracking));
+		Controls.PressMouse(new Vector2(800, 200));
+		Engine.RunFrames(1);
+		Controls.ReleaseMouse();
+		Engine.RunFrames(1);
+		DragAndRelease(poolPull);
+		Assert.False(dive.cameraFollower.isDraggingCamera);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void AnExplosionPushesBodiesAndTheDiverAwayAndShakesTheView()
 	{
 		DiveScene dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
