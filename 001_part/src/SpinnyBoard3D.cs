@@ -32,9 +32,12 @@ public class SpinnyBoard3D : MonoBehaviour {
 	void Awake()
 	{		
 		// The render camera is static, so only the first instance builds the cameras and board and
-		// sets main; later instances skip this setup.
+		// sets main; later instances skip this setup and switch themselves off.
 		if(boardRenderCam != null)
+		{
+			enabled = false;
 			return;
+		}
 		
 		if(useCamera == null)
 			useCamera = Camera.mainCamera;

@@ -227,6 +227,7 @@ public class CameraAndEffectsTests : SceneTest
 		Controls.SetLayerName(9, "Spinning Menu");
 		Camera cam = MakeCamera();
 		var spinner = Make<SpinnyBoard3D>("Spinny Board");
+		Make<SpinnyBoard3D>("Second Spinny Board");
 		GameObject map = Make("Map");
 		Make("Road", Vector3.zero, map.transform);
 		Engine.RunFrames(1);
