@@ -91,7 +91,7 @@ public class LaunchPath : MonoBehaviour
 					if (showDot.transform.position.y > OilContainer.main.transform.position.y)
 						endPosition = showDot.transform.position;
 
-				if (i == allDots.Length - 1)
+				if (!OilContainer.main && i == allDots.Length - 1)
 					endPosition = showDot.transform.position;
 
 				if (showDot.transform.position.y > highestPosition.y)

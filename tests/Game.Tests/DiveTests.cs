@@ -107,6 +107,23 @@ public class DiveTests : SceneTest
 	}
 
 	[Fact]
+	public void TheAimEndSitsUnderTheLastDotAboveTheOil()
+	{
+		DiveScene dive = BeginDive(new ScoreRequirements());
+		dive.path.aimEnd = Make("Aim End").transform;
+		Vector3 from = dive.zombie.dragStartsFrom.position;
+		Controls.PressMouse(Camera.main.WorldToScreenPoint(from));
+		Engine.RunFrames(1);
+		Controls.MoveMouse(Camera.main.WorldToScreenPoint(from - new Vector3(1.2f, -1, 0)));
+		Engine.RunFrames(2);
+		var dots = (GameObject[])Field(dive.path, "allDots");
+		int last = System.Array.FindLastIndex(dots, d => d.transform.position.y > -10);
+		Assert.InRange(last, 0, dots.Length - 2);
+		Assert.Equal(dots[last].transform.position.x, dive.path.aimEnd.position.x);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void ABadAimIsRefusedAndReportedAndAGoodOneStillLaunches()
 	{
 		DiveScene dive = BeginDive(new ScoreRequirements());
