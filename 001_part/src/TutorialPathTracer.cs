@@ -48,8 +48,8 @@ public class TutorialPathTracer : MonoBehaviour
 		
 		RunAnimation();
 
-		// Stops all coroutines, the animation included, shortly after enabling when the
-		// competition key names the friend mode.
+		// Ends the animation shortly after enabling when the competition key names the friend
+		// mode; its loop then hides the points and the hand.
 		StartCoroutine("CheckFriendMode");
 	}
 	
@@ -77,7 +77,7 @@ public class TutorialPathTracer : MonoBehaviour
 
 		if(CompetitionSequenceBase.loadCompetitionUponLevelStarting.Contains("Kiddie.FriendMode."))
 		{
-			StopAllCoroutines();
+			EndAnimation();
 		}
 	}
 	

@@ -70,6 +70,22 @@ public class UiTests : SceneTest
 	}
 
 	[Fact]
+	public void TheTutorialHandStopsHiddenInFriendMode()
+	{
+		CompetitionSequenceBase.loadCompetitionUponLevelStarting = "Kiddie.FriendMode.0.";
+		var tracer = Build<TutorialPathTracer>("TutorialDragHere", p =>
+		{
+			p.tutorialLaunchPath = Make<LaunchPath>("Tutorial Path");
+			p.pathTracer = Make<tk2dSprite>("Hand");
+			p.pathPoints = new[] { Make<tk2dSprite>("Dot 1"), Make<tk2dSprite>("Dot 2") };
+		});
+		Engine.RunSeconds(0.3f);
+		CompetitionSequenceBase.loadCompetitionUponLevelStarting = null;
+		Assert.False(tracer.pathTracer.gameObject.active || tracer.isLooping);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void SpriteChangerSwitchesTheSpriteOnItsMessage()
 	{
 		var sprite = Make<tk2dSprite>("Icon");
