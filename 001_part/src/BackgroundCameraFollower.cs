@@ -55,11 +55,11 @@ public class BackgroundCameraFollower : MonoBehaviour
 	
 		Gizmos.DrawCube(new Vector3(lowestBackgroundX, GetY(), setZ), Vector3.one);
 		Gizmos.DrawCube(new Vector3(highestBackgroundX, GetY(), setZ), Vector3.one);
-		Gizmos.DrawLine(new Vector3(GetX(), GetY(), setZ), new Vector3(GetX(), highestBackgroundY, setZ));
+		Gizmos.DrawLine(new Vector3(lowestBackgroundX, GetY(), setZ), new Vector3(highestBackgroundX, GetY(), setZ));
 	
-		Gizmos.DrawCube(new Vector3(myCamera.transform.position.x, lowestCameraY, myCamera.transform.position.z), Vector3.one);
-		Gizmos.DrawCube(new Vector3(myCamera.transform.position.x, highestCameraY, myCamera.transform.position.z), Vector3.one);
-		Gizmos.DrawLine(new Vector3(myCamera.transform.position.x, lowestCameraY, myCamera.transform.position.z), new Vector3(myCamera.transform.position.x, highestCameraY, myCamera.transform.position.z));
+		Gizmos.DrawCube(new Vector3(lowestCameraX, myCamera.transform.position.y, myCamera.transform.position.z), Vector3.one);
+		Gizmos.DrawCube(new Vector3(highestCameraX, myCamera.transform.position.y, myCamera.transform.position.z), Vector3.one);
+		Gizmos.DrawLine(new Vector3(lowestCameraX, myCamera.transform.position.y, myCamera.transform.position.z), new Vector3(highestCameraX, myCamera.transform.position.y, myCamera.transform.position.z));
 	}
 	
 	/// <summary>

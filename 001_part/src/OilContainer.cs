@@ -159,7 +159,7 @@ public class OilContainer : MonoBehaviour
 	{
 		// A layer mask has bit N set for layer N, so layer 3 tests against 1 << 3, which is 8.
 		int objLayerMask = (1 << obj.layer); // Check if layer and layerMask intersect.
-		if ((layerMask.value & objLayerMask) > 0) 
+		if ((layerMask.value & objLayerMask) != 0) 
 		{
 			return true;
 		}

@@ -135,6 +135,10 @@ public class SlowMotion : MonoBehaviour {
 		
 		animation.Play();
 		
+		// The real-time step restarts here, so the first one does not span the time since the last
+		// episode.
+		previousRealtimeFrame = Time.realtimeSinceStartup;
+		
 		while (ProcessSlowMotion()) {
 			yield return null;
 		}

@@ -52,10 +52,9 @@ public class SmashOnCollision : MonoBehaviour
 		}
 		else if (!done && lesserImpactSound && relativeVelocitySqrMag > lesserSoundForceMinimum * lesserSoundForceMinimum)
 		{
-			// The squared speed is measured against unsquared thresholds, so p is not linear in
-			// speed; Lerp clamps it to 0..1, so with thresholds 1 and 5 any speed above about 2.2
-			// already gives full volume.
-			float p = (relativeVelocitySqrMag - lesserSoundForceMinimum) / (destructionForce - lesserSoundForceMinimum);
+			// The speed runs from the lesser threshold to the destruction threshold, so with
+			// thresholds 1 and 5 a speed of 3 gives half way between the volumes.
+			float p = (Mathf.Sqrt(relativeVelocitySqrMag) - lesserSoundForceMinimum) / (destructionForce - lesserSoundForceMinimum);
 			MyPlayClipAtPoint(lesserImpactSound, this.transform.position, 10f, Mathf.Lerp(lesserSoundVolumeMin, lesserSoundVolumeMax, p));
 			if(spawnObjectOnLesserImpact)
 			{

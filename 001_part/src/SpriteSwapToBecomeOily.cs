@@ -32,7 +32,7 @@ public class SpriteSwapToBecomeOily : MonoBehaviour
 	{
 		if(!mySprite)
 		{
-			mySprite = GetComponent<tk2dSprite>();
+			Reset();
 		}
 		mySprite.spriteId = mySprite.GetSpriteIdByName(spriteNameBase);
 	}

@@ -49,8 +49,8 @@ public class StartPositions : MonoBehaviour
 		foreach(StartPosition sp in startPositions)
 		{
 			// Each platform's y position is mapped onto the lowest to highest height range. With
-			// only one platform, or all platforms level, the divisor is zero.
-			float heightPercent = (sp.transform.position.y-lowestPosition.transform.position.y)/(highestPosition.transform.position.y-lowestPosition.transform.position.y);
+			// only one platform, or all platforms level, each gets the lowest height.
+			float heightPercent = highestPosition.transform.position.y == lowestPosition.transform.position.y ? 0 : (sp.transform.position.y-lowestPosition.transform.position.y)/(highestPosition.transform.position.y-lowestPosition.transform.position.y);
 			sp.myHeight = Mathf.Lerp(lowestPositionHeight, highestPositionHeight, heightPercent);
 		}
 	}
