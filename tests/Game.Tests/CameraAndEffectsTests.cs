@@ -45,6 +45,24 @@ public class CameraAndEffectsTests : SceneTest
 	}
 
 	[Fact]
+	public void AJumpBegunDuringASlowTrackOrADragFreesTheView()
+	{
+		DiveScene dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
+		DragAndRelease(poolPull);
+		Assert.False(dive.cameraFollower.isSlowTracking);
+		Engine.Reset();
+		dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
+		Assert.True(Engine.RunUntil(() => !dive.cameraFollower.isSlowTracking));
+		Controls.PressMouse(new Vector2(800, 200));
+		Engine.RunFrames(1);
+		Controls.ReleaseMouse();
+		Engine.RunFrames(1);
+		DragAndRelease(poolPull);
+		Assert.False(dive.cameraFollower.isDraggingCamera);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void AnExplosionPushesBodiesAndTheDiverAwayAndShakesTheView()
 	{
 		DiveScene dive = BeginDive(new ScoreRequirements { requiredJudgePoints = 20 });
@@ -209,6 +227,7 @@ public class CameraAndEffectsTests : SceneTest
 		Controls.SetLayerName(9, "Spinning Menu");
 		Camera cam = MakeCamera();
 		var spinner = Make<SpinnyBoard3D>("Spinny Board");
+		Make<SpinnyBoard3D>("Second Spinny Board");
 		GameObject map = Make("Map");
 		Make("Road", Vector3.zero, map.transform);
 		Engine.RunFrames(1);
