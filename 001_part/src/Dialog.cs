@@ -113,6 +113,7 @@ public class Dialog : MonoBehaviour
 	
 	private DialogData transitioningData;
 	private float currentTransitionTime;
+	private float lastFrameTime;
 	
 	public Camera guiCamera;
 	
@@ -142,6 +143,8 @@ public class Dialog : MonoBehaviour
 	
 	void LateUpdate()
 	{		
+		float realDeltaTime = Time.realtimeSinceStartup - lastFrameTime;
+		lastFrameTime = Time.realtimeSinceStartup;
 		//Update Position
 		transform.rotation = Quaternion.identity;
 		if ( activeData != null )
@@ -211,9 +214,8 @@ public class Dialog : MonoBehaviour
 				backgrounds.transform.position = guiCamera.ScreenToWorldPoint( mapReturn );
 			}
 			
-			// Dividing by timeScale keeps the show animation at real speed when the game is
-			// slowed; a timeScale of zero would divide by zero.
-			currentTransitionTime = Utilities.MoveTowards( currentTransitionTime, 1f + microDurationNormalized, Time.deltaTime / Time.timeScale );
+			// Real time keeps the show animation at real speed when the game is slowed or paused.
+			currentTransitionTime = Utilities.MoveTowards( currentTransitionTime, 1f + microDurationNormalized, realDeltaTime );
 			
 			// The anchor point was clamped to the screen earlier, so this only resets when the
 			// point lies exactly on the screen edge.
@@ -269,7 +271,7 @@ public class Dialog : MonoBehaviour
 					{
 						// When the speaker is off both cameras the fade runs twice this frame,
 						// here and below, so it closes faster.
-						currentTransitionTime = Utilities.MoveTowards( currentTransitionTime, 0f, Time.deltaTime / Time.timeScale );
+						currentTransitionTime = Utilities.MoveTowards( currentTransitionTime, 0f, realDeltaTime );
 						if ( currentTransitionTime < .6f )
 						{
 							backgrounds.transform.localPosition = bubbleReturnPosition;
@@ -284,7 +286,7 @@ public class Dialog : MonoBehaviour
 			// everything.
 			if ( currentTransitionTime > 0f )
 			{
-				currentTransitionTime = Utilities.MoveTowards( currentTransitionTime, 0f, Time.deltaTime / Time.timeScale  );
+				currentTransitionTime = Utilities.MoveTowards( currentTransitionTime, 0f, realDeltaTime );
 				SetVisibility( currentTransitionTime );
 			}
 			else
@@ -339,9 +341,8 @@ public class Dialog : MonoBehaviour
 				// Each small bubble gets its own start point spread evenly: with three bits they
 				// start at about 0.17, 0.5 and 0.83.
 				float start = ( i + .5f ) / thoughtBubbleBits.Length;
-				// Interpolates from miniBubbleStartLerp toward miniBubbleEndLerp by
-				// miniBubbleEndLerp, so the result does not depend on start.
-				float lerpTime = Mathf.Lerp( start, miniBubbleStartLerp, miniBubbleEndLerp );
+				// Spreads the bits between miniBubbleStartLerp and miniBubbleEndLerp along the curve.
+				float lerpTime = Mathf.Lerp( miniBubbleStartLerp, miniBubbleEndLerp, start );
 				
 				thoughtBubbleBits[ i ].active = ( animationTimeNormalized > start - microDurationNormalized ) && animationTimeNormalized > 0;
 				thoughtBubbleBits[ i ].transform.localPosition = Utilities.Bezier( bezierPositions, lerpTime );
@@ -366,8 +367,7 @@ public class Dialog : MonoBehaviour
 	
 	public IEnumerator WaitForDialogToFinish()
 	{
-		// Waits on the main dialog, not this one, so it only suits the main instance.
-		while ( Dialog.main.activeData != null )
+		while ( activeData != null )
 		{
 			yield return 0;
 		}	

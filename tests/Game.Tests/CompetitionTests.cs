@@ -418,7 +418,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 			p.pathPoints = new[] { Make<tk2dSprite>("Dot 1"), Make<tk2dSprite>("Dot 2") };
 		});
 		tk2dTextMesh said = Dialog.main.textMesh;
+		GameObject bit = Make("Thought Bit", Vector3.zero, Dialog.main.transform);
+		Dialog.main.thoughtBubbleBits = new[] { bit };
+		Dialog.main.bubbleReturnPosition = new Vector3(3, 2, 0);
 		Engine.RunSeconds(1);
+		// The one small bubble sits 0.3 + 0.5 x (0.9 - 0.3) of the way from the speaker to the bubble.
+		Assert.Equal(0.6f, bit.transform.localPosition.x / Dialog.main.backgrounds.transform.localPosition.x, 2);
 		Assert.Equal("Welcome to the pool!", said.text);
 		Assert.False(InGameMenuController.main.ingameButtonsEnabled);
 		Tap();
@@ -432,6 +437,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Vector3 frozen = zombie.transform.position;
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(frozen, zombie.transform.position);
+		Assert.True(Dialog.main.backgrounds.active);
 		Tap();
 		Assert.True(Engine.RunUntil(() => !zombie.isInFlight, 300));
 		Assert.Equal(JumpResult.JumpPassed, tutorial.currentResult);
