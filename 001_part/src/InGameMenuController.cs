@@ -2069,8 +2069,7 @@ public class InGameMenuController : MonoBehaviour
 		BribeMenu(true);
 	}
 	/// <summary>
-	/// freeBribe always leads to the denied branch here, because the paid test requires it to be
-	/// false.
+	/// A free bribe is always accepted; a paid one only when the biscuits cover its cost.
 	/// </summary>
 	public void BribeMenu(bool freeBribe) {
 		SlowMotion.main.EndSlowMoWithBackAnimation();
@@ -2096,8 +2095,8 @@ public class InGameMenuController : MonoBehaviour
 		gameOverBoard.submenuActive = false;
 		
 		// Only the displayed option's cost is checked. The index has to be valid for bribeOptions.
-		if(!freeBribe && Score.biscuits >= bribeOptions[bribeOptionIndex].biscuitsRequired){
-			// A paid bribe after a failed Friend dive resets the streak instead of keeping it.
+		if(freeBribe || Score.biscuits >= bribeOptions[bribeOptionIndex].biscuitsRequired){
+			// A bribe after a failed Friend dive resets the streak instead of keeping it.
 			if (CompetitionSequenceBase.current.modeType == ModeType.Friend && lastRevealedScore.WasJumpPassed() == false)
 			{
 				FriendModeWinStreak.main.ResetWinStreak();

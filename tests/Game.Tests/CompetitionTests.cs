@@ -260,6 +260,11 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Engine.RunSeconds(10);
 		Assert.Same(std.sequence.allPlatforms[1].requirements, std.lastJumpScoreData.myRequirements);
 		Assert.Equal(JumpResult.JumpFailedByTrick, std.currentResult);
+		// The free offer is accepted and costs nothing.
+		menu.PlayButton();
+		menu.FreeBribe();
+		Assert.True(menu.bribeAcceptedBoard.submenuActive);
+		Assert.Equal(50, Score.biscuits);
 		AssertNoErrors();
 	}
 
