@@ -432,11 +432,10 @@ public class InGameMenuController : MonoBehaviour
 				for(int i = 0; i < ingameButtons.Length; i++){
 					//Buttons like pause, and friends jumps (ouch those are gross) are exempt from this...
 					if(ingameButtons[i] == infoButton){
-						// Only the info button follows the new value. Every other in-game button
-						// is forced off here either way.
+						// The info button follows the new value here; its whole object is set below.
 						ingameButtons[i].submenuActive = value;
 					}else {
-						ingameButtons[i].submenuActive = false;
+						ingameButtons[i].submenuActive = value;
 					}
 				}
 				// In the tutorial the info button is always hidden, whatever the value. This reads

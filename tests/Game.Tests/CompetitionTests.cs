@@ -277,6 +277,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		InfoCardEndGameButton endGame = Make<InfoCardEndGameButton>("End Game", Vector3.zero, cup.infoCard.transform);
 		cup.showInfoCardBeforeDive = true;
 		InGameMenuController menu = InGameMenuController.main;
+		menu.ingameButtons = new[] { MakeBoard("Pause Button", menu.transform, false) };
 		Engine.RunSeconds(1);
 		Assert.True(cup.infoCard.submenuActive && !endGame.gameObject.active);
 		Assert.False(ZombieControl.main.canBeLaunched && menu.ingameButtonsEnabled);
