@@ -360,10 +360,12 @@ public class InGameMenuController : MonoBehaviour
 				// be a sibling of the default one.
 				Transform trans = _cachedDefaultBribeDeniedBoard.transform.parent.Find(_cachedDefaultBribeDeniedBoard.name + " No Ads");
 				if(trans != null){
-					_cachedDefaultBribeDeniedBoard = trans.GetComponent<SubmenuController>();
+					SubmenuController noAdsBoard = trans.GetComponent<SubmenuController>();
 					
-					if(_cachedDefaultBribeDeniedBoard == null){
-						Debug.Log("Found " + _cachedDefaultBribeDeniedBoard.name + " No Ads  but it didn't have a submenu controller");
+					if(noAdsBoard == null){
+						Debug.Log("Found " + trans.name + " but it didn't have a submenu controller");
+					} else {
+						_cachedDefaultBribeDeniedBoard = noAdsBoard;
 					}
 				} else {
 					Debug.Log("Could not find " + _cachedDefaultBribeDeniedBoard.name + " No Ads");
@@ -1916,8 +1918,7 @@ public class InGameMenuController : MonoBehaviour
 		signPole.submenuActive = true;
 		SetJudgeHands(false);
 		SlowMotion.main.EndSlowMoWithBackAnimation();
-		// Competition fields are filled on gameOverBoard, not on victoryBoard.
-		CompetitionSequenceBase.current.SetCompetitionSpecificScoreFields(gameOverBoard, lastRevealedScore, 0);
+		CompetitionSequenceBase.current.SetCompetitionSpecificScoreFields(victoryBoard, lastRevealedScore, 0);
 		SetBoardFieldActiveState(victoryBoard, "Text Best", false);
 		SetBoardFieldActiveState(victoryBoard, "Text Total Score", false);
 		SetBoardFieldActiveState(victoryBoard, "Field Best", false);
