@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 public class JudgeAnimationControl : MonoBehaviour {
 	public string lastAnim = "OffScreen";
+	string lastLoopingAnim = string.Empty;
 	static JudgeAnimationControl[] allJAC;
 	public Animation judgeBody,
 		judgeHead;
@@ -155,16 +156,17 @@ public class JudgeAnimationControl : MonoBehaviour {
 			{
 				AudioSource.PlayClipAtPoint(clipDict[newAnim],transform.position);
 			}
-			// The looping sound of the outgoing animation is ended before the new one starts, so
-			// two loops do not overlap.
-			if (clipDictLooping.ContainsKey(lastAnim))
+			// The looping sound of the previously set animation is ended before the new one
+			// starts, so two loops do not overlap.
+			if (clipDictLooping.ContainsKey(lastLoopingAnim))
 			{
-				clipDictLooping[lastAnim].End ();
+				clipDictLooping[lastLoopingAnim].End ();
 			}
 			if (clipDictLooping.ContainsKey(newAnim))
 			{
 				clipDictLooping[newAnim].Start ();
 			}
+			lastLoopingAnim = newAnim;
 
 			// Cancels any unfinished sequence so its later steps cannot override this one.
 			StopAllCoroutines();
@@ -325,10 +327,9 @@ public class LoopingAudioClip
 
 	public void Loop()
 	{
-		playingFromSource.Stop();
-
 		if (loop != null && !clipDidEnd)
 		{
+			playingFromSource.Stop();
 			playingFromSource.clip = loop;
 			playingFromSource.loop = true;
 			playingFromSource.Play ();

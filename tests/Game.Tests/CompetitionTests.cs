@@ -206,6 +206,29 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
+	public void AJudgesLoopingSoundEndsWithItsOutroWhenTheNextAnimationIsSet()
+	{
+		LoopingAudioClip voice = new LoopingAudioClip { start = Assets.AudioClip("Intro", 1), loop = Assets.AudioClip("Loop", 1), end = Assets.AudioClip("Outro", 1) };
+		JudgeAnimationControl judge = Build<JudgeAnimationControl>("Judge", j =>
+		{
+			j.allLoopingClips = new[] { voice };
+			j.judgeHead = j.gameObject.AddComponent<Animation>();
+			j.judgeBody = Make<Animation>("Body", Vector3.zero, j.transform);
+			j.judgeHeadSpriteAnim = Make<tk2dAnimatedSprite>("Face", Vector3.zero, j.transform);
+		});
+		// Set again once the loop plays, then while the intro still plays: the outro is heard either way.
+		foreach (float wait in new[] { 1.5f, 0.5f })
+		{
+			judge.Set("WantBiscuits");
+			Engine.RunSeconds(wait);
+			judge.Set("Idle");
+			Engine.RunSeconds(0.7f);
+			AudioSource sound = GameObject.Find("Generated AudioSource for looping: WantBiscuits").audio;
+			Assert.True(sound.isPlaying && sound.clip == voice.end);
+		}
+	}
+
+	[Fact]
 	public void BribesBuyAnotherAttemptOrASkipAtRisingCostsAndAreDeniedWhenBiscuitsRunShort()
 	{
 		GameCenterBinding.authenticateLocalPlayer();
