@@ -114,14 +114,20 @@ public class JudgeSignControl : MonoBehaviour {
 		// The int Range excludes its maximum, so every entry can be picked; an empty array throws
 		// here.
 		SignData currentSign = randomSigns[Random.Range(0, randomSigns.Length)];
+		// The previous sign's words and biscuits are hidden first, so no slot shows both.
+		if (objectsToDeactivate != null)
+			foreach (GameObject gobj in objectsToDeactivate)
+				if (gobj)
+					gobj.active = false;
 		objectsToDeactivate = currentSign.GetActivateSigns();
 		
 		// Score numbers and sign words share the sign space, so the scores are hidden while words
-		// show.
+		// show. A sign of fewer than three words leaves empty slots.
 		foreach (GameObject gobj in scoreNumbers)
 			gobj.active = false;
 		foreach (GameObject gobj in objectsToDeactivate)
-			gobj.active = true;
+			if (gobj)
+				gobj.active = true;
 		
 		if (!signSubmenus[0].submenuActive)
 		{
@@ -140,7 +146,8 @@ public class JudgeSignControl : MonoBehaviour {
 		
 		if (objectsToDeactivate != null)
 			foreach (GameObject gobj in objectsToDeactivate)
-				gobj.active = false;
+				if (gobj)
+					gobj.active = false;
 		
 		foreach (GameObject gobj in scoreNumbers)
 			gobj.active = true;

@@ -202,6 +202,10 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal(50, ladder.biscuitsRunningTotal);
 		Assert.Equal("Not good enough", string.Join(" ", System.Array.ConvertAll(JudgeSignControl.main.baseTexts, w => w.text)));
 		Assert.True(JudgeSignControl.main.signSubmenus[0].submenuActive);
+		// The biscuit sign that follows shows its biscuit in the middle slot without the old word.
+		JudgeSignControl.main.ActivateRandomWantBiscuitsSigns();
+		Engine.RunSeconds(1.5f);
+		Assert.True(JudgeSignControl.main.biscuitSprites[1].gameObject.active && !JudgeSignControl.main.baseTexts[1].gameObject.active);
 		AssertNoErrors();
 	}
 
