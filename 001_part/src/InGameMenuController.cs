@@ -360,10 +360,12 @@ public class InGameMenuController : MonoBehaviour
 				// be a sibling of the default one.
 				Transform trans = _cachedDefaultBribeDeniedBoard.transform.parent.Find(_cachedDefaultBribeDeniedBoard.name + " No Ads");
 				if(trans != null){
-					_cachedDefaultBribeDeniedBoard = trans.GetComponent<SubmenuController>();
+					SubmenuController noAdsBoard = trans.GetComponent<SubmenuController>();
 					
-					if(_cachedDefaultBribeDeniedBoard == null){
-						Debug.Log("Found " + _cachedDefaultBribeDeniedBoard.name + " No Ads  but it didn't have a submenu controller");
+					if(noAdsBoard == null){
+						Debug.Log("Found " + trans.name + " but it didn't have a submenu controller");
+					} else {
+						_cachedDefaultBribeDeniedBoard = noAdsBoard;
 					}
 				} else {
 					Debug.Log("Could not find " + _cachedDefaultBribeDeniedBoard.name + " No Ads");
@@ -432,11 +434,10 @@ public class InGameMenuController : MonoBehaviour
 				for(int i = 0; i < ingameButtons.Length; i++){
 					//Buttons like pause, and friends jumps (ouch those are gross) are exempt from this...
 					if(ingameButtons[i] == infoButton){
-						// Only the info button follows the new value. Every other in-game button
-						// is forced off here either way.
+						// The info button follows the new value here; its whole object is set below.
 						ingameButtons[i].submenuActive = value;
 					}else {
-						ingameButtons[i].submenuActive = false;
+						ingameButtons[i].submenuActive = value;
 					}
 				}
 				// In the tutorial the info button is always hidden, whatever the value. This reads
@@ -1917,8 +1918,7 @@ public class InGameMenuController : MonoBehaviour
 		signPole.submenuActive = true;
 		SetJudgeHands(false);
 		SlowMotion.main.EndSlowMoWithBackAnimation();
-		// Competition fields are filled on gameOverBoard, not on victoryBoard.
-		CompetitionSequenceBase.current.SetCompetitionSpecificScoreFields(gameOverBoard, lastRevealedScore, 0);
+		CompetitionSequenceBase.current.SetCompetitionSpecificScoreFields(victoryBoard, lastRevealedScore, 0);
 		SetBoardFieldActiveState(victoryBoard, "Text Best", false);
 		SetBoardFieldActiveState(victoryBoard, "Text Total Score", false);
 		SetBoardFieldActiveState(victoryBoard, "Field Best", false);
@@ -2069,8 +2069,7 @@ public class InGameMenuController : MonoBehaviour
 		BribeMenu(true);
 	}
 	/// <summary>
-	/// freeBribe always leads to the denied branch here, because the paid test requires it to be
-	/// false.
+	/// A free bribe is always accepted; a paid one only when the biscuits cover its cost.
 	/// </summary>
 	public void BribeMenu(bool freeBribe) {
 		SlowMotion.main.EndSlowMoWithBackAnimation();
@@ -2096,8 +2095,8 @@ public class InGameMenuController : MonoBehaviour
 		gameOverBoard.submenuActive = false;
 		
 		// Only the displayed option's cost is checked. The index has to be valid for bribeOptions.
-		if(!freeBribe && Score.biscuits >= bribeOptions[bribeOptionIndex].biscuitsRequired){
-			// A paid bribe after a failed Friend dive resets the streak instead of keeping it.
+		if(freeBribe || Score.biscuits >= bribeOptions[bribeOptionIndex].biscuitsRequired){
+			// A bribe after a failed Friend dive resets the streak instead of keeping it.
 			if (CompetitionSequenceBase.current.modeType == ModeType.Friend && lastRevealedScore.WasJumpPassed() == false)
 			{
 				FriendModeWinStreak.main.ResetWinStreak();

@@ -208,7 +208,34 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal(50, ladder.biscuitsRunningTotal);
 		Assert.Equal("Not good enough", string.Join(" ", System.Array.ConvertAll(JudgeSignControl.main.baseTexts, w => w.text)));
 		Assert.True(JudgeSignControl.main.signSubmenus[0].submenuActive);
+		// The biscuit sign that follows shows its biscuit in the middle slot without the old word.
+		JudgeSignControl.main.ActivateRandomWantBiscuitsSigns();
+		Engine.RunSeconds(1.5f);
+		Assert.True(JudgeSignControl.main.biscuitSprites[1].gameObject.active && !JudgeSignControl.main.baseTexts[1].gameObject.active);
 		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AJudgesLoopingSoundEndsWithItsOutroWhenTheNextAnimationIsSet()
+	{
+		LoopingAudioClip voice = new LoopingAudioClip { start = Assets.AudioClip("Intro", 1), loop = Assets.AudioClip("Loop", 1), end = Assets.AudioClip("Outro", 1) };
+		JudgeAnimationControl judge = Build<JudgeAnimationControl>("Judge", j =>
+		{
+			j.allLoopingClips = new[] { voice };
+			j.judgeHead = j.gameObject.AddComponent<Animation>();
+			j.judgeBody = Make<Animation>("Body", Vector3.zero, j.transform);
+			j.judgeHeadSpriteAnim = Make<tk2dAnimatedSprite>("Face", Vector3.zero, j.transform);
+		});
+		// Set again once the loop plays, then while the intro still plays: the outro is heard either way.
+		foreach (float wait in new[] { 1.5f, 0.5f })
+		{
+			judge.Set("WantBiscuits");
+			Engine.RunSeconds(wait);
+			judge.Set("Idle");
+			Engine.RunSeconds(0.7f);
+			AudioSource sound = GameObject.Find("Generated AudioSource for looping: WantBiscuits").audio;
+			Assert.True(sound.isPlaying && sound.clip == voice.end);
+		}
 	}
 
 	[Fact]
@@ -266,6 +293,11 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Engine.RunSeconds(10);
 		Assert.Same(std.sequence.allPlatforms[1].requirements, std.lastJumpScoreData.myRequirements);
 		Assert.Equal(JumpResult.JumpFailedByTrick, std.currentResult);
+		// The free offer is accepted and costs nothing.
+		menu.PlayButton();
+		menu.FreeBribe();
+		Assert.True(menu.bribeAcceptedBoard.submenuActive);
+		Assert.Equal(50, Score.biscuits);
 		AssertNoErrors();
 	}
 
@@ -278,6 +310,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		InfoCardEndGameButton endGame = Make<InfoCardEndGameButton>("End Game", Vector3.zero, cup.infoCard.transform);
 		cup.showInfoCardBeforeDive = true;
 		InGameMenuController menu = InGameMenuController.main;
+		menu.ingameButtons = new[] { MakeBoard("Pause Button", menu.transform, false) };
 		Engine.RunSeconds(1);
 		Assert.True(cup.infoCard.submenuActive && !endGame.gameObject.active);
 		Assert.False(ZombieControl.main.canBeLaunched && menu.ingameButtonsEnabled);
@@ -448,7 +481,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 			p.pathPoints = new[] { Make<tk2dSprite>("Dot 1"), Make<tk2dSprite>("Dot 2") };
 		});
 		tk2dTextMesh said = Dialog.main.textMesh;
+		GameObject bit = Make("Thought Bit", Vector3.zero, Dialog.main.transform);
+		Dialog.main.thoughtBubbleBits = new[] { bit };
+		Dialog.main.bubbleReturnPosition = new Vector3(3, 2, 0);
 		Engine.RunSeconds(1);
+		// The one small bubble sits 0.3 + 0.5 x (0.9 - 0.3) of the way from the speaker to the bubble.
+		Assert.Equal(0.6f, bit.transform.localPosition.x / Dialog.main.backgrounds.transform.localPosition.x, 2);
 		Assert.Equal("Welcome to the pool!", said.text);
 		Assert.False(InGameMenuController.main.ingameButtonsEnabled);
 		Tap();
@@ -462,6 +500,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Vector3 frozen = zombie.transform.position;
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(frozen, zombie.transform.position);
+		Assert.True(Dialog.main.backgrounds.active);
 		Tap();
 		Assert.True(Engine.RunUntil(() => !zombie.isInFlight, 300));
 		Assert.Equal(JumpResult.JumpPassed, tutorial.currentResult);
