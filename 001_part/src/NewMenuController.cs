@@ -18,6 +18,7 @@ public class NewMenuController : MonoBehaviour {
     public static int displayLastPlatformReached = 0;
     public static int displayBiscuitsCollected = 0;
     public static int displayBonusBiscuits = 0;
+    private static bool biscuitsCredited = false;
     public static bool displayLevelUp = false;
     public static int displayLastScoreTotal = 0;
     public static int displayLastScoreGoal = 0;
@@ -211,6 +212,7 @@ public class NewMenuController : MonoBehaviour {
         displayLastPlatformReached = platformsReached;
         displayBiscuitsCollected = biscuitsCollected;
         displayBonusBiscuits = bonusBiscuits;
+        biscuitsCredited = false;
         Debug.Log("BISCUIT REWARD: " + displayBiscuitsCollected);
 
         // A positive xpOverride replaces the XP worked out from biscuits; 0 or a negative value
@@ -508,9 +510,11 @@ public class NewMenuController : MonoBehaviour {
 		
 		upperBoard.SetBoardFieldText("Field Level", Score.level, false);
 		xpAdded.gameObject.active = false;
-        // The XP from the last run is added here. displayXPAdded keeps its value until the next
-        // game sets it, so the +N label can still read it.
+        // The XP from the last run is added here once: displayXPAdded is cleared so a later menu
+        // load without a new game adds nothing, and the +N label reads xpAddedShown.
         Score.xp += displayXPAdded;
+        xpAddedShown = displayXPAdded;
+        displayXPAdded = 0;
 
         // An empty panel name means a plain launch and shows the front menu; anything else jumps
         // straight to the board.
@@ -524,7 +528,7 @@ public class NewMenuController : MonoBehaviour {
             SpinnyBoard3D.main.SuppressNextSpin();
 			
 			// The bar animation is queued for Update rather than started here.
-			if(displayXPAdded > 0 || displayLevelUp){
+			if(xpAddedShown > 0 || displayLevelUp){
 				updateXpBar = true;
 			}
             // The instant board placement must come first. The level-up, postgame and store boards
@@ -582,11 +586,13 @@ public class NewMenuController : MonoBehaviour {
 	}
 	
 	IEnumerator SetBiscuits(){
-		// The biscuits are credited two seconds in, after the board has had time to appear.
+		// The biscuits are credited two seconds in, after the board has had time to appear, and
+		// only once a run: the counts stay for the boards, so biscuitsCredited marks them paid.
 		// Nothing is waited for when none were earned.
-		if(displayBiscuitsCollected + displayBonusBiscuits > 0){
+		if(!biscuitsCredited && displayBiscuitsCollected + displayBonusBiscuits > 0){
             yield return new WaitForSeconds(2f);
 			Score.biscuits += displayBiscuitsCollected + displayBonusBiscuits;
+			biscuitsCredited = true;
 		}
 	}
 
@@ -2207,7 +2213,7 @@ public class NewMenuController : MonoBehaviour {
 		float targetProgress = playerLevelProgress > xpBar.progress ? playerLevelProgress : 1f;
         float remainingProgress = targetProgress - xpBar.progress;
         xpAdded.gameObject.active = true;
-        xpAdded.text = "+" + displayXPAdded;
+        xpAdded.text = "+" + xpAddedShown;
         // The small margin lets the loop end even though the steps never land exactly on the
         // target.
         while (xpBar.progress < targetProgress - 0.0001f) {
@@ -2260,6 +2266,7 @@ public class NewMenuController : MonoBehaviour {
 	}
 	
 	public bool updateXpBar = false;
+	private int xpAddedShown = 0;
 	
 	public GameObject levelStar;
 	

@@ -72,6 +72,9 @@ public class PostgameTests : SceneTest, System.IDisposable
 		Press(Child(board, "Next Button").transform);
 		Engine.RunSeconds(1.5f);
 		Assert.True(menu.levelMapSubmenu.submenuActive && !board.submenuActive);
+		NewMenuController.DisplayMapNoPanel();
+		Engine.RunSeconds(3);
+		Assert.Equal((60, 6), (Score.biscuits, Score.xp));
 		AssertNoErrors();
 	}
 
