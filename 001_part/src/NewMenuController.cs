@@ -1315,7 +1315,7 @@ public class NewMenuController : MonoBehaviour {
         if (dialog.type == DialogType.Conversation && rightBoard != null && rightBoard.nextButton != null && rightBoard.nextConversationButton != null) {
             rightBoard.nextConversationButton.transform.parent.gameObject.SetActiveRecursively(true);
         }
-        else if (rightBoard.nextConversationButton != null) {
+        else if (rightBoard != null && rightBoard.nextConversationButton != null) {
             rightBoard.nextConversationButton.transform.parent.gameObject.SetActiveRecursively (false);
         }
         

@@ -289,6 +289,8 @@ public class MenuTests : SceneTest
 		dive.dialogBeforeGame = Conversation("Ready to sink?", "Then dive!");
 		boss.current.unlocksAtPlayerLevel = 3;
 		boss.current.unlockEarlyBribeCost = 40;
+		boss.current.dialogBeforeGame = Conversation("Grow up.");
+		Object.DestroyImmediate(menu.rightSideNotHighEnoughLevelSubmenu.GetComponent<RightBoard>());
 		LevelSelector cupStage = MakeStage("Cup", cup, menu.levelMap, new Vector3(3, 0, 0));
 		LevelSelector bossStage = MakeStage("Boss", boss, menu.levelMap, new Vector3(-3, 0, 0));
 		UIButton back = MakeButton(menu, "BackButton", new Vector3(-5, 4, 0), menu.backButton.transform);
@@ -319,6 +321,7 @@ public class MenuTests : SceneTest
 		Assert.False(right.submenuActive);
 		Assert.Equal("3", Text(menu.rightSideNotHighEnoughLevelSubmenu, "Field Level Required"));
 		Assert.Equal("40", Text(menu.rightSideNotHighEnoughLevelSubmenu, "Field Bribe Cakes"));
+		Assert.Equal("Grow up.", speech.text);
 		AssertNoErrors();
 	}
 
