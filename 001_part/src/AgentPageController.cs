@@ -150,6 +150,7 @@ public class AgentPage : MonoBehaviour {
 			}
 		} else if (preAgentPageSetup) {
 			preAgentPageSetup = false;
+			conversationOver = false;
 			StartCoroutine(PopupTextCloud(dialogBeforeAction, true));
 			tk2dSprite sprite = leftButton.GetComponentInChildren<tk2dSprite>();
 			sprite.spriteId = sprite.GetSpriteIdByName("Button_Later");
@@ -386,9 +387,11 @@ public class AgentPage : MonoBehaviour {
 				PlayerPrefs.SetInt("PlayerHasReviewedGame", 1);
 			}
 		}
-		// Skipping from the yes/no screen plays the skip dialogue instead of closing. afterAccept
-		// is set so the next right tap after that dialogue closes the page.
+		// Skipping from the yes/no screen plays the skip dialogue instead of closing. Right taps
+		// step that dialogue; afterAccept is set so the next right tap after it closes the page.
 		if (preAgentPageSetup) {
+			preAgentPageSetup = false;
+			conversationOver = false;
 			afterAccept = true;
 			HideLeftButton();
 			

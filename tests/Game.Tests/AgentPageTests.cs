@@ -53,7 +53,7 @@ public class AgentPageTests : SceneTest, IDisposable
 	public void AWinLongAfterTheFirstCheckBringsTheRatingReminderWhoseYesThenRateAsksForAReview()
 	{
 		PlayerPrefs.SetString("LastRatingReminder", (DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - 20000).ToString());
-		MenuAndLevel(OneCup, m => AgentPages(AgentPageType.RATE_REMINDER));
+		MenuAndLevel(OneCup, m => AgentPages(AgentPageType.RATE_REMINDER).GetComponentsInChildren<AgentPage>(true)[0].preAgentPageDialog = Conversation("Having fun?"));
 		NewMenuController menu = HandBack(true, 0);
 		Assert.Equal(1, PlayerPrefs.GetInt("HasSeenRatingReminder"));
 		Next(menu);
@@ -69,6 +69,28 @@ public class AgentPageTests : SceneTest, IDisposable
 		Assert.Equal("There you go.", Said(page));
 		Press(page, "ButtonRight", 4);
 		Assert.False(page.gameObject.active);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void SkippingTheRatingReminderStepsItsSkipDialogueThenCloses()
+	{
+		PlayerPrefs.SetString("LastRatingReminder", (DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - 20000).ToString());
+		MenuAndLevel(OneCup, m =>
+		{
+			AgentPage reminder = AgentPages(AgentPageType.RATE_REMINDER).GetComponentsInChildren<AgentPage>(true)[0];
+			reminder.preAgentPageDialog = Conversation("Having fun?");
+			reminder.preAgentPageSkipDialog = Conversation("Oh well.", "Another time.");
+		});
+		Next(HandBack(true, 0));
+		AgentPage page = AgentPageController.GetPageOfType(AgentPageType.RATE_REMINDER);
+		Press(page, "ButtonLeft");
+		Press(page, "ButtonRight");
+		Assert.True(page.gameObject.active);
+		Assert.Equal("Another time.", Said(page));
+		Press(page, "ButtonRight", 4);
+		Assert.False(page.gameObject.active);
+		Assert.Equal(1, PlayerPrefs.GetInt("TimesSkippedRatingRequest"));
 		AssertNoErrors();
 	}
 
