@@ -87,7 +87,7 @@ public class Tickets : MonoBehaviour
 
 	public static System.TimeSpan GetTimeUntilTicketsFullyRefilled()
 	{
-		if(tickets == maxTickets)
+		if(tickets >= maxTickets)
 			return new System.TimeSpan(0);
 		System.TimeSpan retVal = TimeUntilNextTicket();//NextTicket is the current tickets-plus-one ticket you're waiting for
 		for(int i=tickets+1;i<maxTickets;i++)

@@ -479,6 +479,7 @@ public class MenuTests : SceneTest
 	public void TicketCountsCostsAndTiming()
 	{
 		Assert.Equal(5, Tickets.tickets);
+		Assert.Equal(0, Tickets.GetTimeUntilTicketsFullyRefilled().Ticks);
 		Assert.False(Tickets.Buy(6));
 		Assert.True(Tickets.Buy(2));
 		Assert.Equal(3, PlayerPrefs.GetInt("Tickets"));
