@@ -50,8 +50,8 @@ public class FuseConfig : MonoBehaviour
 		{
 			return defaultValue;
 		}
-		// Parses with the device's current culture, so the decimal separator depends on locale.
-		return float.Parse(stringValue);
+		// The config writes a dot, so the value is read the same on every device locale.
+		return float.Parse(stringValue, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	private static string GetConfig(string key)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -97,6 +98,10 @@ public class ServicesTests : SceneTest
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(90, FuseConfig.GetInt("TicketInterval", 150));
 		Assert.Equal(0.5f, FuseConfig.GetFloat("Rate", 1f));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { Assert.Equal(0.5f, FuseConfig.GetFloat("Rate", 1f)); }
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal("none", FuseConfig.GetString("Empty", "none"));
 		Assert.Equal("none", FuseConfig.GetString("Unset", "none"));
 		Assert.False(GameConfig.GetConfig("SupersonicAdsEnabled", true)); // no campaigns, so no credits
