@@ -16,9 +16,10 @@ public class MapPathTracer : MonoBehaviour {
     }
     
     public void Play () {
-        // Restarting is a no-op while a run is active, because _RunAnimation returns at once when
-        // isPlaying is set.
+        // A run still going is stopped and the path drawn again from the start; the stopped run
+        // never reaches its end, so isPlaying is cleared here.
         StopCoroutine("_RunAnimation");
+        isPlaying = false;
         StartCoroutine("_RunAnimation");
     }
 
@@ -34,7 +35,8 @@ public class MapPathTracer : MonoBehaviour {
     
     IEnumerator _RunAnimation ()
     {
-        // Guard against overlapping runs; isPlaying is cleared only after the last point appears.
+        // Guard against overlapping runs; isPlaying is cleared after the last point appears, or by
+        // Play when it stops a run.
         if(isPlaying)
         {
             yield break;

@@ -229,6 +229,11 @@ public class MenuTests : SceneTest
 		Assert.Equal(sprite.GetSpriteIdByName("cup_open"), sprite.spriteId);
 		Assert.True(stage.myButton.enabled && path.pathPoints.All(p => p.gameObject.active));
 		Assert.Contains(Analytics.Fuse, e => e.name == "NewModeUnlocked");
+		path.Play();
+		Engine.RunSeconds(0.6f);
+		path.Play();
+		Engine.RunSeconds(1.1f);
+		Assert.True(path.pathPoints.All(p => p.gameObject.active) && !path.isPlaying);
 
 		Press(stage);
 		Engine.RunSeconds(1.5f);
