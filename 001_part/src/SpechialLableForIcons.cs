@@ -7,7 +7,9 @@ public class SpechialLableForIcons : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
+		// Only the children are hidden: this object stays active so that Update can show them.
 		gameObject.SetActiveRecursively(false);
+		gameObject.active = true;
 
 		if (SequenceCollection.HasPlayedMode(ModeType.FriendMode) == true) {
 			Destroy(gameObject);

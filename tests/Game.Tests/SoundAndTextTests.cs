@@ -193,14 +193,20 @@ public class SoundAndTextTests : SceneTest
 	}
 
 	[Fact]
-	public void NewModeLabelsRemoveThemselvesOnceTheirModeWasPlayed()
+	public void NewModeLabelsShowOnceTheirModeOpensAndRemoveThemselvesOnceItWasPlayed()
 	{
 		Build<SequenceCollection>("Friend Events", c => { c.levelMode = ModeType.FriendMode; c.sequences = new CompetitionSequenceBase[0]; });
+		SequenceCollection tutorial = MakeCollection("Mine", ModeType.Tutorial);
+		tutorial.current.unlockFriendDive = tutorial.current.hasBeenCompleted = true;
 		var friendLabel = Make<SpechialLableForIcons>("Friend New");
+		GameObject friendText = Make("Text", Vector3.zero, friendLabel.transform);
 		var tutorialLabel = Make<TutorialSpecialLable>("Tutorial New");
 		Engine.RunFrames(2);
 		Assert.True(friendLabel && tutorialLabel);
 		Assert.True(tutorialLabel.gameObject.active);
+		Assert.False(friendText.active);
+		Engine.RunSeconds(10);
+		Assert.True(friendText.active);
 		SequenceCollection.SetModePlayed(ModeType.FriendMode);
 		SequenceCollection.SetModePlayed(ModeType.Tutorial);
 		friendLabel = Make<SpechialLableForIcons>("Friend New");
