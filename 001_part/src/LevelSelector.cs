@@ -57,9 +57,8 @@ public class LevelSelector : MonoBehaviour
 		else
 			Debug.Log("There is no CompetitionInfo set for " + gameObject.name);
 		
-		// Cup stages are hidden while the underage flag is 1. This check reads myCompetitionInfo
-		// even when the branch above found it null.
-		if(PlayerPrefs.GetInt("IsPlayerUnderage",0) == 1 && myCompetitionInfo.levelMode == ModeType.Cup)
+		// Cup stages are hidden while the underage flag is 1.
+		if(PlayerPrefs.GetInt("IsPlayerUnderage",0) == 1 && myCompetitionInfo != null && myCompetitionInfo.levelMode == ModeType.Cup)
 		{
 			gameObject.SetActiveRecursively(false);
 		}

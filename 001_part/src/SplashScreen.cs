@@ -121,9 +121,12 @@ public class SplashScreen : MonoBehaviour {
 			t += Time.deltaTime;
 		}
 		
-		main.background.material.color = cHid;
-
-		main.background.gameObject.active = false;
+		// A Show during the fade has taken over the cover, so it is left up.
+		if(!isShowing)
+		{
+			main.background.material.color = cHid;
+			main.background.gameObject.active = false;
+		}
 		
 		if(PlayerPrefs.GetInt("MuteSetting", 1) == 1)
 			AudioMuter.main.enabled = true;

@@ -9,9 +9,9 @@ public class StorePager : MonoBehaviour
     private void NextPage()
     {
         currentPage = currentPage + 1;
-        if (currentPage > numPages)
+        if (currentPage >= numPages)
         {
-            currentPage = numPages;
+            currentPage = numPages - 1;
         }
     }
 
