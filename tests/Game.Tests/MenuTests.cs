@@ -229,6 +229,11 @@ public class MenuTests : SceneTest
 		Assert.Equal(sprite.GetSpriteIdByName("cup_open"), sprite.spriteId);
 		Assert.True(stage.myButton.enabled && path.pathPoints.All(p => p.gameObject.active));
 		Assert.Contains(Analytics.Fuse, e => e.name == "NewModeUnlocked");
+		path.Play();
+		Engine.RunSeconds(0.6f);
+		path.Play();
+		Engine.RunSeconds(1.1f);
+		Assert.True(path.pathPoints.All(p => p.gameObject.active) && !path.isPlaying);
 
 		Press(stage);
 		Engine.RunSeconds(1.5f);
@@ -289,6 +294,8 @@ public class MenuTests : SceneTest
 		dive.dialogBeforeGame = Conversation("Ready to sink?", "Then dive!");
 		boss.current.unlocksAtPlayerLevel = 3;
 		boss.current.unlockEarlyBribeCost = 40;
+		boss.current.dialogBeforeGame = Conversation("Grow up.");
+		Object.DestroyImmediate(menu.rightSideNotHighEnoughLevelSubmenu.GetComponent<RightBoard>());
 		LevelSelector cupStage = MakeStage("Cup", cup, menu.levelMap, new Vector3(3, 0, 0));
 		LevelSelector bossStage = MakeStage("Boss", boss, menu.levelMap, new Vector3(-3, 0, 0));
 		UIButton back = MakeButton(menu, "BackButton", new Vector3(-5, 4, 0), menu.backButton.transform);
@@ -319,6 +326,7 @@ public class MenuTests : SceneTest
 		Assert.False(right.submenuActive);
 		Assert.Equal("3", Text(menu.rightSideNotHighEnoughLevelSubmenu, "Field Level Required"));
 		Assert.Equal("40", Text(menu.rightSideNotHighEnoughLevelSubmenu, "Field Bribe Cakes"));
+		Assert.Equal("Grow up.", speech.text);
 		AssertNoErrors();
 	}
 
@@ -476,6 +484,7 @@ public class MenuTests : SceneTest
 	public void TicketCountsCostsAndTiming()
 	{
 		Assert.Equal(5, Tickets.tickets);
+		Assert.Equal(0, Tickets.GetTimeUntilTicketsFullyRefilled().Ticks);
 		Assert.False(Tickets.Buy(6));
 		Assert.True(Tickets.Buy(2));
 		Assert.Equal(3, PlayerPrefs.GetInt("Tickets"));
