@@ -72,9 +72,12 @@ public class LadderCompetition : CompetitionSequenceBase
 			// Run Through Jump Sequence
 			while(retryingJump) 
 			{
-				// thisPlatform is read again on each try because BribeToSkipLevel can change
-				// currentStartIndex while the menu is waiting.
-				thisPlatform = sequence.allPlatforms[currentStartIndex];
+				// BribeToSkipLevel can change currentStartIndex while the menu is waiting; the
+				// outer loop then sets up that platform, its wind, requirements and actions.
+				if(thisPlatform != sequence.allPlatforms[currentStartIndex])
+				{
+					break;
+				}
 				if(showInfoMenuNextTry)
 				{
 					yield return StartCoroutine(InGameMenuController.main.InfoMenu(thisPlatform.jumpFrom, thisPlatform.requirements, fouls, totalLives, true));
@@ -125,12 +128,15 @@ public class LadderCompetition : CompetitionSequenceBase
 						yield return StartCoroutine(InGameMenuController.main.WaitForPlayButton());
 					}
 				}
-				thisPlatform = sequence.allPlatforms[currentStartIndex];
-				StartPositions.main.ResetZombie(thisPlatform.jumpFrom);
+				StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);
 				SpotlightCircle.FreeSpotlight();
 				yield return 0;
 			}
-			
+			// A skipped platform is not passed: the next one starts from the top of the loop.
+			if(retryingJump)
+			{
+				continue;
+			}
 			
 			// Register Jump Passed Event
 			string ladderEventName = "LadderDiveFailed";
@@ -370,6 +376,10 @@ InGameMenuController.main.SetBoardFieldActiveState(forInfoBoard, "Text Fouls Ful
 	public void BribeToSkipLevel(bool freeBribe)
 	{
 		bribes ++;
+		if (freeBribe)
+		{
+			freeBribes++;
+		}
 		// Skipping neither raises highestPlatform nor adds to the score.
 		currentStartIndex ++;
 		StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);

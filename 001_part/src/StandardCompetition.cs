@@ -47,8 +47,11 @@ public class StandardCompetition : CompetitionSequenceBase {
             // from later ones.
             CompetitionSequenceBase.current.timesBribedThisJump = 0;
             while (retryingJump == true) {
-                // Read again on each try, because BribeToSkipLevel can move currentStartIndex while the menu waits.
-                thisPlatform = sequence.allPlatforms[currentStartIndex];
+                // BribeToSkipLevel can move currentStartIndex while the menu waits; the outer loop
+                // then sets up that platform with its own attempts, wind and actions.
+                if (thisPlatform != sequence.allPlatforms[currentStartIndex]) {
+                    break;
+                }
                 AddDialogTextsFromPreviousJumpResults();
                 if (showInfoMenuNextTry) {
                     yield return (StartCoroutine(InGameMenuController.main.InfoMenu(thisPlatform.jumpFrom, thisPlatform.requirements, attempt+1, maxAttempts, true)));
@@ -93,6 +96,10 @@ public class StandardCompetition : CompetitionSequenceBase {
                 SpotlightCircle.FreeSpotlight();
                 yield return 0;
                 
+            }
+            // A skipped platform is not passed: the next one starts from the top of the loop.
+            if (retryingJump) {
+                continue;
             }
             yield return StartCoroutine(RunStoryAction(thisPlatform.actionsAfterPassing));
             // The index is clamped to the last platform, so the loop stops there without moving it on.
@@ -172,7 +179,7 @@ public class StandardCompetition : CompetitionSequenceBase {
         }
     }
     public void BribeToSkipLevel(bool freeBribe) {
-        // Moves the start index, which the loop reads again on the next try, and the reset position.
+        // Moves the start index, which the loop checks on the next try, and the reset position.
         currentStartIndex++;
         StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);
         InGameMenuController.main.previousJumpWasBribed = true;

@@ -106,6 +106,30 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
+	public void ALadderSkipBoughtAfterAFoulStartsTheNextPlatformWithItsOwnWindAndStory()
+	{
+		LadderCompetition ladder = BuildLevel<LadderCompetition>(ModeType.Ladder, NoSpin(), NoSpin());
+		CompetitionPlatform next = ladder.sequence.allPlatforms[1];
+		next.minWind = next.maxWind = 2;
+		next.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Up we go!") } };
+		ladder.totalLives = 0;
+		Score.biscuits = 200;
+		InGameMenuController menu = InGameMenuController.main;
+		Dive(200);
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		menu.StartCoroutine("SwitchBribeButtonRight");
+		Engine.RunSeconds(0.5f);
+		menu.BribeMenu();
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		Assert.Equal("Up we go!", Dialog.main.textMesh.text);
+		Assert.Equal(2, Wind.main.velocity.x);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void ALadderIsCompleteAtTheClimbTargetOfTheLastProgressionAndKeepsOnlyItsHighestPlatform()
 	{
 		GameCenterBinding.authenticateLocalPlayer();
@@ -210,6 +234,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	{
 		GameCenterBinding.authenticateLocalPlayer();
 		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), new ScoreRequirements { spinRequired = 360, requiredJudgePoints = 20 });
+		std.sequence.allPlatforms[1].maxAttempts = 2;
 		Score.biscuits = 150;
 		InGameMenuController menu = InGameMenuController.main;
 		// The first dive hits a wall: a crash, no score board before the game over.
@@ -260,6 +285,10 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Engine.RunSeconds(10);
 		Assert.Same(std.sequence.allPlatforms[1].requirements, std.lastJumpScoreData.myRequirements);
 		Assert.Equal(JumpResult.JumpFailedByTrick, std.currentResult);
+		// That platform's own two attempts count afresh: its first failure is no game over.
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		Assert.False(menu.gameOverBoard.submenuActive);
 		AssertNoErrors();
 	}
 
