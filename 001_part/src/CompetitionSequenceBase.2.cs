@@ -98,9 +98,11 @@ public class CompetitionPlatform
 	static public int requirementsIndex
 	{
 		get{
-			// When no value is stored, a new random default is drawn on each read, so the same
-			// index is only returned after RandomizeRequirementsIndex has saved one.
-			return PlayerPrefs.GetInt("PlatformRequirementsIndex", UnityEngine.Random.Range(0, 9999));
+			// When no value is stored yet, one is drawn and saved, so every read returns the same
+			// index until RandomizeRequirementsIndex draws again.
+			if(!PlayerPrefs.HasKey("PlatformRequirementsIndex"))
+				RandomizeRequirementsIndex();
+			return PlayerPrefs.GetInt("PlatformRequirementsIndex");
 		}
 	}
 	

@@ -49,6 +49,11 @@ public class ScoringTests : SceneTest
 		Assert.Equal(360, r.spinRequired);
 		r.requiredCWLevel = 0;
 		Assert.Equal(0, r.spinRequired);
+
+		// With no index saved yet, every read of a platform's requirements gives the same set.
+		CompetitionPlatform platform = new CompetitionPlatform { allRequirements = new[] { r, Header(), new ScoreRequirements(), new ScoreRequirements() } };
+		ScoreRequirements first = platform.requirements;
+		Assert.All(Enumerable.Range(0, 8), i => Assert.Same(first, platform.requirements));
 	}
 
 	[Fact]
