@@ -770,10 +770,11 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
         {
             yield return 0;
         }
-        ScoreRequirements jumpReqs = LiveSpinMeter.main.displayingRequirements;
+        // This dive's own requirements: the meter's are left over from the last spin dive.
+        ScoreRequirements jumpReqs = cachedJumpRequirements;
         // The spin meter stays hidden for smash, belly-flop and head-popoff dives even when a spin
         // is required.
-        if (hasCompetitionStarted && jumpReqs.requireSpinTrick && current.DiveSupportsLiveSpinMeter())
+        if (hasCompetitionStarted && jumpReqs != null && jumpReqs.requireSpinTrick && current.DiveSupportsLiveSpinMeter())
         {
             LiveSpinMeter.main.mySubmenuController.submenuActive = true;
         }

@@ -51,16 +51,20 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	[Fact]
 	public void TheStandardCompetitionDivesEachPlatformFromItsOwnStartShowsTheJudgePointsOnTheNeedleAndHandsBackTheWin()
 	{
-		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin(), NoSpin());
+		// The last dive asks no somersault: its flight shows no spin meter.
+		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin(), new ScoreRequirements { spinTrickPointValue = 0, spinRequired = 0 });
 		Make<StartPosition>("P2", new Vector3(-8, 4, 0), StartPositions.main.transform);
 		StartPositions.main.SetAllChildrenHeights();
 		InGameMenuController menu = InGameMenuController.main;
 		var starts = new System.Collections.Generic.List<float>();
+		var meters = new System.Collections.Generic.List<bool>();
 		for (int platform = 0; platform < 3; platform++)
 		{
 			starts.Add(WaitToAim().transform.position.y);
 			DragAndRelease(poolPull);
-			Engine.RunSeconds(10);
+			Engine.RunSeconds(0.5f);
+			meters.Add(LiveSpinMeter.main.mySubmenuController.submenuActive);
+			Engine.RunSeconds(9.5f);
 			if (platform == 0)
 			{
 				Assert.Equal(("30", 262f), (Text(menu.scoreBoard, "Field Judge Points"), menu.GetNeedleAngle()));
@@ -69,13 +73,14 @@ public class CompetitionTests : SceneTest, System.IDisposable
 			menu.PlayButton();
 		}
 		Assert.Equal(new float[] { 9, 1, 5 }, starts);
+		Assert.Equal(new[] { true, true, false }, meters);
 		Engine.RunFrames(5);
 		Assert.True(menu.victoryBoard.submenuActive && std.hasBeenCompleted);
 		menu.PlayButton();
 		Engine.RunSeconds(2);
 		Assert.Equal("Main Menu", Application.loadedLevelName);
 		Assert.True(NewMenuController.displayVictory);
-		Assert.Equal(30000, NewMenuController.displayLastScoreTotal);
+		Assert.Equal(25000, NewMenuController.displayLastScoreTotal);
 		AssertNoErrors();
 	}
 
