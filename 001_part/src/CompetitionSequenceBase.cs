@@ -1165,8 +1165,7 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 				
 				if(currentTutorialAction.autoAdvanceAfterTime > 0.0f)
 				{
-					// This timer is never cancelled, so if the action finishes early by tap it can
-					// complete the next action too.
+					// Cancelled once the action completes, so an early tap leaves no timer for the next.
 					this.Invoke("CompleteLastActionDialog", currentTutorialAction.autoAdvanceAfterTime);
 				}
 				if(currentTutorialAction.advanceOnTap)
@@ -1184,6 +1183,7 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 				}
 				
 				//Clean up action
+				CancelInvoke("CompleteLastActionDialog");
 				Dialog.main.DismissActiveDialog();
 				currentTutorialAction.End();
 				

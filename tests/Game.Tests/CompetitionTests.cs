@@ -440,7 +440,8 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Tutorial tutorial = BuildLevel<Tutorial>(ModeType.Tutorial, NoSpin(), NoSpin());
 		tutorial.gameObject.AddComponent<JumppingDialog>().jumpStrings = new[] { "Pull me back and let go!" };
 		CompetitionPlatform first = tutorial.sequence.allPlatforms[0];
-		first.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Welcome to the pool!") } };
+		first.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Welcome to the pool!"), autoAdvanceAfterTime = 2 },
+			new StoryAction { myDialogText = new DialogData("Aim for the oil!") } };
 		first.pauseAfterSeconds1 = 0.3f;
 		first.actionsAfterFirstPause = new[] { new StoryAction { myDialogText = new DialogData("Tap and hold to tuck!") } };
 		Make<LaunchPath>("Launch Path - previous trajectory");
@@ -454,6 +455,10 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		tk2dTextMesh said = Dialog.main.textMesh;
 		Engine.RunSeconds(1);
 		Assert.Equal("Welcome to the pool!", said.text);
+		// Tapped before its two seconds run out, the welcome's timer does not end the next line.
+		Tap();
+		Engine.RunSeconds(2);
+		Assert.Equal("Aim for the oil!", said.text);
 		Assert.False(InGameMenuController.main.ingameButtonsEnabled);
 		Tap();
 		ZombieControl zombie = WaitToAim();
