@@ -530,32 +530,35 @@ public class Tutorial : CompetitionSequenceBase
 	        	lastFrame = Time.realtimeSinceStartup;
 	        	
 	        	// About a quarter second with no touch in total ends the window early and skips
-	        	// the second pause.
+	        	// the second pause; the taps for the rest of the flight still run.
 	        	if (mouseUpTime > 0.25f)
 	        	{
 					Time.timeScale = 1;
-		        	yield break; // most swipes don't happen all at once. They're usually part of a bigger gesture, so we shouldn't stop for them
+		        	break; // most swipes don't happen all at once. They're usually part of a bigger gesture, so we shouldn't stop for them
 	        	}
 	        	
 		        yield return null;
 			}
-			Time.timeScale = 0;
-			
-			
-			// On this platform the tap hint is cleared before the second actions; two frames let
-			// both the submenu and its animation update.
-			if (currentStartIndex == 2)
+			if (mouseUpTime <= 0.25f)
 			{
-				StopCoroutine("ShowTapAnimationAfterLaunching");
-				int ctr = 0;
-				while (ctr < 2)
+				Time.timeScale = 0;
+			
+			
+				// On this platform the tap hint is cleared before the second actions; two frames let
+				// both the submenu and its animation update.
+				if (currentStartIndex == 2)
 				{
-					tapHereAnimation.submenuActive = false;
-					yield return null; // need to go two frames:
-					ctr += 1; // one for submenu to update, another for animation to update
-				}
-			} 
-        	yield return StartCoroutine(RunStoryAction(pause2Actions));
+					StopCoroutine("ShowTapAnimationAfterLaunching");
+					int ctr = 0;
+					while (ctr < 2)
+					{
+						tapHereAnimation.submenuActive = false;
+						yield return null; // need to go two frames:
+						ctr += 1; // one for submenu to update, another for animation to update
+					}
+				} 
+	        	yield return StartCoroutine(RunStoryAction(pause2Actions));
+			}
         }
         // Always restores normal speed so a story action that leaves time frozen cannot freeze the
         // flight.

@@ -444,6 +444,8 @@ public class CompetitionTests : SceneTest, System.IDisposable
 			new StoryAction { myDialogText = new DialogData("Aim for the oil!") } };
 		first.pauseAfterSeconds1 = 0.3f;
 		first.actionsAfterFirstPause = new[] { new StoryAction { myDialogText = new DialogData("Tap and hold to tuck!") } };
+		first.pauseAfterSeconds2 = 1;
+		first.actionsAfterThirdPause = new[] { new StoryAction { myDialogText = new DialogData("Tap to tuck again!") } };
 		Make<LaunchPath>("Launch Path - previous trajectory");
 		Make<SubmenuController>("TutorialTapHere").gameObject.AddComponent<Animation>();
 		Build<TutorialPathTracer>("TutorialDragHere", p =>
@@ -471,6 +473,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Vector3 frozen = zombie.transform.position;
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(frozen, zombie.transform.position);
+		// Let go at once, the hold window ends early, and a later tap still brings the tap lesson.
+		Tap();
+		Engine.RunSeconds(1.5f);
+		Tap();
+		Assert.Equal(("Tap to tuck again!", 0f), (said.text, Time.timeScale));
+		Engine.RunSeconds(0.2f);
 		Tap();
 		Assert.True(Engine.RunUntil(() => !zombie.isInFlight, 300));
 		Assert.Equal(JumpResult.JumpPassed, tutorial.currentResult);
