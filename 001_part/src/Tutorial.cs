@@ -82,6 +82,13 @@ public class Tutorial : CompetitionSequenceBase
 			current.timesBribedThisJump = 0;
 			while (retryingJump)
 			{
+				// BribeToSkipLevel moves currentStartIndex past p while a menu waits; the for loop
+				// then takes up that platform.
+				if (currentStartIndex != p)
+				{
+					p = currentStartIndex - 1;
+					break;
+				}
 				attempts += 1;
 
 				// diveNotInIdealTrajectory set during the flight means the jump was cut short, so
@@ -216,7 +223,7 @@ public class Tutorial : CompetitionSequenceBase
 				
 				if (retryingJump)
 				{										
-					StartPositions.main.ResetZombie(thisPlatform.jumpFrom);
+					StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);
 					tutorialDragger.transform.position = ZombieControl.main.dragStartsFrom.transform.position;
 				}
 				
@@ -224,6 +231,11 @@ public class Tutorial : CompetitionSequenceBase
 
 				// wait one frame and jump to start
 				yield return 0;
+			}
+			// A skipped platform is not passed, so it logs no completion.
+			if (retryingJump)
+			{
+				continue;
 			}
 			
 			Hashtable variables = new Hashtable();
