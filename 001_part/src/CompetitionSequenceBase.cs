@@ -770,10 +770,11 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
         {
             yield return 0;
         }
-        ScoreRequirements jumpReqs = LiveSpinMeter.main.displayingRequirements;
+        // This dive's own requirements: the meter's are left over from the last spin dive.
+        ScoreRequirements jumpReqs = cachedJumpRequirements;
         // The spin meter stays hidden for smash, belly-flop and head-popoff dives even when a spin
         // is required.
-        if (hasCompetitionStarted && jumpReqs.requireSpinTrick && current.DiveSupportsLiveSpinMeter())
+        if (hasCompetitionStarted && jumpReqs != null && jumpReqs.requireSpinTrick && current.DiveSupportsLiveSpinMeter())
         {
             LiveSpinMeter.main.mySubmenuController.submenuActive = true;
         }
@@ -1164,8 +1165,7 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 				
 				if(currentTutorialAction.autoAdvanceAfterTime > 0.0f)
 				{
-					// This timer is never cancelled, so if the action finishes early by tap it can
-					// complete the next action too.
+					// Cancelled once the action completes, so an early tap leaves no timer for the next.
 					this.Invoke("CompleteLastActionDialog", currentTutorialAction.autoAdvanceAfterTime);
 				}
 				if(currentTutorialAction.advanceOnTap)
@@ -1183,6 +1183,7 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 				}
 				
 				//Clean up action
+				CancelInvoke("CompleteLastActionDialog");
 				Dialog.main.DismissActiveDialog();
 				currentTutorialAction.End();
 				

@@ -82,6 +82,13 @@ public class Tutorial : CompetitionSequenceBase
 			current.timesBribedThisJump = 0;
 			while (retryingJump)
 			{
+				// BribeToSkipLevel moves currentStartIndex past p while a menu waits; the for loop
+				// then takes up that platform.
+				if (currentStartIndex != p)
+				{
+					p = currentStartIndex - 1;
+					break;
+				}
 				attempts += 1;
 
 				// diveNotInIdealTrajectory set during the flight means the jump was cut short, so
@@ -216,7 +223,7 @@ public class Tutorial : CompetitionSequenceBase
 				
 				if (retryingJump)
 				{										
-					StartPositions.main.ResetZombie(thisPlatform.jumpFrom);
+					StartPositions.main.ResetZombie(sequence.allPlatforms[currentStartIndex].jumpFrom);
 					tutorialDragger.transform.position = ZombieControl.main.dragStartsFrom.transform.position;
 				}
 				
@@ -224,6 +231,11 @@ public class Tutorial : CompetitionSequenceBase
 
 				// wait one frame and jump to start
 				yield return 0;
+			}
+			// A skipped platform is not passed, so it logs no completion.
+			if (retryingJump)
+			{
+				continue;
 			}
 			
 			Hashtable variables = new Hashtable();
@@ -530,32 +542,35 @@ public class Tutorial : CompetitionSequenceBase
 	        	lastFrame = Time.realtimeSinceStartup;
 	        	
 	        	// About a quarter second with no touch in total ends the window early and skips
-	        	// the second pause.
+	        	// the second pause; the taps for the rest of the flight still run.
 	        	if (mouseUpTime > 0.25f)
 	        	{
 					Time.timeScale = 1;
-		        	yield break; // most swipes don't happen all at once. They're usually part of a bigger gesture, so we shouldn't stop for them
+		        	break; // most swipes don't happen all at once. They're usually part of a bigger gesture, so we shouldn't stop for them
 	        	}
 	        	
 		        yield return null;
 			}
-			Time.timeScale = 0;
-			
-			
-			// On this platform the tap hint is cleared before the second actions; two frames let
-			// both the submenu and its animation update.
-			if (currentStartIndex == 2)
+			if (mouseUpTime <= 0.25f)
 			{
-				StopCoroutine("ShowTapAnimationAfterLaunching");
-				int ctr = 0;
-				while (ctr < 2)
+				Time.timeScale = 0;
+			
+			
+				// On this platform the tap hint is cleared before the second actions; two frames let
+				// both the submenu and its animation update.
+				if (currentStartIndex == 2)
 				{
-					tapHereAnimation.submenuActive = false;
-					yield return null; // need to go two frames:
-					ctr += 1; // one for submenu to update, another for animation to update
-				}
-			} 
-        	yield return StartCoroutine(RunStoryAction(pause2Actions));
+					StopCoroutine("ShowTapAnimationAfterLaunching");
+					int ctr = 0;
+					while (ctr < 2)
+					{
+						tapHereAnimation.submenuActive = false;
+						yield return null; // need to go two frames:
+						ctr += 1; // one for submenu to update, another for animation to update
+					}
+				} 
+	        	yield return StartCoroutine(RunStoryAction(pause2Actions));
+			}
         }
         // Always restores normal speed so a story action that leaves time frozen cannot freeze the
         // flight.

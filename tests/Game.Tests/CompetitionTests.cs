@@ -51,16 +51,20 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	[Fact]
 	public void TheStandardCompetitionDivesEachPlatformFromItsOwnStartShowsTheJudgePointsOnTheNeedleAndHandsBackTheWin()
 	{
-		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin(), NoSpin());
+		// The last dive asks no somersault: its flight shows no spin meter.
+		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), NoSpin(), new ScoreRequirements { spinTrickPointValue = 0, spinRequired = 0 });
 		Make<StartPosition>("P2", new Vector3(-8, 4, 0), StartPositions.main.transform);
 		StartPositions.main.SetAllChildrenHeights();
 		InGameMenuController menu = InGameMenuController.main;
 		var starts = new System.Collections.Generic.List<float>();
+		var meters = new System.Collections.Generic.List<bool>();
 		for (int platform = 0; platform < 3; platform++)
 		{
 			starts.Add(WaitToAim().transform.position.y);
 			DragAndRelease(poolPull);
-			Engine.RunSeconds(10);
+			Engine.RunSeconds(0.5f);
+			meters.Add(LiveSpinMeter.main.mySubmenuController.submenuActive);
+			Engine.RunSeconds(9.5f);
 			if (platform == 0)
 			{
 				Assert.Equal(("30", 262f), (Text(menu.scoreBoard, "Field Judge Points"), menu.GetNeedleAngle()));
@@ -69,13 +73,14 @@ public class CompetitionTests : SceneTest, System.IDisposable
 			menu.PlayButton();
 		}
 		Assert.Equal(new float[] { 9, 1, 5 }, starts);
+		Assert.Equal(new[] { true, true, false }, meters);
 		Engine.RunFrames(5);
 		Assert.True(menu.victoryBoard.submenuActive && std.hasBeenCompleted);
 		menu.PlayButton();
 		Engine.RunSeconds(2);
 		Assert.Equal("Main Menu", Application.loadedLevelName);
 		Assert.True(NewMenuController.displayVictory);
-		Assert.Equal(30000, NewMenuController.displayLastScoreTotal);
+		Assert.Equal(25000, NewMenuController.displayLastScoreTotal);
 		AssertNoErrors();
 	}
 
@@ -106,6 +111,30 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Assert.Equal("Main Menu", Application.loadedLevelName);
 		Assert.True(NewMenuController.displayVictory);
 		Assert.Equal(2, NewMenuController.displayLastPlatformReached);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ALadderSkipBoughtAfterAFoulStartsTheNextPlatformWithItsOwnWindAndStory()
+	{
+		LadderCompetition ladder = BuildLevel<LadderCompetition>(ModeType.Ladder, NoSpin(), NoSpin());
+		CompetitionPlatform next = ladder.sequence.allPlatforms[1];
+		next.minWind = next.maxWind = 2;
+		next.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Up we go!") } };
+		ladder.totalLives = 0;
+		Score.biscuits = 200;
+		InGameMenuController menu = InGameMenuController.main;
+		Dive(200);
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		menu.StartCoroutine("SwitchBribeButtonRight");
+		Engine.RunSeconds(0.5f);
+		menu.BribeMenu();
+		menu.PlayButton();
+		Engine.RunSeconds(1);
+		Assert.Equal("Up we go!", Dialog.main.textMesh.text);
+		Assert.Equal(2, Wind.main.velocity.x);
 		AssertNoErrors();
 	}
 
@@ -243,6 +272,7 @@ public class CompetitionTests : SceneTest, System.IDisposable
 	{
 		GameCenterBinding.authenticateLocalPlayer();
 		StandardCompetition std = BuildLevel<StandardCompetition>(ModeType.Cup, NoSpin(), new ScoreRequirements { spinRequired = 360, requiredJudgePoints = 20 });
+		std.sequence.allPlatforms[1].maxAttempts = 2;
 		Score.biscuits = 150;
 		InGameMenuController menu = InGameMenuController.main;
 		// The first dive hits a wall: a crash, no score board before the game over.
@@ -293,8 +323,17 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Engine.RunSeconds(10);
 		Assert.Same(std.sequence.allPlatforms[1].requirements, std.lastJumpScoreData.myRequirements);
 		Assert.Equal(JumpResult.JumpFailedByTrick, std.currentResult);
-		// The free offer is accepted and costs nothing.
+		// That platform's own two attempts count afresh: its first failure is no game over.
 		menu.PlayButton();
+		Engine.RunFrames(2);
+		Assert.False(menu.gameOverBoard.submenuActive);
+		// Its second failure is; the free offer is then accepted and costs nothing.
+		WaitToAim();
+		DragAndRelease(poolPull);
+		Engine.RunSeconds(10);
+		menu.PlayButton();
+		Engine.RunFrames(2);
+		Assert.True(menu.gameOverBoard.submenuActive);
 		menu.FreeBribe();
 		Assert.True(menu.bribeAcceptedBoard.submenuActive);
 		Assert.Equal(50, Score.biscuits);
@@ -469,9 +508,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Tutorial tutorial = BuildLevel<Tutorial>(ModeType.Tutorial, NoSpin(), NoSpin());
 		tutorial.gameObject.AddComponent<JumppingDialog>().jumpStrings = new[] { "Pull me back and let go!" };
 		CompetitionPlatform first = tutorial.sequence.allPlatforms[0];
-		first.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Welcome to the pool!") } };
+		first.actionsBeforeJump = new[] { new StoryAction { myDialogText = new DialogData("Welcome to the pool!"), autoAdvanceAfterTime = 2 },
+			new StoryAction { myDialogText = new DialogData("Aim for the oil!") } };
 		first.pauseAfterSeconds1 = 0.3f;
 		first.actionsAfterFirstPause = new[] { new StoryAction { myDialogText = new DialogData("Tap and hold to tuck!") } };
+		first.pauseAfterSeconds2 = 1;
+		first.actionsAfterThirdPause = new[] { new StoryAction { myDialogText = new DialogData("Tap to tuck again!") } };
 		Make<LaunchPath>("Launch Path - previous trajectory");
 		Make<SubmenuController>("TutorialTapHere").gameObject.AddComponent<Animation>();
 		Build<TutorialPathTracer>("TutorialDragHere", p =>
@@ -488,6 +530,10 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		// The one small bubble sits 0.3 + 0.5 x (0.9 - 0.3) of the way from the speaker to the bubble.
 		Assert.Equal(0.6f, bit.transform.localPosition.x / Dialog.main.backgrounds.transform.localPosition.x, 2);
 		Assert.Equal("Welcome to the pool!", said.text);
+		// Tapped before its two seconds run out, the welcome's timer does not end the next line.
+		Tap();
+		Engine.RunSeconds(2);
+		Assert.Equal("Aim for the oil!", said.text);
 		Assert.False(InGameMenuController.main.ingameButtonsEnabled);
 		Tap();
 		ZombieControl zombie = WaitToAim();
@@ -501,6 +547,12 @@ public class CompetitionTests : SceneTest, System.IDisposable
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(frozen, zombie.transform.position);
 		Assert.True(Dialog.main.backgrounds.active);
+		// Let go at once, the hold window ends early, and a later tap still brings the tap lesson.
+		Tap();
+		Engine.RunSeconds(1.5f);
+		Tap();
+		Assert.Equal(("Tap to tuck again!", 0f), (said.text, Time.timeScale));
+		Engine.RunSeconds(0.2f);
 		Tap();
 		Assert.True(Engine.RunUntil(() => !zombie.isInFlight, 300));
 		Assert.Equal(JumpResult.JumpPassed, tutorial.currentResult);
