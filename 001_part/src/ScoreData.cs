@@ -324,8 +324,9 @@ public class ScoreData
 
 	public string ToFileString()
 	{
-		// Only the raw score, height index and height are saved; the judges are not.
-		string retVal = ""+rawScore+","+jumpHeightIndex+","+jumpHeight;
+		// Only the raw score, height index and height are saved; the judges are not. The height
+		// is written with a dot on every device locale, so the comma stays the only separator.
+		string retVal = ""+rawScore+","+jumpHeightIndex+","+jumpHeight.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		return retVal;
 	}
 	public static ScoreData FromFileString(string str)
@@ -339,7 +340,7 @@ public class ScoreData
 		if(tokens.Length>=3)
 		{
 			retVal.jumpHeightIndex = int.Parse(tokens[1]);
-			retVal.jumpHeight = float.Parse(tokens[2]);
+			retVal.jumpHeight = float.Parse(tokens[2], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		return retVal;
 	}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -31,6 +32,17 @@ public class DiveTests : SceneTest
 		Assert.Equal(JumpResult.JumpPassed, dive.competition.currentResult);
 		Assert.Equal(10000, dive.competition.lastJumpScoreData.rawScore);
 		Assert.StartsWith("Mine:10000,0,", PlayerPrefs.GetString("High Scores"));
+		// On a device whose decimal separator is a comma, the height still reads back whole.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Score.allHighScores["Mine"].jumpHeight = 12.5f;
+			Score.SaveHighScores();
+			Score.LoadHighScores();
+			Assert.Equal(12.5f, Score.allHighScores["Mine"].jumpHeight);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 		AssertNoErrors();
 	}
 
