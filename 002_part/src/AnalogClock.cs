@@ -17,8 +17,4 @@ public class AnalogClock : MonoBehaviour
 		minuteHandBase.eulerAngles = new Vector3(0, 0, time.Minute * 6f * -1);
 		secondHandBase.eulerAngles = new Vector3(0, 0, time.Second * 6f * -1);
 	}
-
-	public void Main ()
-	{
-	}
 }

@@ -53,8 +53,4 @@ public class AudioMute : MonoBehaviour
 						AudioListener.volume = 1;
 				}
 		}
-
-		public void Main ()
-		{
-		}
 }

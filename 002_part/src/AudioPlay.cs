@@ -12,8 +12,4 @@ public class AudioPlay : MonoBehaviour
 		{
 				audio.Play ();
 		}
-
-		public void Main ()
-		{
-		}
 }

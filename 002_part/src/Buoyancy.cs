@@ -25,8 +25,4 @@ public class Buoyancy : MonoBehaviour
 			rigidbody.AddForceAtPosition (uplift, actionPoint);
 		}
 	}
-
-	public void Main ()
-	{
-	}
 }

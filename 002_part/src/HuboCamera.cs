@@ -16,8 +16,4 @@ public class HuboCamera : MonoBehaviour
 				// Closes deltaTime*smooth of the gap per frame: about 8% at 60 fps.
 				transform.position = Vector3.Lerp (transform.position, target.position, Time.deltaTime * smooth);
 		}
-
-		public void Main ()
-		{
-		}
 }

@@ -12,8 +12,4 @@ public class SimpleRotation : MonoBehaviour
 		{	// Rotate my game object around its Z axis by rotationSpeed value
 				transform.Rotate (0, 0, Time.deltaTime * rotationSpeed);
 		}
-
-		public void Main ()
-		{
-		}
 }

@@ -20,8 +20,4 @@ public class TimedObjectDestructor : MonoBehaviour
 				}
 				DestroyObject (gameObject);
 		}
-
-		public void Main ()
-		{
-		}
 }
