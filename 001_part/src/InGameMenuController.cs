@@ -1367,9 +1367,8 @@ public class InGameMenuController : MonoBehaviour
 		int boostButtonSpriteID = boostButtonSprite.spriteId;
 		if (boostButtonSpriteID == boostButtonSprite.GetSpriteIdByName("boost1_btn"))
 		{
-			Hashtable table = new Hashtable();
-			table.Add("BoostButton", 1);
-			Hashtable variables = table;
+			Hashtable variables = new Hashtable();
+			variables.Add("BoostButton", 1);
 			StatisticsManager.RegisterEvent("BoostButtonInfoClicked", variables);
 			var parameters = new System.Collections.Generic.Dictionary<string, string>();
 			parameters.Add("BoostButton", "1");
@@ -1390,15 +1389,14 @@ public class InGameMenuController : MonoBehaviour
 		}
 		else if (boostButtonSpriteID == boostButtonSprite.GetSpriteIdByName("boost2_btn"))
 		{
-			Hashtable table2 = new Hashtable();
-			table2.Add("BoostButton", 2);
-			Hashtable variables2 = table2;
+			Hashtable variables = new Hashtable();
+			variables.Add("BoostButton", 2);
 			string flurryBoostLable = "PaidBoostButtonClicked";
 			if (FriendModeWinStreak.main.IsBoostFree())
 			{
 				flurryBoostLable = "FreeBoostButtonClicked";
 			}
-			StatisticsManager.RegisterEvent(flurryBoostLable, variables2);
+			StatisticsManager.RegisterEvent(flurryBoostLable, variables);
 			var parameters = new System.Collections.Generic.Dictionary<string, string>();
 			parameters.Add("BoostButton", "2");
 			FlurryAnalytics.logEventWithParameters(flurryBoostLable, parameters, false);
