@@ -398,18 +398,18 @@ public class InGameMenuController : MonoBehaviour
 	/// the first match wins. Returns null when nothing matches, and callers such as ScoreBoard use
 	/// the result without a null check.
 	/// </summary>
-	public SubmenuController GetBoardByName(string s)
+	public SubmenuController GetBoardByName(string boardName)
 	{
 		foreach (SubmenuController board in allStandardBoards)
 		{
-			if (board && board.gameObject.name.CompareTo(s) == 0)
+			if (board && board.gameObject.name.CompareTo(boardName) == 0)
 			{
 				return board;
 			}
 		}
 		foreach (SubmenuController board in nonStandardBoards)
 		{
-			if (board && board.gameObject.name.CompareTo(s) == 0)
+			if (board && board.gameObject.name.CompareTo(boardName) == 0)
 			{
 				return board;
 			}
@@ -1505,7 +1505,7 @@ public class InGameMenuController : MonoBehaviour
 			}
 			else
 			{
-				int num = FriendModeWinStreak.main.GetNumFriendsToNextLevel();
+				int friendsToNextLevel = FriendModeWinStreak.main.GetNumFriendsToNextLevel();
 				int cost = FriendModeWinStreak.main.GetNextUnlockableFriendBoostPriceBonus();
 				boostUIInvite.SetActiveRecursively(true);
 				boostUIFree.SetActiveRecursively(false);
@@ -1515,7 +1515,7 @@ public class InGameMenuController : MonoBehaviour
 				{
 					// With no more friends needed, the maximum-bonus text shows instead of the
 					// invite panel.
-					if (num == 0)
+					if (friendsToNextLevel == 0)
 					{
 						boostUIInvite.SetActiveRecursively(false);
 						nextLevelData.SetActiveRecursively(true);
@@ -1526,7 +1526,7 @@ public class InGameMenuController : MonoBehaviour
 						boostUIInvite.SetActiveRecursively(true);
 						nextLevelData.SetActiveRecursively(false);
 						maxBonusReachedData.SetActiveRecursively(true);
-						boostBoard.SetBoardFieldText("BoostModeNextFriendBonusRequirement", num, true);
+						boostBoard.SetBoardFieldText("BoostModeNextFriendBonusRequirement", friendsToNextLevel, true);
 						boostBoard.SetBoardFieldText("BoostModeNextFriendBonus", cost, true);
 					}
 				}
@@ -2057,8 +2057,8 @@ public class InGameMenuController : MonoBehaviour
 		{
 			yield return 0;
 		}
-		UnityEngine.Object temp = UnityEngine.Object.Instantiate(newBestScoreParticlesPrefab, spriteNewBestScore.transform.position, Quaternion.identity);
-		Destroy(temp, 5f);
+		UnityEngine.Object stars = UnityEngine.Object.Instantiate(newBestScoreParticlesPrefab, spriteNewBestScore.transform.position, Quaternion.identity);
+		Destroy(stars, 5f);
 	}
 	public void BribeMenu() {
 		BribeMenu(false);
@@ -2100,12 +2100,12 @@ public class InGameMenuController : MonoBehaviour
 				FriendModeWinStreak.main.ResetWinStreak();
 			}
 			HideBribeButton();
-			int tt = PlayerPrefs.GetInt("TotalTimesBribed", 0);
-			tt = tt + 1;
-			PlayerPrefs.SetInt("TotalTimesBribed", tt);
+			int totalTimesBribed = PlayerPrefs.GetInt("TotalTimesBribed", 0);
+			totalTimesBribed = totalTimesBribed + 1;
+			PlayerPrefs.SetInt("TotalTimesBribed", totalTimesBribed);
 			AchievementManager.LogAchievement(Achievement.NibbleThat);
 			// HighRoller is logged from the 51st bribe on, and on every bribe after that.
-			if (tt > 50)
+			if (totalTimesBribed > 50)
 			{
 				AchievementManager.LogAchievement(Achievement.HighRoller);
 			}
@@ -2184,9 +2184,9 @@ public class InGameMenuController : MonoBehaviour
 		SetBoardFieldText(board, "Field Judge Points", lastRevealedScore.totalJudgeScore, true);
 		
 		// Total = current score + last raw score + streak bonus. Example: 100 + 25 + 10 = 135.
-		int num = friendModeCompetition.GetCurrentScore() + lastRevealedScore.rawScore;
-		num += FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
-		SetBoardFieldText(board, "Field Score Total", (num), true);
+		int scoreTotal = friendModeCompetition.GetCurrentScore() + lastRevealedScore.rawScore;
+		scoreTotal += FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
+		SetBoardFieldText(board, "Field Score Total", (scoreTotal), true);
 		
 		SetBoardFieldText(board, "FriendWinStrakeFiels", FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore), true);
 		
