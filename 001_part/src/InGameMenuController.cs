@@ -1509,23 +1509,23 @@ public class InGameMenuController : MonoBehaviour
 				int cost = FriendModeWinStreak.main.GetNextUnlockableFriendBoostPriceBonus();
 				boostUIInvite.SetActiveRecursively(true);
 				boostUIFree.SetActiveRecursively(false);
-				GameObject nextLevelData = GameObject.Find("MaximumBonusReachedText");
-				GameObject maxBonusReachedData = GameObject.Find("BoostMenuInviteText");
-				if (nextLevelData && maxBonusReachedData)
+				GameObject maxBonusReachedText = GameObject.Find("MaximumBonusReachedText");
+				GameObject inviteText = GameObject.Find("BoostMenuInviteText");
+				if (maxBonusReachedText && inviteText)
 				{
 					// With no more friends needed, the maximum-bonus text shows instead of the
 					// invite panel.
 					if (friendsToNextLevel == 0)
 					{
 						boostUIInvite.SetActiveRecursively(false);
-						nextLevelData.SetActiveRecursively(true);
-						maxBonusReachedData.SetActiveRecursively(false);
+						maxBonusReachedText.SetActiveRecursively(true);
+						inviteText.SetActiveRecursively(false);
 					}
 					else
 					{
 						boostUIInvite.SetActiveRecursively(true);
-						nextLevelData.SetActiveRecursively(false);
-						maxBonusReachedData.SetActiveRecursively(true);
+						maxBonusReachedText.SetActiveRecursively(false);
+						inviteText.SetActiveRecursively(true);
 						boostBoard.SetBoardFieldText("BoostModeNextFriendBonusRequirement", friendsToNextLevel, true);
 						boostBoard.SetBoardFieldText("BoostModeNextFriendBonus", cost, true);
 					}
@@ -1595,15 +1595,15 @@ public class InGameMenuController : MonoBehaviour
 		fbLeaderboard.submenuActive = true;
 
 		// The shown score includes the win-streak bonus of the last revealed jump.
-		int currentScoreMultiplied = currentScore + FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
+		int currentScoreWithBonus = currentScore + FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
 
 		if (lastDive)
 		{
-			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreMultiplied, CompetitionSequenceBase.current.sequence.allPlatforms.Length - 1, CompetitionSequenceBase.current.sequence.allPlatforms.Length, true);
+			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreWithBonus, CompetitionSequenceBase.current.sequence.allPlatforms.Length - 1, CompetitionSequenceBase.current.sequence.allPlatforms.Length, true);
 		}
 		else
 		{
-			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreMultiplied, diveIndex, CompetitionSequenceBase.current.sequence.allPlatforms.Length, false);
+			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreWithBonus, diveIndex, CompetitionSequenceBase.current.sequence.allPlatforms.Length, false);
 		}
 		ingameSpinMeter.submenuActive = false;
 		defeatLable.submenuActive = false;
