@@ -398,18 +398,18 @@ public class InGameMenuController : MonoBehaviour
 	/// the first match wins. Returns null when nothing matches, and callers such as ScoreBoard use
 	/// the result without a null check.
 	/// </summary>
-	public SubmenuController GetBoardByName(string s)
+	public SubmenuController GetBoardByName(string boardName)
 	{
 		foreach (SubmenuController board in allStandardBoards)
 		{
-			if (board && board.gameObject.name.CompareTo(s) == 0)
+			if (board && board.gameObject.name.CompareTo(boardName) == 0)
 			{
 				return board;
 			}
 		}
 		foreach (SubmenuController board in nonStandardBoards)
 		{
-			if (board && board.gameObject.name.CompareTo(s) == 0)
+			if (board && board.gameObject.name.CompareTo(boardName) == 0)
 			{
 				return board;
 			}
@@ -1367,9 +1367,8 @@ public class InGameMenuController : MonoBehaviour
 		int boostButtonSpriteID = boostButtonSprite.spriteId;
 		if (boostButtonSpriteID == boostButtonSprite.GetSpriteIdByName("boost1_btn"))
 		{
-			Hashtable table = new Hashtable();
-			table.Add("BoostButton", 1);
-			Hashtable variables = table;
+			Hashtable variables = new Hashtable();
+			variables.Add("BoostButton", 1);
 			StatisticsManager.RegisterEvent("BoostButtonInfoClicked", variables);
 			var parameters = new System.Collections.Generic.Dictionary<string, string>();
 			parameters.Add("BoostButton", "1");
@@ -1390,15 +1389,14 @@ public class InGameMenuController : MonoBehaviour
 		}
 		else if (boostButtonSpriteID == boostButtonSprite.GetSpriteIdByName("boost2_btn"))
 		{
-			Hashtable table2 = new Hashtable();
-			table2.Add("BoostButton", 2);
-			Hashtable variables2 = table2;
+			Hashtable variables = new Hashtable();
+			variables.Add("BoostButton", 2);
 			string flurryBoostLable = "PaidBoostButtonClicked";
 			if (FriendModeWinStreak.main.IsBoostFree())
 			{
 				flurryBoostLable = "FreeBoostButtonClicked";
 			}
-			StatisticsManager.RegisterEvent(flurryBoostLable, variables2);
+			StatisticsManager.RegisterEvent(flurryBoostLable, variables);
 			var parameters = new System.Collections.Generic.Dictionary<string, string>();
 			parameters.Add("BoostButton", "2");
 			FlurryAnalytics.logEventWithParameters(flurryBoostLable, parameters, false);
@@ -1507,28 +1505,28 @@ public class InGameMenuController : MonoBehaviour
 			}
 			else
 			{
-				int num = FriendModeWinStreak.main.GetNumFriendsToNextLevel();
+				int friendsToNextLevel = FriendModeWinStreak.main.GetNumFriendsToNextLevel();
 				int cost = FriendModeWinStreak.main.GetNextUnlockableFriendBoostPriceBonus();
 				boostUIInvite.SetActiveRecursively(true);
 				boostUIFree.SetActiveRecursively(false);
-				GameObject nextLevelData = GameObject.Find("MaximumBonusReachedText");
-				GameObject maxBonusReachedData = GameObject.Find("BoostMenuInviteText");
-				if (nextLevelData && maxBonusReachedData)
+				GameObject maxBonusReachedText = GameObject.Find("MaximumBonusReachedText");
+				GameObject inviteText = GameObject.Find("BoostMenuInviteText");
+				if (maxBonusReachedText && inviteText)
 				{
 					// With no more friends needed, the maximum-bonus text shows instead of the
 					// invite panel.
-					if (num == 0)
+					if (friendsToNextLevel == 0)
 					{
 						boostUIInvite.SetActiveRecursively(false);
-						nextLevelData.SetActiveRecursively(true);
-						maxBonusReachedData.SetActiveRecursively(false);
+						maxBonusReachedText.SetActiveRecursively(true);
+						inviteText.SetActiveRecursively(false);
 					}
 					else
 					{
 						boostUIInvite.SetActiveRecursively(true);
-						nextLevelData.SetActiveRecursively(false);
-						maxBonusReachedData.SetActiveRecursively(true);
-						boostBoard.SetBoardFieldText("BoostModeNextFriendBonusRequirement", num, true);
+						maxBonusReachedText.SetActiveRecursively(false);
+						inviteText.SetActiveRecursively(true);
+						boostBoard.SetBoardFieldText("BoostModeNextFriendBonusRequirement", friendsToNextLevel, true);
 						boostBoard.SetBoardFieldText("BoostModeNextFriendBonus", cost, true);
 					}
 				}
@@ -1597,15 +1595,15 @@ public class InGameMenuController : MonoBehaviour
 		fbLeaderboard.submenuActive = true;
 
 		// The shown score includes the win-streak bonus of the last revealed jump.
-		int currentScoreMultiplied = currentScore + FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
+		int currentScoreWithBonus = currentScore + FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
 
 		if (lastDive)
 		{
-			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreMultiplied, CompetitionSequenceBase.current.sequence.allPlatforms.Length - 1, CompetitionSequenceBase.current.sequence.allPlatforms.Length, true);
+			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreWithBonus, CompetitionSequenceBase.current.sequence.allPlatforms.Length - 1, CompetitionSequenceBase.current.sequence.allPlatforms.Length, true);
 		}
 		else
 		{
-			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreMultiplied, diveIndex, CompetitionSequenceBase.current.sequence.allPlatforms.Length, false);
+			fbLeaderboard.GetComponentInChildren<FacebookPage>().UpdatePageInGame(currentScoreWithBonus, diveIndex, CompetitionSequenceBase.current.sequence.allPlatforms.Length, false);
 		}
 		ingameSpinMeter.submenuActive = false;
 		defeatLable.submenuActive = false;
@@ -2059,8 +2057,8 @@ public class InGameMenuController : MonoBehaviour
 		{
 			yield return 0;
 		}
-		UnityEngine.Object temp = UnityEngine.Object.Instantiate(newBestScoreParticlesPrefab, spriteNewBestScore.transform.position, Quaternion.identity);
-		Destroy(temp, 5f);
+		UnityEngine.Object stars = UnityEngine.Object.Instantiate(newBestScoreParticlesPrefab, spriteNewBestScore.transform.position, Quaternion.identity);
+		Destroy(stars, 5f);
 	}
 	public void BribeMenu() {
 		BribeMenu(false);
@@ -2102,12 +2100,12 @@ public class InGameMenuController : MonoBehaviour
 				FriendModeWinStreak.main.ResetWinStreak();
 			}
 			HideBribeButton();
-			int tt = PlayerPrefs.GetInt("TotalTimesBribed", 0);
-			tt = tt + 1;
-			PlayerPrefs.SetInt("TotalTimesBribed", tt);
+			int totalTimesBribed = PlayerPrefs.GetInt("TotalTimesBribed", 0);
+			totalTimesBribed = totalTimesBribed + 1;
+			PlayerPrefs.SetInt("TotalTimesBribed", totalTimesBribed);
 			AchievementManager.LogAchievement(Achievement.NibbleThat);
 			// HighRoller is logged from the 51st bribe on, and on every bribe after that.
-			if (tt > 50)
+			if (totalTimesBribed > 50)
 			{
 				AchievementManager.LogAchievement(Achievement.HighRoller);
 			}
@@ -2186,9 +2184,9 @@ public class InGameMenuController : MonoBehaviour
 		SetBoardFieldText(board, "Field Judge Points", lastRevealedScore.totalJudgeScore, true);
 		
 		// Total = current score + last raw score + streak bonus. Example: 100 + 25 + 10 = 135.
-		int num = friendModeCompetition.GetCurrentScore() + lastRevealedScore.rawScore;
-		num += FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
-		SetBoardFieldText(board, "Field Score Total", (num), true);
+		int scoreTotal = friendModeCompetition.GetCurrentScore() + lastRevealedScore.rawScore;
+		scoreTotal += FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore);
+		SetBoardFieldText(board, "Field Score Total", (scoreTotal), true);
 		
 		SetBoardFieldText(board, "FriendWinStrakeFiels", FriendModeWinStreak.CalculateScoreBonus(lastRevealedScore), true);
 		
