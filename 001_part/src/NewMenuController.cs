@@ -1358,7 +1358,7 @@ public class NewMenuController : MonoBehaviour {
         proceedToNextDialogItem = true;
     }
 	
-	public void OpenPostgameMenu(CompetitionSequenceBase myCollectionInfo){
+	public void OpenPostgameMenu(CompetitionSequenceBase sequence){
 		SpinnyBoard3D.main.RenderToFrontBuffer(levelMap.gameObject);
 		levelMapSubmenu.submenuActive = false;
 		levelUpSubmenu.submenuActive = false;
@@ -1369,8 +1369,8 @@ public class NewMenuController : MonoBehaviour {
 		facebookPregameSubmenu.submenuActive = false;
 		levelPregameSubmenu.submenuActive = true;
 		isPostgame = true;
-		displayingSequenceCollection = myCollectionInfo.mySequenceCollection;
-		displayingSequence = myCollectionInfo;
+		displayingSequenceCollection = sequence.mySequenceCollection;
+		displayingSequence = sequence;
 		SetRightSideMenuAndFields(false);
 		if(displayingSequence){
 			displayingSequence.SetMainMenuFields();
