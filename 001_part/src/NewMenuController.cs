@@ -1690,7 +1690,6 @@ public class NewMenuController : MonoBehaviour {
 		
 		int _startIndex = _diveOffset * 5;
 		for(int i = _startIndex; i < _startIndex + 4; i++){
-			CompetitionSequenceBase _dive = sc.sequences[i];
 			// Results come from the PlayerPrefs flags written by SaveDailyDiveStatus, so a dive
 			// with no saved result counts as lost.
 			bool _victory = WasDailyDiveIndexVictorious(i);
