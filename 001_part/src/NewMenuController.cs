@@ -1347,8 +1347,8 @@ public class NewMenuController : MonoBehaviour {
             // After a conversation the next-dialog button is greyed out and turned off. It is
             // found by name, so only one "Next Dialog Button" may be active.
             GameObject dialogButton = GameObject.Find("Next Dialog Button");
-            tk2dSprite dialogButtonColor = dialogButton.GetComponent<tk2dSprite>();
-            dialogButtonColor.spriteId = dialogButtonColor.GetSpriteIdByName("Conversation_button_Gray");
+            tk2dSprite dialogButtonSprite = dialogButton.GetComponent<tk2dSprite>();
+            dialogButtonSprite.spriteId = dialogButtonSprite.GetSpriteIdByName("Conversation_button_Gray");
             dialogButton.animation.Stop();
             dialogButton.collider.enabled = false;
         }
@@ -1824,11 +1824,11 @@ public class NewMenuController : MonoBehaviour {
 	public IEnumerator SubtractFromDailyTotal(SubmenuController smc, int rewardRemaining, int rewardPerDive){
 		GameObject go = GameObject.Find("Field Braincake Reward Subtract");
 		go.renderer.enabled = true;
-		tk2dTextMesh spr = go.GetComponent<tk2dTextMesh>();
-        spr.text = "-" + rewardPerDive;
-		Color c = spr.color;
+		tk2dTextMesh subtractText = go.GetComponent<tk2dTextMesh>();
+        subtractText.text = "-" + rewardPerDive;
+		Color c = subtractText.color;
 		c.a = 0f;
-		spr.color = c;
+		subtractText.color = c;
         yield return new WaitForSeconds(2f);
         smc.SetBoardFieldText("Field Braincake Reward", rewardRemaining, false);
 		
@@ -1839,16 +1839,16 @@ public class NewMenuController : MonoBehaviour {
 		// Color.Lerp clamps t to 1, so the label is fully opaque after one second and holds until
 		// the loop ends at 3 seconds.
 		for(float t = 0f; t < 3f; t += Time.deltaTime){
-            spr.color = Color.Lerp(c, cShow, t);
+            subtractText.color = Color.Lerp(c, cShow, t);
 			yield return null;
 		}
-        spr.color = cShow;
+        subtractText.color = cShow;
         yield return new WaitForSeconds(1f);
         for (float t = 0f; t < 2f; t += Time.deltaTime) {
-            spr.color = Color.Lerp(cShow, c, t);
+            subtractText.color = Color.Lerp(cShow, c, t);
             yield return null;
         }
-        spr.color = c;
+        subtractText.color = c;
 	}
 	
 	/// <summary>
