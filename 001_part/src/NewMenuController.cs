@@ -1347,8 +1347,8 @@ public class NewMenuController : MonoBehaviour {
             // After a conversation the next-dialog button is greyed out and turned off. It is
             // found by name, so only one "Next Dialog Button" may be active.
             GameObject dialogButton = GameObject.Find("Next Dialog Button");
-            tk2dSprite dialogButtonColor = dialogButton.GetComponent<tk2dSprite>();
-            dialogButtonColor.spriteId = dialogButtonColor.GetSpriteIdByName("Conversation_button_Gray");
+            tk2dSprite dialogButtonSprite = dialogButton.GetComponent<tk2dSprite>();
+            dialogButtonSprite.spriteId = dialogButtonSprite.GetSpriteIdByName("Conversation_button_Gray");
             dialogButton.animation.Stop();
             dialogButton.collider.enabled = false;
         }
@@ -1358,7 +1358,7 @@ public class NewMenuController : MonoBehaviour {
         proceedToNextDialogItem = true;
     }
 	
-	public void OpenPostgameMenu(CompetitionSequenceBase myCollectionInfo){
+	public void OpenPostgameMenu(CompetitionSequenceBase sequence){
 		SpinnyBoard3D.main.RenderToFrontBuffer(levelMap.gameObject);
 		levelMapSubmenu.submenuActive = false;
 		levelUpSubmenu.submenuActive = false;
@@ -1369,8 +1369,8 @@ public class NewMenuController : MonoBehaviour {
 		facebookPregameSubmenu.submenuActive = false;
 		levelPregameSubmenu.submenuActive = true;
 		isPostgame = true;
-		displayingSequenceCollection = myCollectionInfo.mySequenceCollection;
-		displayingSequence = myCollectionInfo;
+		displayingSequenceCollection = sequence.mySequenceCollection;
+		displayingSequence = sequence;
 		SetRightSideMenuAndFields(false);
 		if(displayingSequence){
 			displayingSequence.SetMainMenuFields();
@@ -1690,7 +1690,6 @@ public class NewMenuController : MonoBehaviour {
 		
 		int _startIndex = _diveOffset * 5;
 		for(int i = _startIndex; i < _startIndex + 4; i++){
-			CompetitionSequenceBase _dive = sc.sequences[i];
 			// Results come from the PlayerPrefs flags written by SaveDailyDiveStatus, so a dive
 			// with no saved result counts as lost.
 			bool _victory = WasDailyDiveIndexVictorious(i);
@@ -1825,11 +1824,11 @@ public class NewMenuController : MonoBehaviour {
 	public IEnumerator SubtractFromDailyTotal(SubmenuController smc, int rewardRemaining, int rewardPerDive){
 		GameObject go = GameObject.Find("Field Braincake Reward Subtract");
 		go.renderer.enabled = true;
-		tk2dTextMesh spr = go.GetComponent<tk2dTextMesh>();
-        spr.text = "-" + rewardPerDive;
-		Color c = spr.color;
+		tk2dTextMesh subtractText = go.GetComponent<tk2dTextMesh>();
+        subtractText.text = "-" + rewardPerDive;
+		Color c = subtractText.color;
 		c.a = 0f;
-		spr.color = c;
+		subtractText.color = c;
         yield return new WaitForSeconds(2f);
         smc.SetBoardFieldText("Field Braincake Reward", rewardRemaining, false);
 		
@@ -1840,16 +1839,16 @@ public class NewMenuController : MonoBehaviour {
 		// Color.Lerp clamps t to 1, so the label is fully opaque after one second and holds until
 		// the loop ends at 3 seconds.
 		for(float t = 0f; t < 3f; t += Time.deltaTime){
-            spr.color = Color.Lerp(c, cShow, t);
+            subtractText.color = Color.Lerp(c, cShow, t);
 			yield return null;
 		}
-        spr.color = cShow;
+        subtractText.color = cShow;
         yield return new WaitForSeconds(1f);
         for (float t = 0f; t < 2f; t += Time.deltaTime) {
-            spr.color = Color.Lerp(cShow, c, t);
+            subtractText.color = Color.Lerp(cShow, c, t);
             yield return null;
         }
-        spr.color = c;
+        subtractText.color = c;
 	}
 	
 	/// <summary>
