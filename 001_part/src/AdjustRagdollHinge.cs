@@ -112,11 +112,6 @@ public class HingeProperties
 	public float maxLimit = 180;
 	public float breakForceMinimum=Mathf.Infinity;
 	public float breakForceMaximum=Mathf.Infinity;
-
-	public HingeProperties()
-	{
-
-	}
 	public void ApplyToJoint(HingeJoint hj)
 	{
 		if(hj==null)

@@ -7,10 +7,6 @@ public class CheckboxButton : MonoBehaviour
 	private bool isChanged = false;
 	public string dataID = string.Empty;
 	
-	public CheckboxButton ()
-	{
-	}
-	
 	void Start ()
 	{
 		Refresh();

@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class DestroyWhenOffScreen : MonoBehaviour
 {
-	public DestroyWhenOffScreen ()
-	{
-	}
-	
 	void Update ()
 	{
 		// Removes the object as soon as its position leaves the screen rectangle on any side.

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 
 public class GameConfig : MonoBehaviour
 {
-	public GameConfig ()
-	{
-	}
-	
 	/// <summary>
 	/// The dictionary is static, so values outlive scene loads and every instance shares them.
 	/// </summary>

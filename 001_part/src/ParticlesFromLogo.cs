@@ -1,9 +1,6 @@
 using UnityEngine;
 
 public class ParticlesFromLogo : MonoBehaviour {
-	public ParticlesFromLogo() {
-	}
-	
 	void Start () {
 	}
 	

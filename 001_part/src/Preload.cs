@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class Preload : MonoBehaviour
 {
-	public Preload ()
-	{
-	}
-	
 	void Start ()
 	{
 		// Chooses 2x assets for screens at least 2048 pixels on either side, 1x otherwise, before

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 
 public class RemoveIf : MonoBehaviour
 {
-	public RemoveIf ()
-	{
-	}
-	
 	public static List<RemoveIf> removeables = new List<RemoveIf>();
 	/// <summary>
 	/// Once set, RemoveAll does nothing for the rest of the session.

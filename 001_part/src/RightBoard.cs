@@ -4,8 +4,6 @@ public class RightBoard : MonoBehaviour {
 
     public GameObject nextButton;
     public GameObject nextConversationButton;
-
-	public RightBoard () {}
 	
 	
 }

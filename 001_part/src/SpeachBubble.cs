@@ -10,8 +10,6 @@ public class SpeachBubble : MonoBehaviour {
 	
 	public bool reversePointers = false;
 	
-	public SpeachBubble () {}
-	
 	// Use this for initialization
 	void Start () {
 		transform.localScale = Vector3.zero;

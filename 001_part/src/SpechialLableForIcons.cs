@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class SpechialLableForIcons : MonoBehaviour {
 
-	public SpechialLableForIcons () {}
 	// Use this for initialization
 	void Start () {
 
