@@ -135,6 +135,6 @@ public class HingeProperties
 
 		// Break force is chosen at random within the range on every apply. With the default range
 		// it is Infinity, so the joint never breaks.
-		hj.breakForce = Random.Range((float)breakForceMinimum, (float)breakForceMaximum);
+		hj.breakForce = Random.Range(breakForceMinimum, breakForceMaximum);
 	}
 }

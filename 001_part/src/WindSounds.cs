@@ -23,7 +23,7 @@ public class WindSounds : MonoBehaviour
 			GameObject audioContainer = new GameObject("Wind Sound (" + allSounds[i].clip.name + ")");
 			audioContainer.transform.parent = transform;
 			audioContainer.transform.localPosition = Vector3.zero;
-			allSoundSources[i] = (AudioSource)audioContainer.AddComponent<AudioSource>();
+			allSoundSources[i] = audioContainer.AddComponent<AudioSource>();
 			allSoundSources[i].clip = allSounds[i].clip;
 			allSoundSources[i].rolloffMode = AudioRolloffMode.Linear;
 			// A large minDistance with linear rolloff keeps these child sources at full loudness
