@@ -77,10 +77,10 @@ public class SendMessagePopup : MonoBehaviour {
 		return fFriend;
 	}
 	
-	FacebookFriend GetFacebookFriendFromMail(FacebookGift.FacebookMessage m) {
+	FacebookFriend GetFacebookFriendFromMail(FacebookGift.FacebookMessage message) {
 		FacebookFriend fFriend = GetFakeFacebookFriend();
 		
-		fFriend.friendName = m.messageText;
+		fFriend.friendName = message.messageText;
 		return fFriend;
 	}
 	
@@ -94,11 +94,7 @@ public class SendMessagePopup : MonoBehaviour {
 	}
 	
 	List<string> GetCheckedFriendIDs() {
-		CheckboxButton[] checkboxes;
-
-		checkboxes = friendList.GetComponentsInChildren<CheckboxButton>();
-		
-		int count = 0;
+		CheckboxButton[] checkboxes = friendList.GetComponentsInChildren<CheckboxButton>();
 		
 		List<string> friendIds = new List<string>();
 		
@@ -108,9 +104,7 @@ public class SendMessagePopup : MonoBehaviour {
 			
 			FacebookFriendRow fRow = btn.transform.parent.GetComponent<FacebookFriendRow>();
 			
-			string id = fRow.dataId;
-			
-			friendIds.Add(id);
+			friendIds.Add(fRow.dataId);
 		}
 		
 		return friendIds;
