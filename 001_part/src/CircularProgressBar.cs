@@ -11,12 +11,12 @@ public class CircularProgressBar : MonoBehaviour
 	}
 	
 	
-	public void SetProgress( float v )
+	public void SetProgress( float progress )
 	{
 		float bar = 0f;
-		// Halving maps v of 0 to 2 onto a texture offset of 0 to 1, for example v 1 gives offset
-		// 0.5.
-		bar = Mathf.Clamp01(v / 2f);
+		// Halving maps progress of 0 to 2 onto a texture offset of 0 to 1, for example progress 1
+		// gives offset 0.5.
+		bar = Mathf.Clamp01(progress / 2f);
 		renderer.material.mainTextureOffset = new Vector2(bar , 0f);
 	}
 }

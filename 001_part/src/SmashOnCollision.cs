@@ -54,8 +54,8 @@ public class SmashOnCollision : MonoBehaviour
 		{
 			// The speed runs from the lesser threshold to the destruction threshold, so with
 			// thresholds 1 and 5 a speed of 3 gives half way between the volumes.
-			float p = (Mathf.Sqrt(relativeVelocitySqrMag) - lesserSoundForceMinimum) / (destructionForce - lesserSoundForceMinimum);
-			MyPlayClipAtPoint(lesserImpactSound, this.transform.position, 10f, Mathf.Lerp(lesserSoundVolumeMin, lesserSoundVolumeMax, p));
+			float speedFraction = (Mathf.Sqrt(relativeVelocitySqrMag) - lesserSoundForceMinimum) / (destructionForce - lesserSoundForceMinimum);
+			MyPlayClipAtPoint(lesserImpactSound, this.transform.position, 10f, Mathf.Lerp(lesserSoundVolumeMin, lesserSoundVolumeMax, speedFraction));
 			if(spawnObjectOnLesserImpact)
 			{
 				Instantiate(spawnObjectOnLesserImpact, transform.position, Quaternion.identity);

@@ -43,7 +43,7 @@ public class WindSounds : MonoBehaviour
 			if(allSounds[i].clip != null)
 			{
 				bool isZombieInSpeedRange = false;
-				float p = 0f;
+				float speedFraction = 0f;
 				if(ZombieControl.main != null && ZombieControl.main.isInFlight)
 				{
 					float zombieSpeed = ZombieControl.main.rigidbody.velocity.magnitude;
@@ -51,12 +51,12 @@ public class WindSounds : MonoBehaviour
 					{
 						isZombieInSpeedRange = true;
 					}
-					// p is passed to Lerp, which clamps it to 0..1; for a range of 10 to 20, speed
-					// 15 gives p 0.5, halfway between the two volumes.
-					p = (zombieSpeed - allSounds[i].minSpeed) / (allSounds[i].maxSpeed - allSounds[i].minSpeed);
+					// speedFraction is passed to Lerp, which clamps it to 0..1; for a range of 10 to
+					// 20, speed 15 gives speedFraction 0.5, halfway between the two volumes.
+					speedFraction = (zombieSpeed - allSounds[i].minSpeed) / (allSounds[i].maxSpeed - allSounds[i].minSpeed);
 				}
 				
-				float volumeToBeAt = Mathf.Lerp(allSounds[i].clipVolumeAtMin, allSounds[i].clipVolumeAtMax, p);
+				float volumeToBeAt = Mathf.Lerp(allSounds[i].clipVolumeAtMin, allSounds[i].clipVolumeAtMax, speedFraction);
 				// Fading up while in range and down otherwise lets each direction have its own
 				// speed.
 				float rate = isZombieInSpeedRange 
