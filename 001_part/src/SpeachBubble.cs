@@ -58,28 +58,28 @@ public class SpeachBubble : MonoBehaviour {
 	
 	
 	void SetPointer(DialogPlayer player) {
-		Vector3 p = pointer.transform.localPosition;
+		Vector3 position = pointer.transform.localPosition;
 		
 		Vector3 scale = pointer.transform.localScale;
 		
 		if (player == DialogPlayer.Opponent) {
 			if (!reversePointers) {
-				p.x = -0.01710468f;
+				position.x = -0.01710468f;
 				scale.x = Mathf.Abs(scale.x);
 			} else {
-				p.x = 0.8379793f;
+				position.x = 0.8379793f;
 				scale.x = -Mathf.Abs(scale.x);
 			}
 		} else {
 			if (!reversePointers) {
-				p.x = 0.8379793f;
+				position.x = 0.8379793f;
 				scale.x = -Mathf.Abs(scale.x);
 			} else {
-				p.x = -0.01710468f;
+				position.x = -0.01710468f;
 				scale.x = Mathf.Abs(scale.x);
 			}
 		}
-		pointer.transform.localPosition = p;
+		pointer.transform.localPosition = position;
 		pointer.transform.localScale = scale;
 	}
 	

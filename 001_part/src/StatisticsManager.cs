@@ -13,11 +13,11 @@ public class StatisticsManager {
 
 		// The values are joined as key=value pairs, each followed by a comma, in Hashtable
 		// enumeration order, which is not defined.
-		string s = string.Empty;
+		string valuesText = string.Empty;
 		foreach(object key in values.Keys){
-			s = s + key + "=" + values[key] + ",";
+			valuesText = valuesText + key + "=" + values[key] + ",";
 		}
-		UnityEngine.Debug.Log("Register Event: " + message + " Values: " + s);
+		UnityEngine.Debug.Log("Register Event: " + message + " Values: " + valuesText);
 		
 		FuseAPI.RegisterEvent(message, values);
 	}
@@ -26,12 +26,12 @@ public class StatisticsManager {
 	/// The int comes straight from FuseAPI and is passed back to the caller.
 	/// </summary>
 	public static int RegisterEvent(string name, string paramName,string paramValue, Hashtable variables) {
-		string s = string.Empty;
+		string variablesText = string.Empty;
 		foreach(object key in variables.Keys){
-			s = s + key + "=" + variables[key] + ",";
+			variablesText = variablesText + key + "=" + variables[key] + ",";
 		}
 		
-		UnityEngine.Debug.Log("Register Event: " + name + " ParamName:" + paramName + " ParamValue:" + paramValue + " Variables:" +s);
+		UnityEngine.Debug.Log("Register Event: " + name + " ParamName:" + paramName + " ParamValue:" + paramValue + " Variables:" +variablesText);
 		return FuseAPI.RegisterEvent(name, paramName, paramValue, variables);
 	}
 	
