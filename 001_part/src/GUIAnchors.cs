@@ -31,24 +31,24 @@ public class GUIAnchors : MonoBehaviour
 		}
 		else
 		{
-			float compareValue = this.guiVisible ? this.visibleMultiplier : this.invisibleMultiplier;
-			float difference = this.multiplierChangeRate * Time.deltaTime;
+			float targetMultiplier = this.guiVisible ? this.visibleMultiplier : this.invisibleMultiplier;
+			float step = this.multiplierChangeRate * Time.deltaTime;
 			
 			bool changed = true;
 			// Moves toward the target at a fixed rate and snaps once within one step, so the last
 			// frame never overshoots.
-			if ( this.currentMultiplier < compareValue - difference )
+			if ( this.currentMultiplier < targetMultiplier - step )
 			{
-				this.currentMultiplier += difference;
+				this.currentMultiplier += step;
 			}
-			else if ( this.currentMultiplier > compareValue + difference )
+			else if ( this.currentMultiplier > targetMultiplier + step )
 			{
-				this.currentMultiplier -= difference;
+				this.currentMultiplier -= step;
 			}
 			else
 			{
-				changed = this.currentMultiplier != compareValue;
-				this.currentMultiplier = compareValue;
+				changed = this.currentMultiplier != targetMultiplier;
+				this.currentMultiplier = targetMultiplier;
 			}
 			
 			if ( changed )
