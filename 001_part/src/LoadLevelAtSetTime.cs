@@ -53,11 +53,11 @@ public class LoadLevelAtSetTime : MonoBehaviour {
         SuperSonicManager.brandConnectDidFailInitWithErrorEvent += brandConnectDidFailInitWithErrorEvent;
 
         Dictionary<string,object> dict = new Dictionary<string,object>();
-        string appKeyToUseFor = FuseConfig.GetString("SupersonicAppKey", "YOUR_SUPERSONIC_APP_KEY");
+        string supersonicAppKey = FuseConfig.GetString("SupersonicAppKey", "YOUR_SUPERSONIC_APP_KEY");
 
         string advertisingId = EtceteraBinding.advertisingIdentifier();
         Debug.Log ("SUPERSONIC USER ID: " + advertisingId);
-        SuperSonicBinding.initBrandConnect(appKeyToUseFor, advertisingId, dict);
+        SuperSonicBinding.initBrandConnect(supersonicAppKey, advertisingId, dict);
 
         // Ads count as enabled until the campaign callback says otherwise.
         GameConfig.SetConfig ("SupersonicAdsEnabled", true);
