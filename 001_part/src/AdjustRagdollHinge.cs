@@ -112,11 +112,6 @@ public class HingeProperties
 	public float maxLimit = 180;
 	public float breakForceMinimum=Mathf.Infinity;
 	public float breakForceMaximum=Mathf.Infinity;
-
-	public HingeProperties()
-	{
-
-	}
 	public void ApplyToJoint(HingeJoint hj)
 	{
 		if(hj==null)
@@ -140,6 +135,6 @@ public class HingeProperties
 
 		// Break force is chosen at random within the range on every apply. With the default range
 		// it is Infinity, so the joint never breaks.
-		hj.breakForce = Random.Range((float)breakForceMinimum, (float)breakForceMaximum);
+		hj.breakForce = Random.Range(breakForceMinimum, breakForceMaximum);
 	}
 }
