@@ -52,7 +52,7 @@ public class FacebookLeaderboard
     /// </summary>
     int GetScoreFromRawScore (int rawScore)
     {
-        return (int)(UnityEngine.Mathf.FloorToInt (rawScore / 1000.0f));
+        return UnityEngine.Mathf.FloorToInt (rawScore / 1000.0f);
     }
 
 
@@ -164,7 +164,7 @@ public class FacebookLeaderboard
                     }
 
                     // Decoding happens here, so friend.score never carries the level digits.
-                    user.score = (int)(main.GetScoreFromRawScore (score));
+                    user.score = main.GetScoreFromRawScore (score);
                     user.level = main.GetLevelFromRawScore (score);
                     user.displayedScore = user.score;
                 }
@@ -238,11 +238,11 @@ public class FacebookLeaderboard
     // 1 + (N / 100)
     public float GetFriendDiveBiscuitMultiplier ()
     {
-        int x = GetSortedLeaderboard().Count - 1;
-        if (x < 0) {
-			x = 0;		
+        int numFriends = GetSortedLeaderboard().Count - 1;
+        if (numFriends < 0) {
+			numFriends = 0;		
 		}
-        return 1f + ((float)x)/100.0f;
+        return 1f + ((float)numFriends)/100.0f;
     }
 
     // Only friends with the app installed are ranked.
@@ -380,7 +380,6 @@ public class FacebookLeaderboard
 
     public void SaveHighScore (int highScore)
     {
-        bool myBool = true;
         oldHighScore = GetHighScore ();
         if (highScore > oldHighScore)
         {
@@ -413,7 +412,7 @@ public class FacebookLeaderboard
 
         // isTopScore needs the new score above everyone and the old one not already above
         // everyone.
-        isTopScore = (!beatsNoOne) && (beatsAll == myBool);
+        isTopScore = (!beatsNoOne) && beatsAll;
 
 
         // Posted before the local weekly best is updated; postScoreSuccess then resets that key to
@@ -473,8 +472,7 @@ public class FacebookLeaderboard
     public int GetMyRank ()
     {
         List<FacebookFriend> sortedList = GetSortedLeaderboard ();
-        int index = sortedList.IndexOf (GetMe ());
-        return index;
+        return sortedList.IndexOf (GetMe ());
     }
 
     public List<FacebookFriend> GetFourRandomNonInstalledFriends ()
@@ -498,9 +496,9 @@ public class FacebookLeaderboard
             for (int i = 0; i < 4; i++)
             {
                 // The int Range upper bound is exclusive, so any list entry may be picked.
-                int num = UnityEngine.Random.Range (0, nonInstalledFriends.Count);
-                finalList.Add (nonInstalledFriends [num]);
-                nonInstalledFriends.RemoveAt (num);
+                int pick = UnityEngine.Random.Range (0, nonInstalledFriends.Count);
+                finalList.Add (nonInstalledFriends [pick]);
+                nonInstalledFriends.RemoveAt (pick);
             }
             return finalList;
         }
