@@ -423,8 +423,8 @@ public class AgentPage : MonoBehaviour {
 
 		// Mutes only sources that are already playing. The same set is unmuted in TransitionOut,
 		// but only if they are still playing at that point.
-		AudioSource[] stoppedAudioSources = (AudioSource[]) Resources.FindObjectsOfTypeAll(typeof(AudioSource));
-		foreach(AudioSource audioSource in stoppedAudioSources) {
+		AudioSource[] allAudioSources = (AudioSource[]) Resources.FindObjectsOfTypeAll(typeof(AudioSource));
+		foreach(AudioSource audioSource in allAudioSources) {
 			if (audioSource.isPlaying) {
 				audioSource.mute = true;
 			}
@@ -572,8 +572,8 @@ public class AgentPage : MonoBehaviour {
 			audio.Stop();
 		}
 		
-		AudioSource[] stoppedAudioSources = (AudioSource[]) Resources.FindObjectsOfTypeAll(typeof(AudioSource));
-		foreach(AudioSource audioSource in stoppedAudioSources) {
+		AudioSource[] allAudioSources = (AudioSource[]) Resources.FindObjectsOfTypeAll(typeof(AudioSource));
+		foreach(AudioSource audioSource in allAudioSources) {
 			if (audioSource.isPlaying) {
 				audioSource.mute = false;
 			}
@@ -754,12 +754,12 @@ public class AgentPageController : MonoBehaviour {
 			} else if (showStoryPage && CompetitionSequenceBase.GetLastPassedProgressionSequence().postWinAgentPage) {
 				showStoryPage = false;
 		
-				AgentPage postDefeatPage = CompetitionSequenceBase.GetLastPassedProgressionSequence().postWinAgentPage;
-				if (postDefeatPage.name == "FacebookAgentPageStory" && 
+				AgentPage postWinPage = CompetitionSequenceBase.GetLastPassedProgressionSequence().postWinAgentPage;
+				if (postWinPage.name == "FacebookAgentPageStory" && 
 					PlayerPrefs.GetInt("IsPlayerUnderage") == 1)
 					return null;
 				
-				return postDefeatPage;
+				return postWinPage;
 			} else if (showFriendRewardPage) {
 				showFriendRewardPage = false;
 				return GetPageOfType(AgentPageType.FRIEND_REWARD);
@@ -801,7 +801,7 @@ public class AgentPageController : MonoBehaviour {
 		
 		// The time is in whole seconds since 0001-01-01 UTC. It is stored as a string because
 		// PlayerPrefs has no long type.
-		long seconds = Convert.ToInt64(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond);
+		long seconds = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
 		long lastRatingReminder = Convert.ToInt64(PlayerPrefs.GetString("LastRatingReminder", "0"));
 		
 		// The first call starts the clock, so the first reminder comes
@@ -832,7 +832,7 @@ public class AgentPageController : MonoBehaviour {
 	/// Restarts the interval and switches later checks to the recurring delay.
 	/// </summary>
 	public void SawRatingReminder() {
-		long seconds = Convert.ToInt64(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond);
+		long seconds = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
 		PlayerPrefs.SetString("LastRatingReminder", seconds.ToString());
 		PlayerPrefs.SetInt("HasSeenRatingReminder", 1);
 	}
