@@ -389,10 +389,10 @@ public class LevelSelector : MonoBehaviour
         
         // The name is looked up as written in the scene; changing its spelling here breaks the
         // match.
-        GameObject elem = GameObject.Find("Spechial Lable");
-        if(elem != null)
+        GameObject specialLabel = GameObject.Find("Spechial Lable");
+        if(specialLabel != null)
         {
-            elem.SetActiveRecursively(false);
+            specialLabel.SetActiveRecursively(false);
         }
         
         // Called directly so the daily dive state applies on the first frame.
@@ -614,18 +614,18 @@ public class LevelSelector : MonoBehaviour
 
         ModeType destinationSequenceType = CompetitionSequenceBase.GetLastPassedProgressionSequence().nextMode;
 
-        string mapPathExtension = null;
+        string mapPathName = null;
 
         if (sourceSequenceType == ModeType.Boss)
         {
             if (destinationSequenceType == ModeType.Cup)
             {
-                mapPathExtension = "BossToMine";
+                mapPathName = "BossToMine";
             }
 
             if (destinationSequenceType == ModeType.Ladder)
             {
-                mapPathExtension = "BossToLadder";
+                mapPathName = "BossToLadder";
             }
         }
 
@@ -633,12 +633,12 @@ public class LevelSelector : MonoBehaviour
         {
             if (destinationSequenceType == ModeType.Ladder)
             {
-                mapPathExtension = "MineToLadder";
+                mapPathName = "MineToLadder";
             }
 
             if (destinationSequenceType == ModeType.Boss)
             {
-                mapPathExtension = "MineToBoss";
+                mapPathName = "MineToBoss";
             }
         }
 
@@ -646,12 +646,12 @@ public class LevelSelector : MonoBehaviour
         {
             if (destinationSequenceType == ModeType.Cup)
             {
-                mapPathExtension = "LadderToMine";
+                mapPathName = "LadderToMine";
             }
 
             if (destinationSequenceType == ModeType.Boss)
             {
-                mapPathExtension = "LadderToBoss";
+                mapPathName = "LadderToBoss";
             }
         }
 
@@ -659,20 +659,20 @@ public class LevelSelector : MonoBehaviour
         {
             if (destinationSequenceType == ModeType.Cup)
             {
-                mapPathExtension = "TutorialToMine";
+                mapPathName = "TutorialToMine";
             }
 
             if (destinationSequenceType == ModeType.Boss)
             {
-                mapPathExtension = "TutorialToBoss";
+                mapPathName = "TutorialToBoss";
             }
         }
 
-        GameObject elem = GameObject.Find(mapPathExtension);
+        GameObject mapPath = GameObject.Find(mapPathName);
 
-        if (elem != null)
+        if (mapPath != null)
         {
-            return elem.GetComponent<MapPathTracer>();
+            return mapPath.GetComponent<MapPathTracer>();
         }
         else
         {
