@@ -244,12 +244,12 @@ public class SubmenuController : MonoBehaviour
 			audio.ignoreListenerVolume = true;
 	}
 	
-	public void SetMenuActive(bool b)
+	public void SetMenuActive(bool toBeActive)
 	{
 		StopAllCoroutines();
 		isSkippingNextTransition = true;
-		m_active = b;
-		StartCoroutine(SetActivationState(b));
+		m_active = toBeActive;
+		StartCoroutine(SetActivationState(toBeActive));
 	}
 	
 	public bool submenuActive
@@ -416,17 +416,17 @@ public class SubmenuController : MonoBehaviour
 		{
 			foreach (Transform child in parent)
 			{
-				bool canChangeState = false;
+				bool keepsState = false;
 				foreach (Transform t in neverChangeActivationStateOnThese)
 				{
 					if (t == child)
 					{
-						canChangeState = true;
+						keepsState = true;
 						break;
 					}
 				}
 
-				if (child.GetComponent<SubmenuController>() == null && child != parent && !canChangeState)
+				if (child.GetComponent<SubmenuController>() == null && child != parent && !keepsState)
 				{
 					SARAOSHelper(child, toBeActive);
 				}
