@@ -103,8 +103,7 @@ public class SequenceCollection : MonoBehaviour {
         // Only Hours, Minutes and Seconds are formatted, so a span of a day or more loses its
         // whole days; offset 1 stays under 24h.
         TimeSpan timeDifference = GetTimeUntilNextUnlock(1);
-        string timeString = String.Format("{0:00}:{1:00}:{2:00}", timeDifference.Hours, timeDifference.Minutes, timeDifference.Seconds);
-        return timeString;
+        return String.Format("{0:00}:{1:00}:{2:00}", timeDifference.Hours, timeDifference.Minutes, timeDifference.Seconds);
     }
     
     // Hours until the next section of the competition opens
@@ -118,8 +117,7 @@ public class SequenceCollection : MonoBehaviour {
         // Offset 2 can give up to 48h, and the day part is dropped here, so 45h shows as
         // "21:00:00".
         TimeSpan timeDifference = GetTimeUntilNextUnlock(2);
-        string timeString = String.Format("{0:00}:{1:00}:{2:00}", timeDifference.Hours, timeDifference.Minutes, timeDifference.Seconds);
-        return timeString;
+        return String.Format("{0:00}:{1:00}:{2:00}", timeDifference.Hours, timeDifference.Minutes, timeDifference.Seconds);
     }
     
     /// <summary>
@@ -165,11 +163,11 @@ public class SequenceCollection : MonoBehaviour {
         return false;
     }
     
-    public static SequenceCollection FindByDictString(string ds) {
+    public static SequenceCollection FindByDictString(string dictString) {
         // Scans every loaded SequenceCollection each call; the first match wins when keys repeat.
         SequenceCollection[] allSequenceCollections = FindObjectsOfType(typeof(SequenceCollection)) as SequenceCollection[];
         for(int i=0;i<allSequenceCollections.Length;i++) {
-            if(allSequenceCollections[i].myDictString==ds)
+            if(allSequenceCollections[i].myDictString==dictString)
                 return allSequenceCollections[i];
         }
         return null;
@@ -244,10 +242,10 @@ public class SequenceCollection : MonoBehaviour {
     // Use this for initialization
     void Start () {
         
-        CompetitionSequenceBase[] sc = GetComponentsInChildren<CompetitionSequenceBase>();
+        CompetitionSequenceBase[] childSequences = GetComponentsInChildren<CompetitionSequenceBase>();
         // Only warns; sequences added to the hierarchy after population stay unplayable until the
         // array is repopulated.
-        if(sc.Length>sequences.Length) {
+        if(childSequences.Length>sequences.Length) {
             Debug.LogWarning (gameObject.name + ": There are competition sequences in the heirarchy that are not in the array. Select \'Reset\' on the compnent menu.");
         }
     }
