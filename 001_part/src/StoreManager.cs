@@ -117,14 +117,14 @@ public class StoreManager : MonoBehaviour
 		adjustVariables.Add("PlayerLevel", Score.level);
 		StatisticsManager.RegisterEvent("FacebookLikeButtonInStore", adjustVariables);
 		
-		Dictionary<string, string> dic = new Dictionary<string, string>();
-		dic.Add("PurchasesMade", Score.purchasesMade.ToString());
-		dic.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
-		dic.Add("CakesSpent", Score.cakesSpent.ToString());
-		dic.Add("BiscuitBalance",Score.biscuitsRaw.ToString());
-		dic.Add("CakeBalance", Score.cakes.ToString());
-		dic.Add("PlayerLevel", Score.level.ToString());
-		FlurryAnalytics.logEventWithParameters("Facebook Like Button in Store", dic, false);
+		Dictionary<string, string> flurryVariables = new Dictionary<string, string>();
+		flurryVariables.Add("PurchasesMade", Score.purchasesMade.ToString());
+		flurryVariables.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
+		flurryVariables.Add("CakesSpent", Score.cakesSpent.ToString());
+		flurryVariables.Add("BiscuitBalance",Score.biscuitsRaw.ToString());
+		flurryVariables.Add("CakeBalance", Score.cakes.ToString());
+		flurryVariables.Add("PlayerLevel", Score.level.ToString());
+		FlurryAnalytics.logEventWithParameters("Facebook Like Button in Store", flurryVariables, false);
 
 		float startTime = Time.timeSinceLevelLoad; 
 		Application.OpenURL(FuseConfig.GetString("FacebookLikeUrlApp", "fb://profile/100000000000000")); 
