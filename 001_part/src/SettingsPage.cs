@@ -216,7 +216,7 @@ public class SettingsPage : MonoBehaviour {
 		
 		inertia = 1.0f;
 		
-		float dSpeed = (float)(stopScrollingTime.Ticks - startScrollingTime.Ticks) / 10000000.0f;
+		float dSpeed = (float)(stopScrollingTime.Ticks - startScrollingTime.Ticks) / TimeSpan.TicksPerSecond;
 		float dSpeedM = 1 - (dSpeed / noInertiaSpeedThreshold);
 
 		float distance = Mathf.Abs(stopScrollingPosition.y - startScrollingPosition.y);
