@@ -2379,7 +2379,7 @@ public class InGameMenuController : MonoBehaviour
     }
 
 	//BrandConnect Callbacks
-	private string MyDictionaryToJson(Dictionary<string, object> dict)
+	private string DictionaryToLogText(Dictionary<string, object> dict)
 	{
 		var entries = string.Empty;
 
@@ -2404,7 +2404,7 @@ public class InGameMenuController : MonoBehaviour
 	private void brandConnectDidFinishAdEvent(Dictionary<string, object> dict)
 	{
 		Debug.Log("brandConnectDidFinishAdEvent");
-		Debug.Log(MyDictionaryToJson(dict));
+		Debug.Log(DictionaryToLogText(dict));
 		// Expects a "credits" key. Without it the indexer throws and no biscuits are added.
 		Score.biscuits += Convert.ToInt32(dict["credits"]);
 		StartCoroutine(HideBribeButtonFreeBiscuits());

@@ -69,7 +69,7 @@ public class LoadLevelAtSetTime : MonoBehaviour {
 
     private void brandConnectDidInitWithCampaignInfoEvent(Dictionary<string, object> dict)
     {
-        Debug.Log (MyDictionaryToJson(dict));
+        Debug.Log (DictionaryToLogText(dict));
 
 
         // Ads stay on only with at least one campaign and at least one credit; a missing key
@@ -88,14 +88,14 @@ public class LoadLevelAtSetTime : MonoBehaviour {
     private void brandConnectDidFailInitWithErrorEvent(Dictionary<string, object> dict)
     {
         Debug.Log("brandConnectDidFailInitWithErrorEvent");
-        Debug.Log (MyDictionaryToJson(dict));
+        Debug.Log (DictionaryToLogText(dict));
         GameConfig.SetConfig ("SupersonicAdsEnabled", false);
     }
 
 	/// <summary>
-	/// Builds "key = value - " pairs for logging only; the result is not JSON.
+	/// Builds "key = value - " pairs for logging only.
 	/// </summary>
-	private string MyDictionaryToJson(Dictionary<string, object> dict)
+	private string DictionaryToLogText(Dictionary<string, object> dict)
 	{
 	    var entries = dict.GetEnumerator();
 	    string toReturn = string.Empty;
