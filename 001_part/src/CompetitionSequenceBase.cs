@@ -89,7 +89,7 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 	private bool advanceActionOnTap = false;
 	private bool advanceActionOnTapButton = false;
 	private bool lastActionDialogCompleted = false;
-	private StoryAction currentTutorialAction;
+	private StoryAction currentStoryAction;
 	
 	//////////////////////////
 	///// Editable at Start /////
@@ -895,21 +895,21 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
     /// </summary>
     protected void GrantJumpAchievements()
     {
-        int num = PlayerPrefs.GetInt("TotalNumDivesComplete", 0);
-        num++;
-        PlayerPrefs.SetInt("TotalNumDivesComplete", num);
+        int totalDivesComplete = PlayerPrefs.GetInt("TotalNumDivesComplete", 0);
+        totalDivesComplete++;
+        PlayerPrefs.SetInt("TotalNumDivesComplete", totalDivesComplete);
         
-        if (num >= 10)
+        if (totalDivesComplete >= 10)
         {
             AchievementManager.LogAchievement(Achievement.WetFeet);
         }
         
-        if (num >= 100)
+        if (totalDivesComplete >= 100)
         {
             AchievementManager.LogAchievement(Achievement.ILovethePool);
         }
         
-        if (num >= 300)
+        if (totalDivesComplete >= 300)
         {
             AchievementManager.LogAchievement(Achievement.DiveMaster);
         }
@@ -1152,8 +1152,8 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 			//Advance to next story action
 			while(currentlyRunningStoryActionSeries != null && actionIndex < currentlyRunningStoryActionSeries.Length)
 			{
-				currentTutorialAction = currentlyRunningStoryActionSeries[actionIndex];
-				currentTutorialAction.Begin();
+				currentStoryAction = currentlyRunningStoryActionSeries[actionIndex];
+				currentStoryAction.Begin();
 				
 				float start = Time.realtimeSinceStartup;
 				// Real time is used so the 0.1 s pauses still pass when the game's time scale is
@@ -1163,16 +1163,16 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 				//Wait for completion of this action
 				lastActionDialogCompleted = false;
 				
-				if(currentTutorialAction.autoAdvanceAfterTime > 0.0f)
+				if(currentStoryAction.autoAdvanceAfterTime > 0.0f)
 				{
 					// Cancelled once the action completes, so an early tap leaves no timer for the next.
-					this.Invoke("CompleteLastActionDialog", currentTutorialAction.autoAdvanceAfterTime);
+					this.Invoke("CompleteLastActionDialog", currentStoryAction.autoAdvanceAfterTime);
 				}
-				if(currentTutorialAction.advanceOnTap)
+				if(currentStoryAction.advanceOnTap)
 				{
 					advanceActionOnTap = true;
 				}
-				if(currentTutorialAction.advanceOnTapButton)
+				if(currentStoryAction.advanceOnTapButton)
 				{
 					advanceActionOnTapButton = true;
 				}
@@ -1185,7 +1185,7 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 				//Clean up action
 				CancelInvoke("CompleteLastActionDialog");
 				Dialog.main.DismissActiveDialog();
-				currentTutorialAction.End();
+				currentStoryAction.End();
 				
 				//Delay between actions
 				start = Time.realtimeSinceStartup;
