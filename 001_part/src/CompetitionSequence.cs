@@ -9,7 +9,4 @@ public class CompetitionSequence
 	public CompetitionPlatform[] allPlatforms;
 	public StoryAction[] actionsAfterPassing;
 	public StoryAction[] actionsAfterFailing;
-	
-	public CompetitionSequence()
-	{}
 }

@@ -43,8 +43,6 @@ public abstract class CompetitionSequenceBase : MonoBehaviour
 	public static string loadCompetitionUponLevelStarting = null;
 	private static Dictionary<string, CompetitionSequenceBase> all;
 
-	protected CompetitionSequenceBase() {}
-	
 	public static string quoteAfterDefeatAtThisLevel = string.Empty;
 	
 	public Vector3 lastJumpTrajectory;
