@@ -340,10 +340,10 @@ public class FriendModeCompetition : CompetitionSequenceBase
 
 		InGameMenuController.main.previousJumpWasBribed = true;
 		didBribeForExtraAttempt = true;
-		GameObject gameObject = GameObject.Find("Play (play)");
-		gameObject.SetActiveRecursively(true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
 		
-		gameObject.SendMessage("SetMenuActive",true);
+		playButton.SendMessage("SetMenuActive",true);
 		Debug.Log("Bribe button pressed");
 
 	}

@@ -386,10 +386,10 @@ InGameMenuController.main.SetBoardFieldActiveState(forInfoBoard, "Text Fouls Ful
 		InGameMenuController.main.previousJumpWasBribed = true;
 		Dialog.AddStringsToDialogPool(new string[] {"Was Bribed to skip: On to the next platform!"});
 		
-		GameObject gameObject = GameObject.Find("Play (play)");
-		gameObject.SetActiveRecursively(true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
 		
-		gameObject.SendMessage("SetMenuActive",true);
+		playButton.SendMessage("SetMenuActive",true);
 		Debug.Log("Bribe button pressed");
 	}
 
@@ -406,10 +406,10 @@ InGameMenuController.main.SetBoardFieldActiveState(forInfoBoard, "Text Fouls Ful
 		// fouls > totalLives gets one more step of room.
 		totalLives ++;
 		InGameMenuController.main.previousJumpWasBribed = true;
-		GameObject gameObject = GameObject.Find("Play (play)");
-		gameObject.SetActiveRecursively(true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
 		
-		gameObject.SendMessage("SetMenuActive",true);
+		playButton.SendMessage("SetMenuActive",true);
 		Debug.Log("Bribe button pressed");
 	}
 

@@ -390,9 +390,9 @@ public class Tutorial : CompetitionSequenceBase
 		
 		Dialog.AddStringsToDialogPool(new String[1] { "Was Bribed to skip: On to the next platform!" });
 		
-		GameObject playButtonSixColors = GameObject.Find("Play (play)");
-		playButtonSixColors.SetActiveRecursively(true);
-		playButtonSixColors.SendMessage("SetMenuActive", true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
+		playButton.SendMessage("SetMenuActive", true);
 		
 		Debug.Log("Bribe button pressed");
 	}
@@ -405,9 +405,9 @@ public class Tutorial : CompetitionSequenceBase
 		
 		InGameMenuController.main.previousJumpWasBribed = true;
 		
-		GameObject playButtonSixColors = GameObject.Find("Play (play)");
-		playButtonSixColors.SetActiveRecursively(true);
-		playButtonSixColors.SendMessage("SetMenuActive", true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
+		playButton.SendMessage("SetMenuActive", true);
 		
 		Debug.Log("Bribe button pressed");
 	}
