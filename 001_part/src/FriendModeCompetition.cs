@@ -53,23 +53,23 @@ public class FriendModeCompetition : CompetitionSequenceBase
 			{"BoostsUsed", InGameMenuController.main.boostsUsed}
 		};
 
-		Dictionary<string, string> dic = new Dictionary<string, string>();    // Dictionary for needed by FlurryAnalytics Version
-		dic.Add("NumberOfBribes", bribes.ToString());
-		dic.Add("PlayerLevel", Score.level.ToString());
-		dic.Add("Score", currentScore.ToString());
-		dic.Add("FreeBiscuitButtonUsed", freeBribes.ToString());
-		dic.Add("PurchasesMade", Score.purchasesMade.ToString());
-		dic.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
-		dic.Add("BiscuitBalance", Score.biscuitsRaw.ToString());
-		dic.Add("CakeBalance", Score.cakes.ToString());
-		dic.Add("NumberOfFriends", FacebookLeaderboard.main.GetSortedLeaderboard().Count.ToString());
-		dic.Add("BoostsUsed", InGameMenuController.main.boostsUsed.ToString());
+		Dictionary<string, string> dictionaryDiveBegan = new Dictionary<string, string>();    // Dictionary for needed by FlurryAnalytics Version
+		dictionaryDiveBegan.Add("NumberOfBribes", bribes.ToString());
+		dictionaryDiveBegan.Add("PlayerLevel", Score.level.ToString());
+		dictionaryDiveBegan.Add("Score", currentScore.ToString());
+		dictionaryDiveBegan.Add("FreeBiscuitButtonUsed", freeBribes.ToString());
+		dictionaryDiveBegan.Add("PurchasesMade", Score.purchasesMade.ToString());
+		dictionaryDiveBegan.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
+		dictionaryDiveBegan.Add("BiscuitBalance", Score.biscuitsRaw.ToString());
+		dictionaryDiveBegan.Add("CakeBalance", Score.cakes.ToString());
+		dictionaryDiveBegan.Add("NumberOfFriends", FacebookLeaderboard.main.GetSortedLeaderboard().Count.ToString());
+		dictionaryDiveBegan.Add("BoostsUsed", InGameMenuController.main.boostsUsed.ToString());
 
 		// Log event
 		StatisticsManager.RegisterEvent("FriendDiveStarted", variablesDiveBegan);
 		// The Flurry call takes string values, so the same fields are built again as a
 		// Dictionary<string, string> next to the Hashtable given to StatisticsManager.
-		FlurryAnalytics.logEventWithParameters("Friend Dive Started", dic, false);
+		FlurryAnalytics.logEventWithParameters("Friend Dive Started", dictionaryDiveBegan, false);
 
 		// Run state is reset here, after the start event is logged, so the "Score" and
 		// "PlatformReached" fields above still carry whatever values were left before this point.
@@ -222,7 +222,7 @@ public class FriendModeCompetition : CompetitionSequenceBase
 
 		FlurryAnalytics.endTimedEvent("Competition Begun Friend Dive");
 		
-		Hashtable variablesDiveBegan = new Hashtable(){
+		Hashtable variablesDiveEnded = new Hashtable(){
 			{"PlayerLevel", Score.level},
 			{"Score", currentScore},
 			{"BiscuitBalance", Score.biscuitsRaw},
@@ -238,22 +238,22 @@ public class FriendModeCompetition : CompetitionSequenceBase
 			{"NumFriendInvitesSent", numInvitesSent}
 		};
 		
-		Dictionary<string, string> dictionaryDiveBegan = new Dictionary<string, string>();    // Dictionary for needed by FlurryAnalytics Version
-		dictionaryDiveBegan.Add("NumberOfBribes", bribes.ToString());
-		dictionaryDiveBegan.Add("PlayerLevel", Score.level.ToString());
-		dictionaryDiveBegan.Add("Score", currentScore.ToString());
-		dictionaryDiveBegan.Add("FreeBiscuitButtonUsed", freeBribes.ToString());
-		dictionaryDiveBegan.Add("PurchasesMade", Score.purchasesMade.ToString());
-		dictionaryDiveBegan.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
-		dictionaryDiveBegan.Add("BiscuitBalance", Score.biscuitsRaw.ToString());
-		dictionaryDiveBegan.Add("CakeBalance", Score.cakes.ToString());
-		dictionaryDiveBegan.Add("NumberOfFriends", FacebookLeaderboard.main.GetSortedLeaderboard().Count.ToString());
-		dictionaryDiveBegan.Add("BoostsUsed", InGameMenuController.main.boostsUsed.ToString());
-		dictionaryDiveBegan.Add("NumFriendInvitesSent", numInvitesSent.ToString());
+		Dictionary<string, string> dictionaryDiveEnded = new Dictionary<string, string>();    // Dictionary for needed by FlurryAnalytics Version
+		dictionaryDiveEnded.Add("NumberOfBribes", bribes.ToString());
+		dictionaryDiveEnded.Add("PlayerLevel", Score.level.ToString());
+		dictionaryDiveEnded.Add("Score", currentScore.ToString());
+		dictionaryDiveEnded.Add("FreeBiscuitButtonUsed", freeBribes.ToString());
+		dictionaryDiveEnded.Add("PurchasesMade", Score.purchasesMade.ToString());
+		dictionaryDiveEnded.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
+		dictionaryDiveEnded.Add("BiscuitBalance", Score.biscuitsRaw.ToString());
+		dictionaryDiveEnded.Add("CakeBalance", Score.cakes.ToString());
+		dictionaryDiveEnded.Add("NumberOfFriends", FacebookLeaderboard.main.GetSortedLeaderboard().Count.ToString());
+		dictionaryDiveEnded.Add("BoostsUsed", InGameMenuController.main.boostsUsed.ToString());
+		dictionaryDiveEnded.Add("NumFriendInvitesSent", numInvitesSent.ToString());
 		
 		// Log event
-		StatisticsManager.RegisterEvent("FriendDiveEnded", variablesDiveBegan);
-		FlurryAnalytics.logEventWithParameters("Friend Dive Ended", dictionaryDiveBegan, false);
+		StatisticsManager.RegisterEvent("FriendDiveEnded", variablesDiveEnded);
+		FlurryAnalytics.logEventWithParameters("Friend Dive Ended", dictionaryDiveEnded, false);
 
 
 		bool newFriendHighScore = false;
