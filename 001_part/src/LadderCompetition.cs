@@ -140,11 +140,11 @@ public class LadderCompetition : CompetitionSequenceBase
 			
 			// Register Jump Passed Event
 			string ladderEventName = "LadderDiveFailed";
-			CompetitionSequenceBase csb = CompetitionSequenceBase.GetLastPassedProgressionSequence();
+			CompetitionSequenceBase lastProgressionSequence = CompetitionSequenceBase.GetLastPassedProgressionSequence();
 			// The climb counts as completed once the platform number reached meets the climb
 			// target of the last passed progression sequence, even if the event name before this
 			// said the dive failed.
-			if(csb != null && currentStartIndex + 1 >= csb.numLadderPlatformsToClimb)
+			if(lastProgressionSequence != null && currentStartIndex + 1 >= lastProgressionSequence.numLadderPlatformsToClimb)
 			{
 				hasBeenCompleted = true;
 				ladderEventName = "LadderDiveCompleted";
@@ -166,22 +166,22 @@ public class LadderCompetition : CompetitionSequenceBase
 
 			StatisticsManager.RegisterEvent(ladderEventName, "Competition", gameObject.name, variablesDiveCompleted);
 
-			Dictionary<string, string> dic = new Dictionary<string, string>();    // Dictionary for needed by FlurryAnalytics Version
-			dic.Add("PlayerLevel", Score.level.ToString());
-			dic.Add("Score", runningScore.ToString());
-			dic.Add("BiscuitBalance", Score.biscuitsRaw.ToString());
-			dic.Add("CakeBalance", Score.cakes.ToString());
-			dic.Add("PlatformReached", (currentStartIndex + 1).ToString());
-			dic.Add("FreeBiscuitButtonUsed", freeBribes.ToString());
-			dic.Add("PurchasesMade", Score.purchasesMade.ToString());
-			dic.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
-			dic.Add("CakesSpent", Score.cakesSpent.ToString());
+			Dictionary<string, string> dictionaryDiveCompleted = new Dictionary<string, string>();    // Dictionary for needed by FlurryAnalytics Version
+			dictionaryDiveCompleted.Add("PlayerLevel", Score.level.ToString());
+			dictionaryDiveCompleted.Add("Score", runningScore.ToString());
+			dictionaryDiveCompleted.Add("BiscuitBalance", Score.biscuitsRaw.ToString());
+			dictionaryDiveCompleted.Add("CakeBalance", Score.cakes.ToString());
+			dictionaryDiveCompleted.Add("PlatformReached", (currentStartIndex + 1).ToString());
+			dictionaryDiveCompleted.Add("FreeBiscuitButtonUsed", freeBribes.ToString());
+			dictionaryDiveCompleted.Add("PurchasesMade", Score.purchasesMade.ToString());
+			dictionaryDiveCompleted.Add("BiscuitsSpent", Score.biscuitsSpent.ToString());
+			dictionaryDiveCompleted.Add("CakesSpent", Score.cakesSpent.ToString());
 
 			if (storyOrder != null && storyOrder.Length > 0)	
 			{
 				StatisticsManager.RegisterEvent("StoryCompetitionComplete", "Competition", storyOrder+ "-" + gameObject.name, emptyVariables);
 			}
-			FlurryAnalytics.logEventWithParameters(ladderEventName + gameObject.name, dic, false);
+			FlurryAnalytics.logEventWithParameters(ladderEventName + gameObject.name, dictionaryDiveCompleted, false);
 
 			yield return StartCoroutine(RunStoryAction(thisPlatform.actionsAfterPassing));
 			// The loop stops at the last platform without moving the index on; the increment after
