@@ -243,16 +243,16 @@ public class Tutorial : CompetitionSequenceBase
 			variables.Add("MissedPool", timesMissedPool);
 			variables.Add("MissedTrick", timesMissedTrick);
 			
-			Dictionary<string, string> dic = new Dictionary<string, string>();
-			dic.Add("MissedPool", timesMissedPool.ToString());
-			dic.Add("MissedTrick", timesMissedTrick.ToString());
-			dic.Add("Attempts", attempts.ToString());
+			Dictionary<string, string> flurryVariables = new Dictionary<string, string>();
+			flurryVariables.Add("MissedPool", timesMissedPool.ToString());
+			flurryVariables.Add("MissedTrick", timesMissedTrick.ToString());
+			flurryVariables.Add("Attempts", attempts.ToString());
 			
 			// With the third dive skipped, the platforms log as 1, 2, 4, 5 and so on.
 			string evtName = "TutorialPlatform" + (currentStartIndex + 1) + "Completed"; // currentStartIndex has not been incremented yet
 			
 			StatisticsManager.RegisterEvent(evtName, "Attempts", attempts.ToString(), variables);
-			FlurryAnalytics.logEventWithParameters(evtName, dic, false);
+			FlurryAnalytics.logEventWithParameters(evtName, flurryVariables, false);
 
 			InGameMenuController.main.ExitMenu();
 			InGameMenuController.main.idealTrajectoryLaunchPath.showVelocity = Vector3.zero;
