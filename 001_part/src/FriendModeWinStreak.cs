@@ -218,12 +218,12 @@ public class FriendModeWinStreak : MonoBehaviour {
 		}
 	}
 	
-	void HideSprites(GameObject gameObject){
-		if(gameObject == null){
+	void HideSprites(GameObject lights){
+		if(lights == null){
 			return;
 		}
 		
-		foreach(tk2dSprite spr in gameObject.transform.GetComponentsInChildren<tk2dSprite>(true)){
+		foreach(tk2dSprite spr in lights.transform.GetComponentsInChildren<tk2dSprite>(true)){
 			SetSpriteVisibility(spr, false);
 		}
 	}
@@ -300,24 +300,24 @@ public class FriendModeWinStreak : MonoBehaviour {
 	}
 	
 	public int GetNextWinStreak(){
-		var winLevels = friendModeBonusLevels.Values.ToList();
-		winLevels.Sort();
-		foreach(int lvl in winLevels){
-			if(lvl > currentWinStreak){
-				return lvl;
+		var winStreaks = friendModeBonusLevels.Values.ToList();
+		winStreaks.Sort();
+		foreach(int streak in winStreaks){
+			if(streak > currentWinStreak){
+				return streak;
 			}
 		}
 		// Past the top value this wraps to the smallest value, 2.
-		return First(winLevels);
+		return First(winStreaks);
 	}
 	
 	public int GetPreviousWinStreak(){
-		var winLevels = friendModeBonusLevels.Values.ToList();
-		winLevels.Sort();
-		winLevels.Reverse();
-		foreach(int lvl in winLevels){
-			if(lvl < currentWinStreak){
-				return lvl;
+		var winStreaks = friendModeBonusLevels.Values.ToList();
+		winStreaks.Sort();
+		winStreaks.Reverse();
+		foreach(int streak in winStreaks){
+			if(streak < currentWinStreak){
+				return streak;
 			}
 		}
 		return 1;
