@@ -55,10 +55,10 @@ public class CompetitionPlatform
 			// returned.
 			if(m_jumpFromName != string.Empty)
 			{
-				GameObject obj = GameObject.Find(m_jumpFromName);
-				if(obj)
+				GameObject jumpFromObject = GameObject.Find(m_jumpFromName);
+				if(jumpFromObject)
 				{
-					m_jumpFrom = obj.GetComponent<StartPosition>();
+					m_jumpFrom = jumpFromObject.GetComponent<StartPosition>();
 				}
 			}
 			return m_jumpFrom;
