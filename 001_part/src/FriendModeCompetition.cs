@@ -287,8 +287,7 @@ public class FriendModeCompetition : CompetitionSequenceBase
 		// judges' scores have been revealed.
 		if (judgeIndex >= 3)
 		{
-			int newTotal = currentScore + revealingScore.rawScore;
-			forScoreBoard.SetBoardFieldText("Field Score Total", newTotal);
+			forScoreBoard.SetBoardFieldText("Field Score Total", currentScore + revealingScore.rawScore);
 		}
 		forScoreBoard.SetBoardFieldText("Field Score Goal", totalScoreGoal);
 		// The result is never used; the method sets no board field from it.
