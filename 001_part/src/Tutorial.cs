@@ -243,16 +243,16 @@ public class Tutorial : CompetitionSequenceBase
 			variables.Add("MissedPool", timesMissedPool);
 			variables.Add("MissedTrick", timesMissedTrick);
 			
-			Dictionary<string, string> dic = new Dictionary<string, string>();
-			dic.Add("MissedPool", timesMissedPool.ToString());
-			dic.Add("MissedTrick", timesMissedTrick.ToString());
-			dic.Add("Attempts", attempts.ToString());
+			Dictionary<string, string> flurryVariables = new Dictionary<string, string>();
+			flurryVariables.Add("MissedPool", timesMissedPool.ToString());
+			flurryVariables.Add("MissedTrick", timesMissedTrick.ToString());
+			flurryVariables.Add("Attempts", attempts.ToString());
 			
 			// With the third dive skipped, the platforms log as 1, 2, 4, 5 and so on.
 			string evtName = "TutorialPlatform" + (currentStartIndex + 1) + "Completed"; // currentStartIndex has not been incremented yet
 			
 			StatisticsManager.RegisterEvent(evtName, "Attempts", attempts.ToString(), variables);
-			FlurryAnalytics.logEventWithParameters(evtName, dic, false);
+			FlurryAnalytics.logEventWithParameters(evtName, flurryVariables, false);
 
 			InGameMenuController.main.ExitMenu();
 			InGameMenuController.main.idealTrajectoryLaunchPath.showVelocity = Vector3.zero;
@@ -390,9 +390,9 @@ public class Tutorial : CompetitionSequenceBase
 		
 		Dialog.AddStringsToDialogPool(new String[1] { "Was Bribed to skip: On to the next platform!" });
 		
-		GameObject playButtonSixColors = GameObject.Find("Play (play)");
-		playButtonSixColors.SetActiveRecursively(true);
-		playButtonSixColors.SendMessage("SetMenuActive", true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
+		playButton.SendMessage("SetMenuActive", true);
 		
 		Debug.Log("Bribe button pressed");
 	}
@@ -405,9 +405,9 @@ public class Tutorial : CompetitionSequenceBase
 		
 		InGameMenuController.main.previousJumpWasBribed = true;
 		
-		GameObject playButtonSixColors = GameObject.Find("Play (play)");
-		playButtonSixColors.SetActiveRecursively(true);
-		playButtonSixColors.SendMessage("SetMenuActive", true);
+		GameObject playButton = GameObject.Find("Play (play)");
+		playButton.SetActiveRecursively(true);
+		playButton.SendMessage("SetMenuActive", true);
 		
 		Debug.Log("Bribe button pressed");
 	}
