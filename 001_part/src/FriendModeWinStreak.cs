@@ -75,7 +75,7 @@ public class FriendModeWinStreak : MonoBehaviour {
 	void Start () {
 		// Destroy only takes effect at the end of the frame, so the setup below still runs once
 		// outside friend mode.
-		if(CompetitionSequenceBase.current.modeType != ModeType.Friend){
+		if(CompetitionSequenceBase.current.modeType != CompetitionMode.Friend){
 			Destroy(gameObject);
 		}
 		
