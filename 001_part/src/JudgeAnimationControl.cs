@@ -240,7 +240,7 @@ public class JudgeAnimationControl : MonoBehaviour {
 		
 		int headClip = judgeHeadSpriteAnim.GetClipIdByName(newAnim);
 		if (headClip >= 0)
-			clipLength = Mathf.Max((float)judgeHeadSpriteAnim.anim.clips[headClip].frames.Length/(float)judgeHeadSpriteAnim.anim.clips[headClip].fps, clipLength);
+			clipLength = Mathf.Max((float)judgeHeadSpriteAnim.anim.clips[headClip].frames.Length/judgeHeadSpriteAnim.anim.clips[headClip].fps, clipLength);
 		
 		if (isDebugging)
 			Debug.Log ("GetAnimLength is returning "+clipLength);

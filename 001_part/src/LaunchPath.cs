@@ -109,7 +109,7 @@ public class LaunchPath : MonoBehaviour
 				arrow.gameObject.active = true;
 				arrow.position = ZombieControl.main.launchBody.transform.position;
 				// The factor converts radians to degrees.
-				float arrowAngle = Mathf.Atan2(showVelocity.y, showVelocity.x) * 57.29578f;
+				float arrowAngle = Mathf.Atan2(showVelocity.y, showVelocity.x) * Mathf.Rad2Deg;
 				arrow.rotation = Quaternion.AngleAxis(arrowAngle, Vector3.forward);
 				arrow.localScale = new Vector3(showVelocity.magnitude, 50, 1);
 			}

@@ -23,7 +23,7 @@ public class Score : MonoBehaviour
 			
 			if(!CompetitionSequenceBase.current)
 			{
-				Debug.LogError(("CompetitionSequenceBase.current is null"));
+				Debug.LogError("CompetitionSequenceBase.current is null");
 			}
 			if(!CompetitionSequenceBase.current.currentStartPos)
 			{

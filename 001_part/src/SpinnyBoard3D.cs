@@ -311,7 +311,7 @@ public class SpinnyBoard3D : MonoBehaviour {
 		// This is the frustum height at the board distance; with distance 5 and fov 60, height =
 		// 2*5*tan(30°) ≈ 5.77.
 		float realHeight = 2.0f * distance * Mathf.Tan( fov*0.5f*Mathf.Deg2Rad );
-        float realWidth = ((float)realHeight) * cam.aspect;
+        float realWidth = realHeight * cam.aspect;
 		// This equals realHeight again, because it multiplies by aspect and then divides by it.
 		float realDepth = realWidth / cam.aspect;
 		
