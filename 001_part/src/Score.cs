@@ -231,8 +231,7 @@ public class Score : MonoBehaviour
 	/// <param name="mode">Mode.</param>
 	public static int GetHighScore(string level, string mode)
 	{
-		string highscoreCaption = level + "." + mode + ".bestTotalScore";
-		return PlayerPrefs.GetInt(highscoreCaption);
+		return PlayerPrefs.GetInt(level + "." + mode + ".bestTotalScore");
 	}
 	/// <summary>
 	/// Sets the high score.
@@ -242,8 +241,7 @@ public class Score : MonoBehaviour
 	/// <param name="newValue">New value.</param>
 	public static void SetHighScore(string level, string mode, int newValue)
 	{
-		string highscoreCaption = level + "." + mode + ".bestTotalScore";
-		PlayerPrefs.SetInt(highscoreCaption, newValue);
+		PlayerPrefs.SetInt(level + "." + mode + ".bestTotalScore", newValue);
 	}
 	/// <summary>
 	/// Gets the highest platform reached.

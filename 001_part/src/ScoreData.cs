@@ -108,8 +108,7 @@ public class ScoreData
 	{
 		get
 		{
-			int totalScore = rawScoreFromScalingAngle+rawScoreFromTargetedAngle+rawScoreFromSomersaults+rawScoreFromObjectsSmashed+rawScoreFromHeadPopoff;
-			return totalScore;
+			return rawScoreFromScalingAngle+rawScoreFromTargetedAngle+rawScoreFromSomersaults+rawScoreFromObjectsSmashed+rawScoreFromHeadPopoff;
 		}
 	}
 	public int rawScoreFromScalingAngle
@@ -326,8 +325,7 @@ public class ScoreData
 	{
 		// Only the raw score, height index and height are saved; the judges are not. The height
 		// is written with a dot on every device locale, so the comma stays the only separator.
-		string retVal = ""+rawScore+","+jumpHeightIndex+","+jumpHeight.ToString(System.Globalization.CultureInfo.InvariantCulture);
-		return retVal;
+		return ""+rawScore+","+jumpHeightIndex+","+jumpHeight.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 	public static ScoreData FromFileString(string str)
 	{
