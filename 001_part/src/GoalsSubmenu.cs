@@ -192,12 +192,12 @@ public class GoalsSubmenu : MonoBehaviour {
 		}
 		// Smash, belly flop and head pop dives have no spin goal, so the angle icon is hidden for
 		// them.
-		angleIcon.gameObject.SetActiveRecursively(!HideFirstCalendar());
+		angleIcon.gameObject.SetActiveRecursively(!HideAngleIcon());
 		diveTypeIcon.spriteId = diveTypeIcon.collection.GetSpriteIdByName(GetModeIcon());
 		
 		// Ladder and platform modes use the small points icon. Every other mode uses the large
 		// one.
-		if (UseLongCalendar()) {
+		if (UseLargePointsIcon()) {
 			this.divePointsIconSmall.gameObject.SetActiveRecursively(false);
 			this.divePointsIconLarge.gameObject.SetActiveRecursively(true);
 		}else{
@@ -208,7 +208,7 @@ public class GoalsSubmenu : MonoBehaviour {
 
 	/// <summary>
 	/// The checks run in priority order: smash, then belly flop, then head pop, then head first. A
-	/// dive with several flags shows the first match. GetDivePointsText and HideFirstCalendar use
+	/// dive with several flags shows the first match. GetDivePointsText and HideAngleIcon use
 	/// the same order, so the icon and label stay in step.
 	/// </summary>
 	string GetModeIcon(){
@@ -247,7 +247,7 @@ public class GoalsSubmenu : MonoBehaviour {
 		return "Points:";
 	}
 
-	bool UseLongCalendar(){
+	bool UseLargePointsIcon(){
 		if(CompetitionSequenceBase.current.modeType == ModeType.Ladder)
 			return false;
 		if(CompetitionSequenceBase.current.modeType == ModeType.Platform)
@@ -255,7 +255,7 @@ public class GoalsSubmenu : MonoBehaviour {
 		return true;
 	}
 
-	bool HideFirstCalendar(){
+	bool HideAngleIcon(){
 		if(requirements.requireSmashObjects)
 			return true;
 		if(requirements.bellyFlop)
