@@ -302,8 +302,8 @@ public class LoopingAudioClip
 
 		if (playingFromSource == null)
 		{
-			GameObject insA = new GameObject("Generated AudioSource for looping: "+ (start != null ? name : "noname"));
-			playingFromSource = insA.AddComponent<AudioSource>();
+			GameObject sourceObject = new GameObject("Generated AudioSource for looping: "+ (start != null ? name : "noname"));
+			playingFromSource = sourceObject.AddComponent<AudioSource>();
 			// A very large min distance keeps the generated source at full volume wherever the
 			// listener is.
 			playingFromSource.minDistance = 5000f;
