@@ -103,20 +103,20 @@ public class OilContainer : MonoBehaviour
 		float velocity = c.attachedRigidbody.velocity.magnitude;
 		// This is momentum (mass times speed), not kinetic energy; mass 2 at speed 3 gives 6,
 		// which falls in the default range of 0 to 10.
-		float kineticEnergy = mass * velocity;
+		float momentum = mass * velocity;
 		
 		foreach(SplashParticleSettings splash in allSpashes)
 		{
-			if(kineticEnergy >= splash.minimumSize 
-				&& kineticEnergy <= splash.maximumSize)
+			if(momentum >= splash.minimumSize 
+				&& momentum <= splash.maximumSize)
 			{
 				SpawnSplash(splash, c);
 			}
 		}
 		foreach(SplashSoundRange sound in allSounds)
 		{
-			if(kineticEnergy >= sound.minimumSize 
-				&& kineticEnergy <= sound.maximumSize)
+			if(momentum >= sound.minimumSize 
+				&& momentum <= sound.maximumSize)
 			{
 				PlaySound(sound);
 			}
@@ -131,7 +131,7 @@ public class OilContainer : MonoBehaviour
 		// Splashes are kept within spawnableWidth centred on this container; with a width of 50
 		// they stay inside x plus or minus 25.
 		float xPos = Mathf.Clamp(c.transform.position.x, transform.position.x - spawnableWidth /2f, transform.position.x + spawnableWidth /2f);
-		GameObject particly = Instantiate
+		GameObject particles = Instantiate
 		(
 			splash.splashParticles, 
 			new Vector3(xPos, (transform.position.y + offsetZombieYPos), c.transform.position.z),
@@ -143,12 +143,12 @@ public class OilContainer : MonoBehaviour
 			new Vector3(xPos, (transform.position.y + offsetZombieYPos), c.transform.position.z),
 			splash.splashSequence.transform.rotation
 			) as GameObject;
-		ParticleSystem par = particly.GetComponent<ParticleSystem>();
+		ParticleSystem par = particles.GetComponent<ParticleSystem>();
 		// Clearing the start delay makes the splash show at once, even when the prefab has a delay
 		// set.
 		par.startDelay = 0f;
 		par.Play();
-		Destroy(particly, 8f);
+		Destroy(particles, 8f);
 		Destroy(sequence, 4f);
 	}
 	private void PlaySound(SplashSoundRange sound)
