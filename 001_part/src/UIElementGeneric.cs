@@ -44,14 +44,14 @@ public class UIElementGeneric
 		{
 			// Arrays grow by one per call, copying the old contents, so repeated adds cost a full
 			// copy each time.
-			tk2dTextMesh[] check = mesh;
+			tk2dTextMesh[] previous = mesh;
 				mesh = new tk2dTextMesh[mesh.Length+1]; 
-			for(int i=0; i<check.Length; i++)
+			for(int i=0; i<previous.Length; i++)
 			{
-				mesh[i] = check[i];
+				mesh[i] = previous[i];
 			}
 
-			mesh[check.Length] = newMesh;
+			mesh[previous.Length] = newMesh;
 		}
 	}
 	public void AddElement(tk2dSprite newSprite)
@@ -63,14 +63,14 @@ public class UIElementGeneric
 		
 		else
 		{
-			tk2dSprite[] check = sprite;
+			tk2dSprite[] previous = sprite;
 			sprite = new tk2dSprite[sprite.Length+1]; 
-			for(int i=0; i<check.Length; i++)
+			for(int i=0; i<previous.Length; i++)
 			{
-				sprite[i] = check[i];
+				sprite[i] = previous[i];
 			}
 
-			sprite[check.Length] = newSprite;
+			sprite[previous.Length] = newSprite;
 		}
 	}
 	public void AddElement(TextFieldTicker newTicker)
@@ -82,14 +82,14 @@ public class UIElementGeneric
 		
 		else
 		{
-			TextFieldTicker[] check = ticker;
+			TextFieldTicker[] previous = ticker;
 				ticker = new TextFieldTicker[ticker.Length+1]; 
-			for(int i=0; i<check.Length; i++)
+			for(int i=0; i<previous.Length; i++)
 			{
-				ticker[i] = check[i];
+				ticker[i] = previous[i];
 			}
 
-			ticker[check.Length] = newTicker;
+			ticker[previous.Length] = newTicker;
 		}
 	}
 	
