@@ -197,21 +197,21 @@ public class JudgeSignControl : MonoBehaviour {
 		for (int signIndex = 0; signIndex < signArray.Length; signIndex++)
 		{
 			// Each sign must be three space-separated words, one per judge sign.
-			string[] thisAutomaticString = signArray[signIndex].automaticString.Split(" "[0]);
+			string[] words = signArray[signIndex].automaticString.Split(" "[0]);
 
-			if (thisAutomaticString.Length != 3)
+			if (words.Length != 3)
 			{
-				Debug.LogWarning("Sign Array "+thisName+" index "+signIndex+": length is "+thisAutomaticString.Length+", it should be 3");
+				Debug.LogWarning("Sign Array "+thisName+" index "+signIndex+": length is "+words.Length+", it should be 3");
 				warnings++;
 			}
 
-			for (int wordIndex = 0; wordIndex < thisAutomaticString.Length; wordIndex++)
+			for (int wordIndex = 0; wordIndex < words.Length; wordIndex++)
 			{
 				// A word longer than the size table reuses the last scale entry, so it may
 				// overflow.
-				if (thisAutomaticString[wordIndex].Length > textSizesPerCharacterLength.Length)
+				if (words[wordIndex].Length > textSizesPerCharacterLength.Length)
 				{
-					Debug.LogWarning("Sign Array "+thisName+" index "+signIndex +": Word "+wordIndex+" ("+thisAutomaticString[wordIndex]+") might be too long");
+					Debug.LogWarning("Sign Array "+thisName+" index "+signIndex +": Word "+wordIndex+" ("+words[wordIndex]+") might be too long");
 					warnings++;
 				}
 			}
