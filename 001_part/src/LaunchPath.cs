@@ -56,9 +56,9 @@ public class LaunchPath : MonoBehaviour
 
 	void Update () 
 	{
-		float indicatorTufBase = 0;
+		float indicatorBaseY = 0;
 		if (CameraFollower.main)
-			indicatorTufBase = (ModifyCameraForIPad.main.cameraRotation == 0) ? Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).y : Camera.main.ScreenToWorldPoint(new Vector3(0, Screen.height, 0)).y;
+			indicatorBaseY = (ModifyCameraForIPad.main.cameraRotation == 0) ? Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).y : Camera.main.ScreenToWorldPoint(new Vector3(0, Screen.height, 0)).y;
 
 		if (label) label.gameObject.SetActiveRecursively(false);
 
@@ -133,7 +133,7 @@ public class LaunchPath : MonoBehaviour
 				aimEnd.gameObject.active = true;
 				aimEnd.position = endPosition;
 				aimEnd.position = new Vector3(aimEnd.position.x,
-				                              indicatorTufBase, 
+				                              indicatorBaseY, 
 				                              aimEnd.position.z);
 			}
 			
@@ -196,7 +196,7 @@ public class LaunchPath : MonoBehaviour
 			
 			// Slides between hidden, partly shown and fully shown heights below the ground line.
 			oilContainerIndicator.position = new Vector3(OilContainer.main.transform.position.x,
-			                                             Mathf.Lerp(indicatorTufBase - oilContainerIndicatorInvisibleOffset, indicatorTufBase, visibilityLerp),
+			                                             Mathf.Lerp(indicatorBaseY - oilContainerIndicatorInvisibleOffset, indicatorBaseY, visibilityLerp),
 			                                             OilContainer.main.transform.position.z);
 			
 			// The sprite is mirrored to point with the wind direction.
