@@ -139,13 +139,13 @@ public class Score : MonoBehaviour
 	public static void LoadHighScores()
 	{
 		allHighScores = new Dictionary<string, ScoreData>();
-		string rawScore = PlayerPrefs.GetString("High Scores");
+		string fileData = PlayerPrefs.GetString("High Scores");
 		// Each line is stored as "level:data"; lines with no colon, including the empty one after
 		// the last newline, are skipped.
-		string[] rawScores = rawScore.Split('\n');
-		for(int i = 0; i < rawScores.Length; i++)
+		string[] lines = fileData.Split('\n');
+		for(int i = 0; i < lines.Length; i++)
 		{
-			string[] vals = rawScores[i].Split(':');
+			string[] vals = lines[i].Split(':');
 			if(vals.Length >= 2)
 			{
 				// The data part must not contain a colon, since only the part before a second
