@@ -134,7 +134,7 @@ public class SpinnyBoard3D : MonoBehaviour {
 		// To fade in the board by rotating it, we draw the board in the perpsective projection.
 		// Disable the rendering so it isn't drawn with the non perspective projection, we don't
 		// want to see it go away without the nice perpsective projection as it's rotating.
-		useCamera.cullingMask &= ~(1 << (LayerMask.NameToLayer("Spinning Menu") & 0x1f));
+		useCamera.cullingMask &= ~(1 << LayerMask.NameToLayer("Spinning Menu"));
 		boardSide1.gameObject.active = true;
 		boardSide2.gameObject.active = true;
 		
@@ -191,7 +191,7 @@ public class SpinnyBoard3D : MonoBehaviour {
 		boardSide1.gameObject.active = false;
 		boardSide2.gameObject.active = false;
 		
-		useCamera.cullingMask |= (1 << (LayerMask.NameToLayer("Spinning Menu") & 0x1f));
+		useCamera.cullingMask |= (1 << LayerMask.NameToLayer("Spinning Menu"));
 	}
 	
 	/// <summary>
@@ -199,7 +199,7 @@ public class SpinnyBoard3D : MonoBehaviour {
 	/// </summary>
 	public void Cancel()
 	{
-		useCamera.cullingMask |= (1 << (LayerMask.NameToLayer("Spinning Menu") & 0x1f));
+		useCamera.cullingMask |= (1 << LayerMask.NameToLayer("Spinning Menu"));
 		boardSide1.gameObject.active = false;
 		boardSide2.gameObject.active = false;
 	}
