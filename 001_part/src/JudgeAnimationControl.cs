@@ -240,7 +240,7 @@ public class JudgeAnimationControl : MonoBehaviour {
 		
 		int headClip = judgeHeadSpriteAnim.GetClipIdByName(newAnim);
 		if (headClip >= 0)
-			clipLength = Mathf.Max((float)judgeHeadSpriteAnim.anim.clips[headClip].frames.Length/(float)judgeHeadSpriteAnim.anim.clips[headClip].fps, clipLength);
+			clipLength = Mathf.Max((float)judgeHeadSpriteAnim.anim.clips[headClip].frames.Length/judgeHeadSpriteAnim.anim.clips[headClip].fps, clipLength);
 		
 		if (isDebugging)
 			Debug.Log ("GetAnimLength is returning "+clipLength);
@@ -302,8 +302,8 @@ public class LoopingAudioClip
 
 		if (playingFromSource == null)
 		{
-			GameObject insA = new GameObject("Generated AudioSource for looping: "+ (start != null ? name : "noname"));
-			playingFromSource = insA.AddComponent<AudioSource>();
+			GameObject sourceObject = new GameObject("Generated AudioSource for looping: "+ (start != null ? name : "noname"));
+			playingFromSource = sourceObject.AddComponent<AudioSource>();
 			// A very large min distance keeps the generated source at full volume wherever the
 			// listener is.
 			playingFromSource.minDistance = 5000f;

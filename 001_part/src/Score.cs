@@ -23,7 +23,7 @@ public class Score : MonoBehaviour
 			
 			if(!CompetitionSequenceBase.current)
 			{
-				Debug.LogError(("CompetitionSequenceBase.current is null"));
+				Debug.LogError("CompetitionSequenceBase.current is null");
 			}
 			if(!CompetitionSequenceBase.current.currentStartPos)
 			{
@@ -139,13 +139,13 @@ public class Score : MonoBehaviour
 	public static void LoadHighScores()
 	{
 		allHighScores = new Dictionary<string, ScoreData>();
-		string rawScore = PlayerPrefs.GetString("High Scores");
+		string fileData = PlayerPrefs.GetString("High Scores");
 		// Each line is stored as "level:data"; lines with no colon, including the empty one after
 		// the last newline, are skipped.
-		string[] rawScores = rawScore.Split('\n');
-		for(int i = 0; i < rawScores.Length; i++)
+		string[] lines = fileData.Split('\n');
+		for(int i = 0; i < lines.Length; i++)
 		{
-			string[] vals = rawScores[i].Split(':');
+			string[] vals = lines[i].Split(':');
 			if(vals.Length >= 2)
 			{
 				// The data part must not contain a colon, since only the part before a second
@@ -231,8 +231,7 @@ public class Score : MonoBehaviour
 	/// <param name="mode">Mode.</param>
 	public static int GetHighScore(string level, string mode)
 	{
-		string highscoreCaption = level + "." + mode + ".bestTotalScore";
-		return PlayerPrefs.GetInt(highscoreCaption);
+		return PlayerPrefs.GetInt(level + "." + mode + ".bestTotalScore");
 	}
 	/// <summary>
 	/// Sets the high score.
@@ -242,8 +241,7 @@ public class Score : MonoBehaviour
 	/// <param name="newValue">New value.</param>
 	public static void SetHighScore(string level, string mode, int newValue)
 	{
-		string highscoreCaption = level + "." + mode + ".bestTotalScore";
-		PlayerPrefs.SetInt(highscoreCaption, newValue);
+		PlayerPrefs.SetInt(level + "." + mode + ".bestTotalScore", newValue);
 	}
 	/// <summary>
 	/// Gets the highest platform reached.
