@@ -20,10 +20,6 @@ public class ScoreRequirements
 	public int minimumObjectsGettingSmashed=3;
 	public bool objectsSmashedEqualsPointValue;
 	public int headPopoffPointValue=0;
-	public ScoreRequirements()
-	{
-
-	}
 	public int requiredRawScore
 	{
 		get{
